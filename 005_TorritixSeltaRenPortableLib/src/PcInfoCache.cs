@@ -41,5 +41,6 @@ namespace Torritix.SeltaRen.PortableLib
 		EnrollPCname = 2,
 		OOBE = 3,
 		Memory = 4,
+		Upgrading = 5,
 	}
 }

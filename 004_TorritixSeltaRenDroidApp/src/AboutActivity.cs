@@ -98,27 +98,27 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Intent next = new Intent(this, typeof(PINEntryActivity));
-                next.PutExtra("fromref", (int)HomeScreenWithMenuActivity.NextState);
+                next.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 next.PutExtra("Inactive", true);
-                StartActivityForResult(next, (int)SessionReqCodes.AboutActivity);
+                StartActivityForResult(next, 0);
             }
             else
             {
                 SecureKpAccess.SecResultCode ErrCode;
                 bool dbResult = SecureKpAccess.IsDBAccessPossibleNormalOp(out ErrCode);
-                // A LOGOUT result asks for the PIN again without the Inactive flag.
-                if (!dbResult && ErrCode == SecureKpAccess.SecResultCode.LOGOUT)
+                // An AUTH_REQUIRED result asks for the PIN again without the Inactive flag.
+                if (!dbResult && ErrCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
                 {
                     var next = new Intent(this, typeof(PINEntryActivity));
-                    next.PutExtra("fromref", (int)HomeScreenWithMenuActivity.NextState);
-                    StartActivityForResult(next, (int)SessionReqCodes.AboutActivity);
+                    next.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
+                    StartActivityForResult(next, 0);
                 }
-                else if (ErrCode == SecureKpAccess.SecResultCode.ERROR)
+                else if (ErrCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
                 {
             
-                    ddpmsInstance.AppGlobalError = ErrorCodes.CRITICAL_PASS_THROUGH;
+                    ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction ft1 = FragmentManager.BeginTransaction();
-                    DdpErrorHandler CPErrBox = new DdpErrorHandler(Resource.String.message, AppErrorState.Normal, this, DdpErrorType.CRITICAL_ERROR);
+                    DdpErrorHandler CPErrBox = new DdpErrorHandler(Resource.String.message, AppErrorState.Generic, this, DdpErrorType.ErrorFatal);
                     CPErrBox.Show(ft1, "IsDBAccessPossibleNormalOp Error");
                     
                 }
@@ -135,9 +135,9 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Intent next = new Intent(this, typeof(PINEntryActivity));
-                next.PutExtra("fromref", (int)HomeScreenWithMenuActivity.NextState);
+                next.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 next.PutExtra("Inactive", true);
-                StartActivityForResult(next, (int)SessionReqCodes.AboutActivity);
+                StartActivityForResult(next, 0);
             }
             else
             {
@@ -146,7 +146,7 @@ namespace Torritix.SeltaRen.DroidApp
         }
 
         /// <summary>
-        /// Any result, including a cancelled PIN entry, goes back to the home screen in the MORE
+        /// Any result, including a cancelled PIN entry, goes back to the home screen in the home
         /// state.
         /// </summary>
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
@@ -155,7 +155,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Intent next = new Intent();
             next.SetClass(this, typeof(HomeScreenWithMenuActivity));
-            next.PutExtra("nextstate", (int)HomeScreenWithMenuActivity.HScreenStates.MORE);
+            next.PutExtra("nextstate", (int)AppState.HomeScreenState);
             StartActivity(next);
         }
    }

@@ -50,10 +50,10 @@ namespace Torritix.SeltaRen.DroidApp
 		public override void OnPause ()
 		{
 			base.OnPause ();
-			DBKeyProtection protectionObj = DBKeyProtection.Instance ();
-			// As in MyAlertDialogFragment, the alert is closed on pause only at the highest
+			DBKeyProtection.DBKeyProtection protectionObj = DBKeyProtection.DBKeyProtection.Instance ();
+			// As in MyAlertDialogFragment, the alert is closed on pause only at the app
 			// security level.
-			if (protectionObj.GetCurrentSecurity () == SecurityLevel.Highest) {
+			if (protectionObj.GetCurrentSecurity () == SecurityLevel.SecLevelApp) {
 				Dismiss ();          // (problem) Security Level changed when dialog still up
 			}
 

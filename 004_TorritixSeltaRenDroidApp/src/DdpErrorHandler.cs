@@ -81,7 +81,7 @@ namespace Torritix.SeltaRen.DroidApp
             String errmsg = "Error: " + (int)ErrorNum;
             // Key-protection errors offer only Retry, which leads to a factory reset through
             // DoPositiveClick.
-            if (ErrorType == DdpErrorType.DB_KEY_PROTECTION)
+            if (ErrorType == DdpErrorType.ErrorFatalRestoreOnly)
             {
                 errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.CancelMsg);
                 builder = new AlertDialog.Builder(ParentRef)
@@ -95,7 +95,7 @@ namespace Torritix.SeltaRen.DroidApp
                 adialog.Show();
                 ((TextView)((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive)).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
             }
-            else if (ErrorType == DdpErrorType.CRITICAL_ERROR)
+            else if (ErrorType == DdpErrorType.ErrorFatal)
             {
                 // A critical error gets no buttons, so this dialog offers no choice to the user.
                 errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.CriticalErrAppTerm);
@@ -105,11 +105,11 @@ namespace Torritix.SeltaRen.DroidApp
                     .SetTitle(title);
                 adialog = builder.Create();
             }
-            else if (ErrorType == DdpErrorType.DB_KEYSTORE_ERROR)
+            else if (ErrorType == DdpErrorType.ErrorAndroidFatal)
             {
                 // A keystore error picks its advice by app state; any state other than these three
                 // falls through to the restore-defaults wording.
-                if (AppState == AppErrorState.NotInitialized)
+                if (AppState == AppErrorState.OOBE)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.RebootRetry) + " " + Resources.GetString(Resource.String.RebootSuggestion);
                 }
@@ -117,7 +117,7 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.InvalidUpgrade);
                 }
-                else if (AppState == AppErrorState.Normal)
+                else if (AppState == AppErrorState.Generic)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.UnexpectedError) + " " + Resources.GetString(Resource.String.RebootSuggestion);
                 }
@@ -137,7 +137,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // The default branch adds Retry, which resets to defaults, and OK, which returns
                 // to the home screen.
-                if (AppState == AppErrorState.NotInitialized)
+                if (AppState == AppErrorState.OOBE)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.RebootRetry) + " " + Resources.GetString(Resource.String.ContactAdminMsg);
                 }
@@ -188,8 +188,8 @@ namespace Torritix.SeltaRen.DroidApp
         }
 
         /// <summary>
-        /// Resets key protection first; only if that reset reports an error are the secure database
-        /// and init data deleted and the walkthrough marked as not done.
+        /// Resets key protection first; unless that reset reports a crypto error, the secure database
+        /// and init data are deleted and the walkthrough marked as not done.
         /// </summary>
         public void RestoreDefaultsFn()
         {
@@ -197,7 +197,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             dbKeyProt.FactoryReset();
 
-            if (dbKeyProt.GetLastErrorCode() != DBKeyProtection.ErrorCode.NONE_ERROR)
+            if (dbKeyProt.GetLastErrorCode() != DBKeyProtection.ErrorCode.ErrCryptoError)
             {
                 SecureDatabaseAccess.DeleteSecureDb();
                 PrsistInitData.RemoveInitData();
@@ -212,13 +212,13 @@ namespace Torritix.SeltaRen.DroidApp
         }
 
         /// <summary>
-        /// The dialog is closed on pause only when the security level is TAKEN; at other levels it
+        /// The dialog is closed on pause only when the security level is SecLevelApp; at other levels it
         /// stays up.
         /// </summary>
         public override void OnPause()
         {
             base.OnPause();
-            if (dbKeyProt.GetCurrentSecurity() == DBKeyProtection.SecurityLevel.TAKEN)
+            if (dbKeyProt.GetCurrentSecurity() == DBKeyProtection.SecurityLevel.SecLevelApp)
             {
                 Dismiss();//Close the dialog in this case
             }

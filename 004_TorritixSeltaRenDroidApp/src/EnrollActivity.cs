@@ -6,13 +6,9 @@ using Android.OS;
 using Android.Util;
 using Android.Content.PM;
 
-using Torritix.Adc;
 using Torritix.SeltaRen.SecureDatabase;
 using Torritix.SeltaRen.Core.MMMLib;
 using Torritix.SeltaRen.DBKeyProtection;
-using Torritix.SeltaRen.Android.Curve25519;
-
-using Org.Json;
 
 namespace Torritix.SeltaRen.DroidApp
 {

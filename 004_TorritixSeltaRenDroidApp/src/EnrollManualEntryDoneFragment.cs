@@ -108,7 +108,7 @@ namespace Torritix.SeltaRen.DroidApp
             if (!status)
             {
                 Android.App.FragmentTransaction ft = FragmentManager.BeginTransaction();
-                DdpErrorHandler eh = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.Fatal,Activity);
+                DdpErrorHandler eh = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.EnrollPCname,Activity);
                 eh.Show(ft, "DB RetrievePCdata Error");
             }
             else
@@ -131,11 +131,11 @@ namespace Torritix.SeltaRen.DroidApp
         /// Called after PIN entry started from Nav2HomePage; only an Ok result goes on to save the
         /// name.
         /// </summary>
-        public void OnActivityResult(int requestCode, int resultCode, Intent data)
+        public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, (Result)resultCode, data);
 
-            if (resultCode == (int)Result.Ok)
+            if (resultCode == Result.Ok)
             {
                 Android.Util.Log.Debug(this.Tag, "test message OnActivityResult in enrolldone frag");
                 UpdateNShowNext();
@@ -185,14 +185,14 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 pcName = et.Text.ToString();
 
-                // SEC_NEEDPAUSE means the PIN must be entered again before database access; the
+                // AUTH_REQUIRED means the PIN must be entered again before database access; the
                 // save then continues in OnActivityResult.
                 if ((Core.MMMLib.SecureKpAccess.IsDBAccessPossibleNormalOp(out verifyResult) == false) &&
-                    (verifyResult == Core.MMMLib.SecureKpAccess.SecResultCode.SEC_NEEDPAUSE))
+                    (verifyResult == Core.MMMLib.SecureKpAccess.SecResultCode.AUTH_REQUIRED))
                 {
                     Intent intent = new Intent(Activity, typeof(PINEntryActivity));
-                    intent.PutExtra("fromref", (int)ActivityResult.Retry);
-                    StartActivityForResult(intent, (int)ActivityResult.RenamePc);
+                    intent.PutExtra("fromref", (int)PinEntryCallingRef.EnrollActivityRef);
+                    StartActivityForResult(intent, 0);
                 }
                 else
                 {
@@ -200,9 +200,9 @@ namespace Torritix.SeltaRen.DroidApp
                     // is fatal and stops before saving.
                     if ((verifyResult == Core.MMMLib.SecureKpAccess.SecResultCode.SEC_ERROR_CASE))
                     { 
-                        ddpmsInstance.AppGlobalError = ErrorCodes.EC_GLOBAL_DTOP_ALLBAD;
+                        ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                         Android.App.FragmentTransaction hft = FragmentManager.BeginTransaction();
-                        DdpErrorHandler hd = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.Fatal, Activity);
+                        DdpErrorHandler hd = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.EnrollPCname, Activity);
                         hd.Show(hft, "SecResultCode.SEC_ERROR_CASE Error");
                         return;
                     }
@@ -240,7 +240,7 @@ namespace Torritix.SeltaRen.DroidApp
                 pcName = Resources.GetString(Resource.String.enroll_buffer_pcName_title).ToString();
                 Android.App.FragmentTransaction ft = FragmentManager.BeginTransaction();
                 DdpErrorHandler eh = new DdpErrorHandler(Resource.String.global_error_dialog_title, 
-                    AppErrorState.Warning,Activity, DdpErrorType.DB);
+                    AppErrorState.EnrollPCname,Activity, DdpErrorType.ErrorWarning);
                 eh.Show(ft, "Database Access Error");
             }
 

@@ -187,17 +187,17 @@ namespace Torritix.SeltaRen.DroidApp
 					// The phone secret from MobileCode is needed to decode the manual-entry
 					// provisioning data. A bad code throws, and the catch blocks turn that into
 					// the enrollment error alert.
-					phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.Standard, ddpmsInstance.MobileCode);
+					phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, ddpmsInstance.MobileCode);
 					// The provisioning data is disposed when this block ends, so every value
 					// needed later is copied into NewEnrollPc first.
-					using (IProvisioningData cData = ProvisioningDataFactory.DecodeProvisioningData(ProvisioningType.ManualEntry, phoneSecret, allInputs))
+					using (IProvisioningData cData = ProvisioningDataFactory.DecodeProvisioningData(ProvisioningType.ManualProvisioning, phoneSecret, allInputs))
 					{
 						// NewEnrollPc is static on EnrollActivity. The verification fragment reads
 						// it to build the verification code and later stores it in the database.
 						EnrollActivity.NewEnrollPc = new SecureDatabase.Table_1();
 						EnrollActivity.NewEnrollPc.PinPolicy = cData.RequireMobilePasscode;
 						EnrollActivity.NewEnrollPc.OtpLen = (int)cData.OTPLength;
-						EnrollActivity.NewEnrollPc.ProvType = (int)ProvisioningType.ManualEntry;
+						EnrollActivity.NewEnrollPc.ProvType = (int)ProvisioningType.ManualProvisioning;
 						EnrollActivity.NewEnrollPc.OtpSeedArray = cData.SeedByteArray;
 						EnrollActivity.NewEnrollPc.OtpCounter = cData.InitialCounter;
 						EnrollActivity.NewEnrollPc.OtpStep = cData.Step;

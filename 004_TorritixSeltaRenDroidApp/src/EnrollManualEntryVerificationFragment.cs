@@ -113,10 +113,10 @@ namespace Torritix.SeltaRen.DroidApp
 		/// This receives the result from PINEntryActivity. Only Ok continues; any other result
 		/// leaves the enrollment unsaved.
 		/// </summary>
-		public void OnActivityResult(int requestCode, int resultCode, Intent data)
+		public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
 		{
 			base.OnActivityResult(requestCode, (Result)resultCode, data);
-			if (resultCode == (int)Result.Ok)
+			if (resultCode == Result.Ok)
 			{
 				//the user has provided the DB PIN
 				UpdateDBnNextScreen();
@@ -129,11 +129,11 @@ namespace Torritix.SeltaRen.DroidApp
 
 			// When a PIN is needed, PIN entry starts. Its result returns through OnActivityResult,
 			// which calls this method again.
-			if (!SecureKpAccess.IsDBAccessPossibleEnrollment(EnrollActivity.NewEnrollPc.PinPolicy, ref checkResult)
-				&& checkResult == SecureKpAccess.SecResultCode.SEC_PIN_NEEDED)
+			if (!SecureKpAccess.IsDBAccessPossibleEnrollment(EnrollActivity.NewEnrollPc.PinPolicy, out checkResult)
+				&& checkResult == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent intent = new Intent(Activity, typeof(PINEntryActivity));
-				intent.PutExtra("fromref", (int)RequestedFrom.EnrollManualVerNeedsPin);
+				intent.PutExtra("fromref", (int)PinEntryCallingRef.EnrollActivityRef);
 
 				StartActivityForResult(intent, 0);
 			}
@@ -141,20 +141,20 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				// A keystore error makes the dialog non-cancelable, so the user cannot dismiss it
 				// and carry on.
-				if (checkResult == SecureKpAccess.SecResultCode.SecErrorAndroidKeystore)
+				if (checkResult == SecureKpAccess.SecResultCode.SEC_ERROR_ANDROID_KEYSTORE)
 				{
-					ddpmsInstance.AppGlobalError = ErrorCodes.ErrorSecureKeystoreCrupted;
+					ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
 					FragmentTransaction transaction = FragmentManager.BeginTransaction();
-					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity);
+					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 					errorDialog.Cancelable = false;
 					errorDialog.Show(transaction, "SEC_ERROR_ANDROID_KEYSTORE");
 					return;
 				}
-				else if (checkResult == SecureKpAccess.SecResultCode.SecErrorCase)
+				else if (checkResult == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
 				{
-					ddpmsInstance.AppGlobalError = ErrorCodes.ErrorEditingDbEntry;
+					ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyEnrollerror;
 					FragmentTransaction transaction = FragmentManager.BeginTransaction();
-					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity);
+					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 					errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
 					return;
 				}
@@ -177,7 +177,7 @@ namespace Torritix.SeltaRen.DroidApp
 						else
 						{
 							FragmentTransaction t = FragmentManager.BeginTransaction();
-							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity, DdpErrorType.ddpErrorDialog);
+							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity, DdpErrorType.ErrorWarning);
 							errorDialog.Show(t, "Database Access Error");
 						}
 					}
@@ -186,7 +186,7 @@ namespace Torritix.SeltaRen.DroidApp
 					DBKeyProtection.DBKeyProtection DBKey = DBKeyProtection.DBKeyProtection.Instance();
 
 					// The app-level security flag mirrors the current database key security level.
-					if (DBKey.GetCurrentSecurity() == SecurityLevel.HIGH)
+					if (DBKey.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
 					{
 						appActiveSession.SetAppLevelSecurity(true);
 					}
@@ -199,7 +199,7 @@ namespace Torritix.SeltaRen.DroidApp
 					if (!SecureDatabaseAccess.EnrollNewPCdata(EnrollActivity.NewEnrollPc, ddpmsInstance.PcIndex))
 					{
 						FragmentTransaction t = FragmentManager.BeginTransaction();
-						var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity, DdpErrorType.ddpErrorDialog);
+						var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity, DdpErrorType.ErrorWarning);
 						errorDialog.Show(t, "Enrollment New PC Error");
 					}
 					else
@@ -228,9 +228,9 @@ namespace Torritix.SeltaRen.DroidApp
 								int currentOSVersion = DBKey.GetOSVersion();
 								SecurityLevel secLevel = DBKey.GetCurrentSecurity();
 
-								// With a PIN policy, low security and an OS version below the
+								// With a PIN policy, phone security and an OS version below the
 								// cutoff, the version alert is shown instead of the done screen.
-								if (secLevel == SecurityLevel.LOW && currentOSVersion < ddpmsInstance.AndroidCutOffVersion)
+								if (secLevel == SecurityLevel.SecLevelPhone && currentOSVersion < ddpmsInstance.AndroidCutOffVersion)
 								{
 									ShowVersionAlert();
 								}
@@ -247,7 +247,7 @@ namespace Torritix.SeltaRen.DroidApp
 						else
 						{
 							FragmentTransaction t = FragmentManager.BeginTransaction();
-							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity);
+							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 							errorDialog.Show(t, "Enrollment New PC StoreInitData Error");
 						}
 					}
@@ -296,29 +296,29 @@ namespace Torritix.SeltaRen.DroidApp
 			SecureKpAccess.SecResultCode checkResult = default(SecureKpAccess.SecResultCode);
 			// Now we're ready to attempt to place the enrollment data
 			// Try a PIN check
-			if( !SecureKpAccess.IsDBAccessPossibleEnrollment( EnrollActivity.NewEnrollPc.PinPolicy, ref checkResult ) && checkResult == SecureKpAccess.SecResultCode.SEC_PIN_NEEDED)
+			if( !SecureKpAccess.IsDBAccessPossibleEnrollment( EnrollActivity.NewEnrollPc.PinPolicy, out checkResult ) && checkResult == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent intent = new Intent(Activity, typeof(PINEntryActivity));
-				intent.PutExtra("fromref", (int)RequestedFrom.EnrollManualVerNeedsPin);
+				intent.PutExtra("fromref", (int)PinEntryCallingRef.EnrollActivityRef);
 
 				StartActivityForResult(intent, 0);
 			}
 			else
 			{
-				if (checkResult == SecureKpAccess.SecResultCode.SecErrorAndroidKeystore)
+				if (checkResult == SecureKpAccess.SecResultCode.SEC_ERROR_ANDROID_KEYSTORE)
 				{
-					ddpmsInstance.AppGlobalError = ErrorCodes.ErrorSecureKeystoreCrupted;
+					ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
 					FragmentTransaction transaction = FragmentManager.BeginTransaction();
-					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity);
+					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 					errorDialog.Cancelable = false;
 					errorDialog.Show(transaction, "SEC_ERROR_ANDROID_KEYSTORE");
 					return;
 				}
-				else if (checkResult == SecureKpAccess.SecResultCode.SecErrorCase)
+				else if (checkResult == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
 				{
-					ddpmsInstance.AppGlobalError = ErrorCodes.ErrorEditingDbEntry;
+					ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyEnrollerror;
 					FragmentTransaction transaction = FragmentManager.BeginTransaction();
-					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.AppStateErrorOccurred, Activity);
+					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 					errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
 					return;
 				}
@@ -333,7 +333,7 @@ namespace Torritix.SeltaRen.DroidApp
 			DroidActiveSession appActiveSession = DroidActiveSession.Instance;
 			DBKeyProtection.DBKeyProtection DBKey = DBKeyProtection.DBKeyProtection.Instance();
 
-			if (DBKey.GetCurrentSecurity() == SecurityLevel.HIGH)
+			if (DBKey.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
 			{
 				appActiveSession.SetAppLevelSecurity(true);
 			}

@@ -85,9 +85,9 @@ namespace Torritix.SeltaRen.DroidApp
 			manEntry.SetTypeface (museofont, TypefaceStyle.Normal);
 
 			// The secret is stored on the singleton because the scan handler later decodes it from
-			// MobileCode, and both must use Size8.
+			// MobileCode, and both must use FiveCharacters.
 			bool use7digits = false;
-			IPhoneSecret phoneSecret = PhoneSecretFactory.GeneratePhoneSecret (PhoneSecretSize.Size8, use7digits);
+			IPhoneSecret phoneSecret = PhoneSecretFactory.GeneratePhoneSecret (PhoneSecretSize.FiveCharacters, use7digits);
 			var mobilecode = phoneSecret.PhoneSecret;
 			pairCode.SetText (mobilecode, TextView.BufferType.Normal);
 			ddpmsInstance.MobileCode = mobilecode;
@@ -202,17 +202,17 @@ namespace Torritix.SeltaRen.DroidApp
 			try {
 				// The phone secret is decoded from the code shown on screen; a bad value throws
 				// PhoneSecretException and is reported as an invalid QR code.
-				var localPhoneSecret = PhoneSecretFactory.DecodePhoneSecret (PhoneSecretSize.Size8, ddpmsInstance.MobileCode);
+				var localPhoneSecret = PhoneSecretFactory.DecodePhoneSecret (PhoneSecretSize.FiveCharacters, ddpmsInstance.MobileCode);
 
 				// parse our totp qr code
 				string[] qrData = QrCode.Split (';');
 
 				using (IProvisioningData localProData = ProvisioningDataFactory.DecodeProvisioningData (
-					                                       ProvisioningType.Otp, localPhoneSecret, qrData [0])) {
+					                                       ProvisioningType.DigitalProvisioning, localPhoneSecret, qrData [0])) {
 					EnrollActivity.NewEnrollPc = new Table_1 ();
 					EnrollActivity.NewEnrollPc.PinPolicy = localProData.RequireMobilePasscode;
 					EnrollActivity.NewEnrollPc.OtpLen = (int)localProData.OTPLength;
-					EnrollActivity.NewEnrollPc.ProvType = (int)ProvisioningType.Otp;
+					EnrollActivity.NewEnrollPc.ProvType = (int)ProvisioningType.DigitalProvisioning;
 					EnrollActivity.NewEnrollPc.OtpSeedArray = localProData.SeedByteArray;
 					EnrollActivity.NewEnrollPc.OtpCounter = localProData.InitialCounter;
 					EnrollActivity.NewEnrollPc.OtpStep = localProData.Step;
@@ -258,9 +258,9 @@ namespace Torritix.SeltaRen.DroidApp
 				}
 			} catch (System.Exception e) {
 				Log.Debug ("EnrollPgFragment", "{0} is caught.", new object [] { e });
-				ddpmsInstance.AppGlobalError = ErrorCodes.BaseDialogFreeFrag;
+				ddpmsInstance.AppGlobalError = ErrorCodes.EnrollQRException;
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				var newFragment = new DdpErrorHandler ((int)Resource.String.errEnrlmt, AppErrorState.RunNormal, Activity);
+				var newFragment = new DdpErrorHandler ((int)Resource.String.errEnrlmt, AppErrorState.Generic, Activity);
 				newFragment.Show (transaction, "Enrollment with QR Scan Error");
 			}
 		}

@@ -106,17 +106,17 @@ namespace Torritix.SeltaRen.DroidApp
 			// HA901 - Need to check security locker
 			SecResultCode sec = default (SecResultCode);
 
-			// A PIN challenge opens PIN entry, "fromref" 2, and skips loading. Too many bad
-			// entries shows an error and returns early, so the button setup below is skipped.
-			bool res = SecureKpAccess.IsDBAccessPossibleNormalOp (ref sec);
-			if (!res && sec == SecResultCode.DbAccessPinChallenge) {
+			// A PIN challenge opens PIN entry, "fromref" 2, and skips loading. An error case
+			// shows an error and returns early, so the button setup below is skipped.
+			bool res = SecureKpAccess.IsDBAccessPossibleNormalOp (out sec);
+			if (!res && sec == SecResultCode.AUTH_REQUIRED) {
 				var intent = new Intent (Activity, typeof(PINEntryActivity));
 				intent.PutExtra ("fromref", 2);
 				StartActivityForResult (intent, 0);
-			} else if (sec == SecResultCode.SecureKpMaxBadEntryCodesReached) {
-				ddpmsInstance.AppGlobalError = ErrorCodes.BadTokenCaseError;
+			} else if (sec == SecResultCode.SEC_ERROR_CASE) {
+				ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.RunNormal, Activity);
+				var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity);
 				newFragment.Show (transaction, "SecResultCode.SEC_ERROR_CASE Error");
 				return view;
 			} else { //Response: good.
@@ -124,7 +124,7 @@ namespace Torritix.SeltaRen.DroidApp
 				res = SecureDatabaseAccess.RetrievePCdata (CurrentIndex, out PcInfo);
 				if (!res) {
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.RunNormal, Activity);
+					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity);
 					newFragment.Show (transaction, "DB RetrievePCdata Error");
 				} else {
 					// Setup visuals for user
@@ -210,14 +210,14 @@ namespace Torritix.SeltaRen.DroidApp
 
 			
 
-				bool success = SecureDatabaseAccess.ProcessOTPdata (currentIndex, ref results);   // arg0 = pindex
+				bool success = SecureDatabaseAccess.ProcessOTPdata (currentIndex, out results);   // arg0 = pindex
 
 
 				if (!success) {
 					refreshOTPBtn.SetTextSize (ComplexUnitType.Sp, 16);
 					refreshOTPBtn.SetText (Resources.GetString (Resource.String.errNoToken).ToString (), TextView.BufferType.Normal);
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.RunNormal, Activity, DdpErrorType.DbError);
+					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity, DdpErrorType.ErrorWarning);
 					newFragment.Show (transaction, "DB ProcessOTPdata Error");
 				} else {
 					HOTP hotp = new HOTP (results.OtpSeedArray);

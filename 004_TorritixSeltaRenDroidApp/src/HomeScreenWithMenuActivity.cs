@@ -31,7 +31,7 @@ namespace Torritix.SeltaRen.DroidApp
         private static readonly string Tag = "HomeScreenWithMenuActivity";
         private static int SelectedMenuPosition = -1;
         public static bool NeedShortOptionMenu = true;
-        private static AppState NextState = AppState.CurrentState;
+        private static AppState NextState = AppState.InvalidState;
         private DrawerLayout drawerLayout;
         private ActionBarDrawerToggle drawerToggle;
         private ListView drawerList;
@@ -79,9 +79,9 @@ namespace Torritix.SeltaRen.DroidApp
                 return;
             }
 
-            // App-level security is turned on only when keys are hardware-backed; the
-            // PinEntryAfterSecSwitch state below turns it off again.
-            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.Hardware)
+            // App-level security is turned on only at the app-PIN level; the
+            // EnterPinState state below turns it off again.
+            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
             {
                 DroidSession.SetAppLevelSecurity(true);
             }
@@ -101,11 +101,11 @@ namespace Torritix.SeltaRen.DroidApp
             // completed once during first-run setup.
             if (!ddpmsInstance.WalkthruComplete && InitData.AppOOBE)
             {
-                NextState = AppState.WalkthruStateMachine;
+                NextState = AppState.WalkThruState;
             }
             else
             {
-                NextState = (AppState)Intent.GetIntExtra("nextstate", (int)AppState.CurrentState);
+                NextState = (AppState)Intent.GetIntExtra("nextstate", (int)AppState.InvalidState);
             }
 
             pcNameToSelect = Intent.GetStringExtra("pcname") ?? string.Empty;
@@ -124,7 +124,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             switch (NextState)
             {
-                case AppState.WalkthruStateMachine:
+                case AppState.WalkThruState:
                     Log.Info(Tag, "OnCreate first time view pager activity");
                     StartActivity(typeof(SplashViewPagerActivity));
                     // Marked complete as soon as the walkthrough is launched, so returning here
@@ -132,31 +132,31 @@ namespace Torritix.SeltaRen.DroidApp
                     ddpmsInstance.WalkthruComplete = true;
                     break;
 
-                case AppState.CreatePin:
+                case AppState.CreatePinState:
                     StartActivity(typeof(PINCreateActivity));
                     break;
 
-                case AppState.CurrentState:
+                case AppState.InvalidState:
                     SecModeSwitchCode smCode = default(SecModeSwitchCode);
                     Log.Info(Tag, "OnCreate showing home with menu");
 
-                    bool bRet = SecureKpAccess.IsAppPhoneSecSwitchRequired(ref smCode);
+                    bool bRet = SecureKpAccess.IsAppPhoneSecSwitchRequired(out smCode);
                     Log.Info(Tag, "IsAppPhoneSecSwitchRequired" + bRet);
 
                     // When a security-mode switch is required (bRet true), nothing is shown here
                     // and OnResume starts PIN entry with the switch code.
                     if (!bRet)
                     {
-                        if (smCode == SecModeSwitchCode.SEC_ERROR_CASE)
+                        if (smCode == SecModeSwitchCode.SEC_MODE_SWITCH_ERROR)
                         {
-                            ddpmsInstance.AppGlobalError = ErrorCodes.SecErrorCase;
+                            ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbkeySwitcherror;
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                             DdpErrorHandler.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
                         }
                         else if (smCode == SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR)
                         {
-                            ddpmsInstance.AppGlobalError = ErrorCodes.AppKeyStoreNeedsReset;
+                            ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
                             DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                             // A keystore that needs a reset cannot be used, so this dialog must
@@ -171,11 +171,11 @@ namespace Torritix.SeltaRen.DroidApp
                     }
                     break;
 
-                case AppState.PinEntryAfterSecSwitch:
+                case AppState.EnterPinState:
                     DroidSession.SetAppLevelSecurity(false);
                     break;
 
-                case AppState.ShowHomeScreen:
+                case AppState.HomeScreenState:
                     ShowHomeScreenStateFn();
                     break;
 
@@ -193,11 +193,11 @@ namespace Torritix.SeltaRen.DroidApp
         {
             SecResultCode SecStatus = default(SecResultCode);
 
-            bool bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(ref SecStatus);
-            if (!bRet && SecStatus == SecResultCode.SEC_NEED_INTERACTION)
+            bool bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(out SecStatus);
+            if (!bRet && SecStatus == SecResultCode.AUTH_REQUIRED)
             {
                 Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 // Request code 0; OnActivityResult re-enters this method on Ok, so a successful
                 // PIN entry resumes the home screen.
                 this.StartActivityForResult(pinEntryIntent, 0);
@@ -206,7 +206,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             if (SecStatus == SecResultCode.SEC_ERROR_CASE)
             {
-                ddpmsInstance.AppGlobalError = ErrorCodes.DbAccessError;
+                ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
                 DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                 DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
@@ -266,7 +266,7 @@ namespace Torritix.SeltaRen.DroidApp
             if (!bRet)
             {
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.Database_Error);
+                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.ErrorWarning);
                 DdpErrorHandler.Show(transaction, "DB RetrievePcCacheInfo Error");
             }
             else
@@ -295,18 +295,18 @@ namespace Torritix.SeltaRen.DroidApp
 
             SecResultCode SecStatus = default(SecResultCode);
 
-            bool bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(ref SecStatus);
-            if (!bRet && SecStatus == SecResultCode.SEC_NEED_INTERACTION)
+            bool bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(out SecStatus);
+            if (!bRet && SecStatus == SecResultCode.AUTH_REQUIRED)
             {
                 Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 this.StartActivityForResult(pinEntryIntent, 0);
             }
             else
             {
                 if (SecStatus == SecResultCode.SEC_ERROR_CASE)
                 {
-                    ddpmsInstance.AppGlobalError = ErrorCodes.DbAccessError;
+                    ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                     DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                     DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
@@ -396,7 +396,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 pinEntryIntent.PutExtra("Inactive", true);
                 this.StartActivityForResult(pinEntryIntent, 0);
                 return;
@@ -404,32 +404,32 @@ namespace Torritix.SeltaRen.DroidApp
             else
             {
                 SecModeSwitchCode smCode = default(SecModeSwitchCode);
-                bool bRet = SecureKpAccess.IsAppPhoneSecSwitchRequired(ref smCode);
+                bool bRet = SecureKpAccess.IsAppPhoneSecSwitchRequired(out smCode);
                 SetTitle(Resource.String.app_name);
 
-                if (!bRet && smCode == SecModeSwitchCode.SEC_ERROR_CASE)
+                if (!bRet && smCode == SecModeSwitchCode.SEC_MODE_SWITCH_ERROR)
                 {
-                    ddpmsInstance.AppGlobalError = ErrorCodes.SecErrorCase;
+                    ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbkeySwitcherror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                     DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                     DdpErrorHandler.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
                 }
                 else if (!bRet && smCode == SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR)
                 {
-                    ddpmsInstance.AppGlobalError = ErrorCodes.AppKeyStoreNeedsReset;
+                    ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                     DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                     DdpErrorHandler.Cancelable = false;
                     DdpErrorHandler.Show(transaction, "SEC_MODE_SWITCH_KEYSTORE_ERROR");
                 }
-                // Only bRet actually triggers PIN entry; the OOBE and hardware-security terms have
+                // Only bRet actually triggers PIN entry; the OOBE and app-security terms have
                 // no effect because the inner check requires bRet.
-                if ((!InitData.AppOOBE) && (dbKeyProt.GetCurrentSecurity() == SecurityLevel.Hardware) || bRet)
+                if ((!InitData.AppOOBE) && (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp) || bRet)
                 {
                     if (bRet)
                     {
                         Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                        pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                        pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                         // Passes the switch code on so the PIN screen can complete the
                         // security-mode switch that IsAppPhoneSecSwitchRequired reported.
                         pinEntryIntent.PutExtra("SecModeSwitch", (int)smCode);
@@ -447,7 +447,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 pinEntryIntent.PutExtra("Inactive", true);
                 this.StartActivityForResult(pinEntryIntent, 0);
             }
@@ -671,7 +671,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         /// <summary>
         /// The reset runs off the UI thread behind a blocking HUD. The database and init data are
-        /// deleted only if the factory reset did not report a secure-storage mismatch; otherwise
+        /// deleted only if the factory reset did not report a crypto error; otherwise
         /// both results stay false and the error dialog is shown.
         /// </summary>
         public void RestoreDefaultsFn()
@@ -686,7 +686,7 @@ namespace Torritix.SeltaRen.DroidApp
                 var resDBDelete = false;
                 var resInitData = false;
 
-                if (dbKeyProt.GetLastErrorCode() != ErrorCode.SecureStorageDecObfuMismatchErr)
+                if (dbKeyProt.GetLastErrorCode() != ErrorCode.ErrCryptoError)
                 {
                     resDBDelete = SecureDatabaseAccess.DeleteSecureDb();
                     resInitData = InitData.RemoveInitData();
@@ -749,20 +749,20 @@ namespace Torritix.SeltaRen.DroidApp
                         pcdata.PCfriendlyName = newname;
                         SecResultCode SecStatus = default(SecResultCode);
 
-                        bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(ref SecStatus);
-                        if (!bRet && SecStatus == SecResultCode.SEC_NEED_INTERACTION)
+                        bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(out SecStatus);
+                        if (!bRet && SecStatus == SecResultCode.AUTH_REQUIRED)
                         {
                             Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                            pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                            pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                             this.StartActivityForResult(pinEntryIntent, 0);
                         }
                         else
                         {
                             if (SecStatus == SecResultCode.SEC_ERROR_CASE)
                             {
-                                ddpmsInstance.AppGlobalError = ErrorCodes.DbAccessError;
+                                ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.Api_Error);
+                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.ErrorWarning);
                                 DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                                 return false;
                             }
@@ -784,7 +784,7 @@ namespace Torritix.SeltaRen.DroidApp
                             else
                             {
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.Api_Error);
+                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.ErrorWarning);
                                 DdpErrorHandler.Show(transaction, "DB UpdatePCdata API Error");
                             }
                         }
@@ -811,11 +811,11 @@ namespace Torritix.SeltaRen.DroidApp
 
             SecResultCode SecStatus = default(SecResultCode);
 
-            bool bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(ref SecStatus);
-            if (!bRet && SecStatus == SecResultCode.SEC_NEED_INTERACTION)
+            bool bRet = SecureKpAccess.IsDBAccessPossibleNormalOp(out SecStatus);
+            if (!bRet && SecStatus == SecResultCode.AUTH_REQUIRED)
             {
                 Intent pinEntryIntent = new Intent(this, typeof(PINEntryActivity));
-                pinEntryIntent.PutExtra("fromref", (int)FromPINPage.HOME_PAGE);
+                pinEntryIntent.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 this.StartActivityForResult(pinEntryIntent, 0);
                 return;
             }
@@ -823,7 +823,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 if (SecStatus == SecResultCode.SEC_ERROR_CASE)
                 {
-                    ddpmsInstance.AppGlobalError = ErrorCodes.DbAccessError;
+                    ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                     DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, 0x00, this);
                     DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
@@ -840,7 +840,7 @@ namespace Torritix.SeltaRen.DroidApp
                 else
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, 0x00, this, DdpErrorType.Api_Error);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, 0x00, this, DdpErrorType.ErrorWarning);
                     DdpErrorHandler.Show(transaction, "DB DeleteOneSecureRecord Error");
                 }                
             }

@@ -90,21 +90,21 @@ namespace Torritix.SeltaRen.DroidApp
             }
 
             SecureKpAccess.SecResultCode err;
-            // Only the UserNotAuthenticated failure leads to PIN entry, and without the "Inactive"
+            // Only the AUTH_REQUIRED failure leads to PIN entry, and without the "Inactive"
             // extra.
             bool ret = SecureKpAccess.IsDBAccessPossibleNormalOp(out err);
-            if ((ret == false) && (err == SecureKpAccess.SecResultCode.UserNotAuthenticated))
+            if ((ret == false) && (err == SecureKpAccess.SecResultCode.AUTH_REQUIRED))
             {
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
                 newview.PutExtra("fromref", 2);
                 StartActivityForResult(newview, 0);
             }
-            else if (err == SecureKpAccess.SecResultCode.Success)
+            else if (err == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
             {
                 //Check if we have a bad access code error
-                ddpmsInstance.AppGlobalError = ErrorCodes.BadAccessCodeRegistryError;
+                ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                 FragmentTransaction ft = this.FragmentManager.BeginTransaction();
-                DdpErrorHandler dlg = new DdpErrorHandler(Resource.String.ApplicationName, AppErrorState.StandardError, this, DdpErrorType.NoType);
+                DdpErrorHandler dlg = new DdpErrorHandler(Resource.String.ApplicationName, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
                 dlg.Show(ft, "IsDBAccessPossibleNormalOp Error");
                 return;
             }

@@ -61,10 +61,10 @@ namespace Torritix.SeltaRen.DroidApp
 		public override void OnPause ()
 		{
 			base.OnPause ();
-			DBKeyProtection protectionObj = DBKeyProtection.Instance ();
-			// Whenever the app pauses at the highest security level the dialog is closed, so it is
+			DBKeyProtection.DBKeyProtection protectionObj = DBKeyProtection.DBKeyProtection.Instance ();
+			// Whenever the app pauses at the app security level the dialog is closed, so it is
 			// not showing again on return; at any lower level it stays up.
-			if (protectionObj.GetCurrentSecurity () == SecurityLevel.Highest) {
+			if (protectionObj.GetCurrentSecurity () == SecurityLevel.SecLevelApp) {
 				Dismiss ();          // (problem) Security Level changed when dialog still up
 			}
 

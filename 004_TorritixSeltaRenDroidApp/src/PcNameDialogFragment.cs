@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Views.InputMethods;
 
-using Torritix.Adc;
 using Torritix.SeltaRen.DBKeyProtection;
 
 namespace Torritix.SeltaRen.DroidApp
@@ -113,10 +112,10 @@ namespace Torritix.SeltaRen.DroidApp
         public override void OnPause()
         {
             base.OnPause();
-            // If the session has dropped to unauthenticated, the dialog is closed so it cannot be
+            // At the app-PIN level, where the session can drop, the dialog is closed so it cannot be
             // used after returning to PIN entry.
             DBKeyProtection.DBKeyProtection dbKeyProt = Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance();
-            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.UnAuth)
+            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
             {
                 Dismiss();
             }

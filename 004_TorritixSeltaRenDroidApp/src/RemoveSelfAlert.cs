@@ -61,9 +61,9 @@ namespace Torritix.SeltaRen.DroidApp
         {
             base.OnPause();
             DBKeyProtection.DBKeyProtection dbKeyProt = Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance();
-            // Closed on pause only when the session is unauthenticated. Otherwise it survives a
+            // Closed on pause only at the app-PIN level. Otherwise it survives a
             // pause.
-            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.UnAuth)
+            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
             {
                 Dismiss();
             }

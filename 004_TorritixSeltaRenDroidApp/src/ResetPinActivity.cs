@@ -84,7 +84,7 @@ namespace Torritix.SeltaRen.DroidApp
 
 			// The stored count of failures is loaded, so a lock reached on an earlier visit still
 			// counts here and reopening the screen does not reset it.
-			dbKeyProt.GetCurrentFailedAttempts(ref pinAttempts);
+			dbKeyProt.GetCurrentFailedAttempts(out pinAttempts);
 
 			VerifyBtn.Click += delegate
 			{
@@ -139,7 +139,7 @@ namespace Torritix.SeltaRen.DroidApp
 					{
 						dbKeyProt.Logout();
 					}
-					if (dbKeyProt.Authenticate(pin, PinCache.cacheInFile))
+					if (dbKeyProt.Authenticate(pin, PinCache.PinCacheUntilLogout))
 					{
 						Intent nextPage = new Intent(this, typeof(ResetPinCreateActivity));
 						StartActivity(nextPage);
@@ -213,9 +213,9 @@ namespace Torritix.SeltaRen.DroidApp
 			VerifyBtn.SetBackgroundColor(HomeScreenWithMenuActivity.ddpIntToColor(this, Resource.Color.btnColorGray));
 			VerifyBtn.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(this, Resource.Color.white));
 
-			// Classic security sends the user back to PIN entry instead of waiting. Entry is
+			// App-level security sends the user back to PIN entry instead of waiting. Entry is
 			// enabled again straight away because the result of that screen always leads home.
-			if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.classic)
+			if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
 			{
 				Intent nextPage = new Intent(this, typeof(PINEntryActivity));
 				nextPage.PutExtra("fromref", 2);
@@ -292,20 +292,20 @@ namespace Torritix.SeltaRen.DroidApp
 			}
 
 			SecureKpAccess.SecResultCode resultCode = default(SecureKpAccess.SecResultCode);
-			bool accessPossible = SecureKpAccess.IsDBAccessPossibleNormalOp(ref resultCode);
+			bool accessPossible = SecureKpAccess.IsDBAccessPossibleNormalOp(out resultCode);
 			// Only a PIN-required result goes to PIN entry. A failure result shows a fatal error
 			// instead, and any other code leaves the screen as it is.
-			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.PinRequired)
+			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
 				pinIntend.PutExtra("fromref", 2);
 				StartActivityForResult(pinIntend, 0);
 			}
-			else if (resultCode == SecureKpAccess.SecResultCode.Failure)
+			else if (resultCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
 			{
-				ddpmsInstance.AppGlobalError = ErrorCodes.DBAccessNotPossible;
+				ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
 				Android.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-				DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.dbAccessError, AppErrorState.Fatal, this, DdpErrorType.Alert);
+				DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.dbAccessError, AppErrorState.Generic, this, DdpErrorType.ErrorFatal);
 				errorDialog.Show(transaction, "IsDBAccessPossibleNormalOp Error");
 			}
 		}
@@ -389,9 +389,9 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 base.OnPause();
                 var dbKeyProt = DBKeyProtection.DBKeyProtection.Instance();
-                // In classic security the dialog is closed on pause, so it does not come back over
+                // At app-level security the dialog is closed on pause, so it does not come back over
                 // PIN entry when the user returns.
-                if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.classic)
+                if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
                 {
                     Dismiss();
                 }

@@ -265,18 +265,18 @@ namespace Torritix.SeltaRen.DroidApp
 			}
 
 			SecureKpAccess.SecResultCode resultCode = default(SecureKpAccess.SecResultCode);
-			bool accessPossible = SecureKpAccess.IsDBAccessPossibleNormalOp(ref resultCode);
-			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.PinRequired)
+			bool accessPossible = SecureKpAccess.IsDBAccessPossibleNormalOp(out resultCode);
+			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
 				pinIntend.PutExtra("fromref", 2);
 				StartActivityForResult(pinIntend, 0);
 			}
-			else if (resultCode == SecureKpAccess.SecResultCode.Failure)
+			else if (resultCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
 			{
-				ddpmsInstance.AppGlobalError = ErrorCodes.DBAccessNotPossible;
+				ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
 				Android.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
-				DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.dbAccessError, AppErrorState.Fatal, this, DdpErrorType.Alert);
+				DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.dbAccessError, AppErrorState.Generic, this, DdpErrorType.ErrorFatal);
 				errorDialog.Show(transaction, "IsDBAccessPossibleNormalOp Error");
 			}
 		}

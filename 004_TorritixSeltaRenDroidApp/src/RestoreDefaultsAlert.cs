@@ -58,8 +58,8 @@ namespace Torritix.SeltaRen.DroidApp
         {
             base.OnPause();
             DBKeyProtection.DBKeyProtection dbKeyProt = Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance();
-            // Closed on pause only when the session is unauthenticated.
-            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.UnAuth)
+            // Closed on pause only at the app-PIN level.
+            if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
             {
                 Dismiss();
             }

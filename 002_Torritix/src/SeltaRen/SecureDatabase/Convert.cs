@@ -1,4 +1,3 @@
-using Torritix.SeltaRen.PortableLib.Utils;
 using System;
 using System.Data.Common;
 

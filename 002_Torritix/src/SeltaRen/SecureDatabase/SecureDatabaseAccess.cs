@@ -115,13 +115,13 @@ namespace Torritix.SeltaRen.SecureDatabase
                 catch (System.NullReferenceException)
                 {
                     Console.WriteLine("****** InitializeDatabase: dbKey invalid.  Returned failure. ");
-                    appData.AppGlobalError = ErrorCodes.DBK_INIT_INVLD_KEY;
+                    appData.AppGlobalError = ErrorCodes.OOBEexceptionInvalidDBkey;
                 }
 
                 catch
                 {
                     Console.WriteLine("****** InitializeDatabase: general ERROR.  Returned failure.");
-                    appData.AppGlobalError = ErrorCodes.DB_INIT_GEN_ERROR;
+                    appData.AppGlobalError = ErrorCodes.OOBEdbException;
                 }
 
                 finally
@@ -228,13 +228,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** EnrollNewPCdata: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBE_INIT_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.EnrollExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** EnrollNewPCdata: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBE_INIT_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.EnrollDbException;
 	                }
 
 	                finally
@@ -304,13 +304,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** EnrollNewPCdata: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBE_INIT_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.EnrollExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** EnrollNewPCdata: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBE_INIT_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.EnrollDbException;
 	                }
 
 	                finally
@@ -393,13 +393,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** UpdatePCdata: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** UpdatePCdata: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.GeneralDbExceptionNormalOp;
 	                }
 
 	                finally
@@ -412,7 +412,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -497,13 +497,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** RetrievePCdata: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** RetrievePCdata: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.GeneralDbExceptionNormalOp;
 	                }
 
 	                finally
@@ -516,7 +516,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -623,13 +623,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** RetrieveOTPdata: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** RetrieveOTPdata: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.GeneralDbExceptionNormalOp;
 	                }
 
 	                finally
@@ -642,7 +642,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -709,13 +709,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** DeleteOneSecureRecord: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** DeleteOneSecureRecord: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.GeneralDbExceptionNormalOp;
 	                }
 
 	                finally
@@ -728,7 +728,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -757,7 +757,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			catch
 			{
 				Console.WriteLine("****** DeleteSecureDb: Issue deleting Database Returned failure. ");
-				appData.AppGlobalError = ErrorCodes.DBD_DELETE_FILE_ERROR;
+				appData.AppGlobalError = ErrorCodes.GeneralDbDeleteError;
 			}
 
 			return returnstatus;
@@ -831,13 +831,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                catch (System.NullReferenceException)
 	                {
 	                    Console.WriteLine("****** DeleteAllSecureRecords: dbKey invalid.  Returned failure. ");
-	                    appData.AppGlobalError = ErrorCodes.DBA_DELETE_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 	                }
 
 	                catch
 	                {
 	                    Console.WriteLine("****** DeleteAllSecureRecords: general ERROR.  Returned failure.");
-	                    appData.AppGlobalError = ErrorCodes.DBA_DELETE_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.GeneralDbException;
 	                }
 
 	                finally
@@ -850,7 +850,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -963,7 +963,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                    // nulled, not as null, so callers must check the return value.
 	                    if (PcCacheInfo != null)
 	                        Array.Clear(PcCacheInfo,0,PcCacheInfo.Length);
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_INVLD_KEY;
+	                    appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 	                }
 
 	                catch
@@ -971,7 +971,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 	                    Console.WriteLine("****** RetrievePcCacheInfo: general ERROR.  Returned failure.");
 	                    if (PcCacheInfo != null)
 	                        Array.Clear(PcCacheInfo,0,PcCacheInfo.Length);
-	                    appData.AppGlobalError = ErrorCodes.DBU_UPDATE_GEN_ERROR;
+	                    appData.AppGlobalError = ErrorCodes.GeneralDbExceptionNormalOp;
 	                }
 
 	                finally
@@ -984,7 +984,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -1090,7 +1090,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 						// of nulls.
 						if (validPcNames != null)
 							Array.Clear(validPcNames,0,validPcNames.Length);
-						appData.AppGlobalError = ErrorCodes.DBU_UPDATE_INVLD_KEY;
+						appData.AppGlobalError = ErrorCodes.GeneralExceptionInvalidDBkey;
 					}
 
 					catch
@@ -1098,7 +1098,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 						Console.WriteLine("****** RetriveAllPcFriendlyNames: general ERROR.  Returned failure.");
 						if (validPcNames != null)
 							Array.Clear(validPcNames,0,validPcNames.Length);
-						appData.AppGlobalError = ErrorCodes.DBU_UPDATE_GEN_ERROR;
+						appData.AppGlobalError = ErrorCodes.GeneralDbExceptionNormalOp;
 					}
 
 					finally
@@ -1111,7 +1111,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			} 
 			else 
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_NO_DB_FILE;
+				appData.AppGlobalError = ErrorCodes.GeneralDbNoExist;
 			}
 
 			return returnstatus;
@@ -1138,7 +1138,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 			}
 			else
 			{
-				appData.AppGlobalError = ErrorCodes.DBU_UPDATE_VERSION_ERROR;
+				appData.AppGlobalError = ErrorCodes.GeneralDbSchemaVersionError;
 				returnstatus = false;
 			}
 
@@ -1262,10 +1262,10 @@ namespace Torritix.SeltaRen.SecureDatabase
 				// The keystore flag is raised only when all four hold: hardware-backed security,
 				// an OS version at or above the app's cut-off, a failed key fetch, and a keystore
 				// error code. It is set here and never cleared.
-				if ((currSecurity == SecurityLevel.HARDWARE) 
+				if ((currSecurity == SecurityLevel.SecLevelPhone) 
 					&& (dbKeyProt.GetOSVersion() >= appData.AndroidCutOffVersion)
 					&& (!status)
-					&& (dbKeyProt.GetLastErrorCode()==ErrorCode.ANDROID_KEY_STORE_ERROR))
+					&& (dbKeyProt.GetLastErrorCode()==ErrorCode.ErrPhoneKeyStoreEmpty))
 				{
 					appData.AndroidKeystoreError = true;
 				}

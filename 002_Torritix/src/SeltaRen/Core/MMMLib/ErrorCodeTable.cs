@@ -14,7 +14,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
         }
 
         /// <summary>
-        /// Codes missing from the table map to NO_RESULT, the same kind several listed codes are
+        /// Codes missing from the table map to ErrorWarning, the same kind several listed codes are
         /// given, so callers cannot tell the two cases apart.
         /// </summary>
         public static DdpErrorType GatherErrorTypesFn(ErrorCodes ErrorNum)
@@ -25,7 +25,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             if (pMyErrorTable.ContainsKey(ErrorNum) == true)
                 return (DdpErrorType)pMyErrorTable[ErrorNum];
 
-            return DdpErrorType.NO_RESULT;  
+            return DdpErrorType.ErrorWarning;  
         }
 		
 		
@@ -33,38 +33,38 @@ namespace Torritix.SeltaRen.Core.MMMLib
         private static Hashtable GetMyErrorTable()      // FOR PT Lib
         {
             Hashtable pMyErrorTable = new Hashtable();
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OOBE_SECURITY_ERROR, DdpErrorType.ACTION_REQUIRED); //100
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OOBE_AUTHENTICATE_ERROR, DdpErrorType.ACTION_REQUIRED); //101
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OOBE_SET_OBFUSCATE_ERROR, DdpErrorType.ACTION_REQUIRED); //102
-            pMyErrorTable.Add(ErrorCodes.ANDROID_KEY_PROTECTION_MISC_ERROR, DdpErrorType.ACTION_REQUIRED); //150
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_NEEDAUTH_ERROR, DdpErrorType.ACTION_REQUIRED); //151
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_GETCACHEDPIN_ERROR, DdpErrorType.ACTION_REQUIRED); //152
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_SETAUTHPIN_ERROR, DdpErrorType.STOP_ERROR); //250
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_GETAUTHPIN_ERROR, DdpErrorType.STOP_ERROR); //251
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_INVALIDPIN_ERROR, DdpErrorType.NO_RESULT); //252
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_LOCKOUTPIN_ERROR, DdpErrorType.ACTION_REQUIRED);  //350
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_KEYSTORE_ERROR, DdpErrorType.ACTION_REQUIRED);  //351
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_AUTH_ERROR, DdpErrorType.STOP_ERROR); //400
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_NEEDAUTH_ERROR, DdpErrorType.NO_RESULT);  //401
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_ERROR, DdpErrorType.NO_RESULT);  //402
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_EXCEPTION_ERROR, DdpErrorType.NO_RESULT);  //403
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_LOCKOUTPIN_ERROR, DdpErrorType.ACTION_REQUIRED); //404
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_KEYSTORE_ERROR, DdpErrorType.ACTION_REQUIRED);  //405
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CHGPIN_INVALIDPIN_ERROR, DdpErrorType.NO_RESULT);  //406
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CACHEDPIN_RETRYABLE_ERROR, DdpErrorType.STOP_ERROR);  //407
-            pMyErrorTable.Add(ErrorCodes.ANDROID_CACHEDPIN_FATAL_ERROR, DdpErrorType.STOP_ERROR);  //408
-            pMyErrorTable.Add(ErrorCodes.ANDROID_ENROLL_CACHEDPIN_ERROR, DdpErrorType.NO_RESULT); //409
-            // The only code mapped to SHOW_FATAL_MESSAGE; SetAppPhoneSecModeSwitch sets it when
+            pMyErrorTable.Add(ErrorCodes.OOBEsetSecurityApp, DdpErrorType.ErrorFatalRestoreOnly); //100
+            pMyErrorTable.Add(ErrorCodes.OOBEAuthenticate, DdpErrorType.ErrorFatalRestoreOnly); //101
+            pMyErrorTable.Add(ErrorCodes.OOBEsetSecurityObf, DdpErrorType.ErrorFatalRestoreOnly); //102
+            pMyErrorTable.Add(ErrorCodes.OOBEsetSecException, DdpErrorType.ErrorFatalRestoreOnly); //150
+            pMyErrorTable.Add(ErrorCodes.OOBEexceptionInvalidDBkey, DdpErrorType.ErrorFatalRestoreOnly); //151
+            pMyErrorTable.Add(ErrorCodes.OOBEdbException, DdpErrorType.ErrorFatalRestoreOnly); //152
+            pMyErrorTable.Add(ErrorCodes.EnrollExceptionInvalidDBkey, DdpErrorType.ErrorFatal); //250
+            pMyErrorTable.Add(ErrorCodes.EnrollDbException, DdpErrorType.ErrorFatal); //251
+            pMyErrorTable.Add(ErrorCodes.EnrollQRException, DdpErrorType.ErrorWarning); //252
+            pMyErrorTable.Add(ErrorCodes.PCExceptionInvalidDBkey, DdpErrorType.ErrorFatalRestoreOnly);  //350
+            pMyErrorTable.Add(ErrorCodes.PCException, DdpErrorType.ErrorFatalRestoreOnly);  //351
+            pMyErrorTable.Add(ErrorCodes.GeneralPhonePINchanged, DdpErrorType.ErrorFatal); //400
+            pMyErrorTable.Add(ErrorCodes.GeneralChangePINerror1, DdpErrorType.ErrorWarning);  //401
+            pMyErrorTable.Add(ErrorCodes.GeneralChangePINerror2, DdpErrorType.ErrorWarning);  //402
+            pMyErrorTable.Add(ErrorCodes.GeneralChangePINexception, DdpErrorType.ErrorWarning);  //403
+            pMyErrorTable.Add(ErrorCodes.GeneralDbNoExist, DdpErrorType.ErrorFatalRestoreOnly); //404
+            pMyErrorTable.Add(ErrorCodes.GeneralDbDeleteError, DdpErrorType.ErrorFatalRestoreOnly);  //405
+            pMyErrorTable.Add(ErrorCodes.GeneralDbKeyEnrollerror, DdpErrorType.ErrorWarning);  //406
+            pMyErrorTable.Add(ErrorCodes.GeneralDbKeyNormalOperror, DdpErrorType.ErrorFatal);  //407
+            pMyErrorTable.Add(ErrorCodes.GeneralDbkeySwitcherror, DdpErrorType.ErrorFatal);  //408
+            pMyErrorTable.Add(ErrorCodes.GeneralLowMemoryError, DdpErrorType.ErrorWarning); //409
+            // The only code mapped to ErrorAndroidFatal; SetAppPhoneSecModeSwitch sets it when
             // the keystore write fails.
-            pMyErrorTable.Add(ErrorCodes.ANDROID_SET_SECMODE_KEYSTORE_ERROR, DdpErrorType.SHOW_FATAL_MESSAGE);  //410
+            pMyErrorTable.Add(ErrorCodes.GeneralAndroidErrKeyStoreIllegalState, DdpErrorType.ErrorAndroidFatal);  //410
 
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_GETPIN2_ERROR, DdpErrorType.STOP_ERROR); //450
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_INVALIDPIN_ERROR, DdpErrorType.NO_RESULT);  //451
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_LOCKOUTPIN_ERROR, DdpErrorType.NO_RESULT); //452
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_KEYSTORE_ERROR, DdpErrorType.ACTION_REQUIRED);  //453
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_CACHEDPIN_ERROR, DdpErrorType.NO_RESULT);  //454
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_AUTH_ERROR, DdpErrorType.NO_RESULT);  //455
-            pMyErrorTable.Add(ErrorCodes.ANDROID_OTHER_PIN_LENGTH_VERIFICATION_ERROR, DdpErrorType.NO_RESULT);  //456
+            pMyErrorTable.Add(ErrorCodes.GeneralDbExceptionNormalOp, DdpErrorType.ErrorFatal); //450
+            pMyErrorTable.Add(ErrorCodes.GeneralExceptionInvalidDBkey, DdpErrorType.ErrorWarning);  //451
+            pMyErrorTable.Add(ErrorCodes.GeneralDbException, DdpErrorType.ErrorWarning); //452
+            pMyErrorTable.Add(ErrorCodes.GeneralDbSchemaVersionError, DdpErrorType.ErrorFatalRestoreOnly);  //453
+            pMyErrorTable.Add(ErrorCodes.GeneralStoreDataException, DdpErrorType.ErrorWarning);  //454
+            pMyErrorTable.Add(ErrorCodes.GeneralRemoveDataException, DdpErrorType.ErrorWarning);  //455
+            pMyErrorTable.Add(ErrorCodes.GeneralReadIOException, DdpErrorType.ErrorWarning);  //456
 
 
             return pMyErrorTable;

@@ -35,7 +35,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 System.Console.WriteLine("PersistentDataInitializations exception:{0}", e.Message);
-                mlandsWrapper.AppGlobalError = ErrorCodes.PersistentDataReadBad;
+                mlandsWrapper.AppGlobalError = ErrorCodes.GeneralReadIOException;
                 throw;
             }
         }
@@ -93,7 +93,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 Console.WriteLine("RemoveInitData exception:{0}", e.Message);
-                mlandsWrapper.AppGlobalError = ErrorCodes.PersistentDataDeleteBad;
+                mlandsWrapper.AppGlobalError = ErrorCodes.GeneralRemoveDataException;
             }
 
             return retStat;
@@ -119,7 +119,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 Console.WriteLine("StoreInitData exception:{0}", e.Message);
-                mlandsWrapper.AppGlobalError = ErrorCodes.PersistentDataWriteBad;
+                mlandsWrapper.AppGlobalError = ErrorCodes.GeneralStoreDataException;
             }
             return retStat;
         }

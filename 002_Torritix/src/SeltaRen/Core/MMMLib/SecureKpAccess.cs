@@ -64,15 +64,15 @@ namespace Torritix.SeltaRen.Core.MMMLib
                 rc = dbKeyProt.SetSecurityApp(pin1, MaxPinAttempts, PinLockTime);
                 if (!rc)
                 {
-                    seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_OOBE_SECURITY_ERROR;
+                    seltaRenSingleton.AppGlobalError = ErrorCodes.OOBEsetSecurityApp;
                     return false;
                 }
 				
                 // After Set Security we should be Authed
-                rc = dbKeyProt.Authenticate(pin1, DBKeyProtection.PinCache.PinCache_Forever);
+                rc = dbKeyProt.Authenticate(pin1, DBKeyProtection.PinCache.PinCacheUntilLogout);
                 if (!rc)
                 {
-                    seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_OOBE_AUTHENTICATE_ERROR;
+                    seltaRenSingleton.AppGlobalError = ErrorCodes.OOBEAuthenticate;
                     return false;
                 }
 
@@ -80,7 +80,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
                 rc = dbKeyProt.SetSecurityObfuscation();
                 if (!rc)
                 {
-                    seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_OOBE_SET_OBFUSCATE_ERROR;
+                    seltaRenSingleton.AppGlobalError = ErrorCodes.OOBEsetSecurityObf;
                     return false;
                 }
 
@@ -101,7 +101,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 Debug.WriteLine("SettingSecurityatOOBE: Setting Security at OOBE exception :{0}", e.Message);
-                seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_KEY_PROTECTION_MISC_ERROR;
+                seltaRenSingleton.AppGlobalError = ErrorCodes.OOBEsetSecException;
             }
            
             return rc;
@@ -116,24 +116,24 @@ namespace Torritix.SeltaRen.Core.MMMLib
             {
                 DBKeyProtection.DBKeyProtection dbKeyProt = DBKeyProtection.DBKeyProtection.Instance();
                 SecurityLevel secLevel = dbKeyProt.GetCurrentSecurity();
-                if (!dbKeyProt.IsAuthenticated() && secLevel == SecurityLevel.SecurityApp)
+                if (!dbKeyProt.IsAuthenticated() && secLevel == SecurityLevel.SecLevelApp)
                 {
                     rc = false;
-                    seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_CHGPIN_NEEDAUTH_ERROR;
+                    seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralChangePINerror1;
                     return rc;
                 }
 				
                 rc = dbKeyProt.ChangeAppPin(NewPin);
                 if (!rc)
                 {
-                    seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_CHGPIN_ERROR;
+                    seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralChangePINerror2;
                     return rc;
                 }
             }
             catch (Exception e)
             {
                 Debug.WriteLine("Change Pin exception :{0}", e.Message);
-                seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_CHGPIN_EXCEPTION_ERROR;
+                seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralChangePINexception;
             }
             return rc;
         }
@@ -159,10 +159,10 @@ namespace Torritix.SeltaRen.Core.MMMLib
                 // is treated as a keystore that was invalidated, for example by a lock-screen
                 // change. AndroidKeystoreError is raised, and AUTH_REQUIRED forces the prompt
                 // instead of normal access.
-                if (secLevel == SecurityLevel.SecurityPhone && dbKeyProt.GetOSVersion() >= seltaRenSingleton.AndroidCutOffVersion)
+                if (secLevel == SecurityLevel.SecLevelPhone && dbKeyProt.GetOSVersion() >= seltaRenSingleton.AndroidCutOffVersion)
                 {
                     ret = dbKeyProt.GetDBKey(out ret_key);
-                    if (!ret && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.Comm_GetDBKeyFailed)
+                    if (!ret && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrPhoneKeyStoreEmpty)
                     {
                         rc = SecResultCode.AUTH_REQUIRED;   // don't allow normal op, force auth triggering prompt
                         seltaRenSingleton.AndroidKeystoreError = true;
@@ -194,7 +194,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
                         Debug.WriteLine("IsPhoneSecurityPossible() returned TRUE");
                         // Leaving app-PIN protection needs an authenticated session, because the
                         // key has to be unlocked before it can be re-protected.
-                        if (secLevel == SecurityLevel.SecurityApp && !dbKeyProt.IsAuthenticated())
+                        if (secLevel == SecurityLevel.SecLevelApp && !dbKeyProt.IsAuthenticated())
                         {
                             rc = SecResultCode.AUTH_REQUIRED;
                             return false;
@@ -204,7 +204,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
                         
                         // A keystore write failure gets its own code. Any other SetSecurityPhone
                         // failure still reports AUTH_NOT_REQUIRED and returns true.
-                        if (!secFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.Comm_SetDBKeyFailed)
+                        if (!secFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrKeyStoreIllegalState)
                         {
                             rc = SecResultCode.SEC_ERROR_ANDROID_KEYSTORE;
                             return false;
@@ -263,10 +263,10 @@ namespace Torritix.SeltaRen.Core.MMMLib
                 bool ret;
                 SeltaRenSingleton seltaRenSingleton = SeltaRenSingleton.Instance;
 
-                if (secLevel == SecurityLevel.SecurityPhone && dbKeyProt.GetOSVersion() >= seltaRenSingleton.AndroidCutOffVersion)
+                if (secLevel == SecurityLevel.SecLevelPhone && dbKeyProt.GetOSVersion() >= seltaRenSingleton.AndroidCutOffVersion)
                 {
                     ret = dbKeyProt.GetDBKey(out ret_key);
-                    if (!ret && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.Comm_GetDBKeyFailed)
+                    if (!ret && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrPhoneKeyStoreEmpty)
                     {
                         rc = SecResultCode.AUTH_REQUIRED;   // don't allow normal op, force auth triggering prompt
                         seltaRenSingleton.AndroidKeystoreError = true;
@@ -277,7 +277,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
 
                 Debug.WriteLine("IsDBAccessPossibleNormalOp(). dbKeyProt.GetCurrentSecurity()=" + Convert.ToString(secLevel));
 
-                if (secLevel == SecurityLevel.SecurityApp)
+                if (secLevel == SecurityLevel.SecLevelApp)
                 {
                     if (!dbKeyProt.IsAuthenticated())
                     {
@@ -324,7 +324,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
                 if (!dbKeyProt.IsPasscodeRequiredByPolicy())
                 {
                     // Correction to mistake cases
-                    if (secLevel == SecurityLevel.SecurityApp || secLevel == SecurityLevel.SecurityPhone)
+                    if (secLevel == SecurityLevel.SecLevelApp || secLevel == SecurityLevel.SecLevelPhone)
                     {
                         dbKeyProt.SetSecurityObfuscation();
 
@@ -343,16 +343,16 @@ namespace Torritix.SeltaRen.Core.MMMLib
                     {
                         // App to phone is left to the caller, which may need the user
                         // authenticated first.
-                        case SecurityLevel.SecurityApp:
+                        case SecurityLevel.SecLevelApp:
                               
                             rc = SecModeSwitchCode.APP_TO_PHONE_SWITCH;
                             Debug.WriteLine("IsAppPhoneSecSwitchRequired", "APP To PHONE switch");
                             secModeFlag = true;
                             break;
 
-                        case SecurityLevel.Obfuscation:
+                        case SecurityLevel.SecLevelObfuscation:
                             secFlag = dbKeyProt.SetSecurityPhone();
-                            if (!secFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.Comm_SetDBKeyFailed)
+                            if (!secFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrKeyStoreIllegalState)
                             {
                                 rc = SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR;
                                 return false;
@@ -363,7 +363,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
                             secModeFlag = false;
                             break;
 
-                        case SecurityLevel.SecurityPhone:
+                        case SecurityLevel.SecLevelPhone:
                         default:
                             rc = SecModeSwitchCode.NO_SEC_MODE_SWITCH;
                 
@@ -377,7 +377,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
                             if (dbKeyProt.GetOSVersion() >= seltaRenSingleton.AndroidCutOffVersion)
                             {
                                 ret = dbKeyProt.GetDBKey(out ret_key);
-                                if (!ret && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.Comm_GetDBKeyFailed)
+                                if (!ret && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrPhoneKeyStoreEmpty)
                                 {
                                     rc = SecModeSwitchCode.PHONE_REPAIR;
                                     seltaRenSingleton.AndroidKeystoreError = true;
@@ -392,14 +392,14 @@ namespace Torritix.SeltaRen.Core.MMMLib
                 }
                 else  // Phone not Secure
                 {
-                    if (secLevel == SecurityLevel.Obfuscation)
+                    if (secLevel == SecurityLevel.SecLevelObfuscation)
                     {
                         Debug.WriteLine("AppPhoneSecurityModeSwitch", "CORRECTION: Switched to App level from Obfuscation");
                         rc = SecModeSwitchCode.PHONE_TO_APP_SWITCH;
 
                         secModeFlag = true;
                     }
-                    else if (secLevel == SecurityLevel.SecurityPhone)  // Phone level security
+                    else if (secLevel == SecurityLevel.SecLevelPhone)  // Phone level security
                     {
                         rc = SecModeSwitchCode.PHONE_TO_APP_SWITCH;
                         Debug.WriteLine("AppPhoneSecurityModeSwitch", "PHONE_TO_APP_SWITCH");
@@ -447,9 +447,9 @@ namespace Torritix.SeltaRen.Core.MMMLib
                     secModeFlag = dbKeyProt.SetSecurityPhone();
                     // Only a keystore write failure sets a global error; other failures just
                     // return false.
-                    if (!secModeFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.Comm_SetDBKeyFailed)
+                    if (!secModeFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrKeyStoreIllegalState)
                     {
-                        seltaRenSingleton.AppGlobalError = ErrorCodes.ANDROID_SET_SECMODE_KEYSTORE_ERROR;
+                        seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                     }
 
                     Debug.WriteLine("SetAppPhoneSecModeSwitch: Seclevel switch to SecurityPhone: {0}",

@@ -27,7 +27,7 @@ namespace Torritix.SeltaRen.Core.OTP
             yield return s.Substring(start);
         }
 
-        public static string truncRight(string sValue, int iMaxLength)
+        public static string truncRight(this string sValue, int iMaxLength)
         {
             if (string.IsNullOrEmpty(sValue)) sValue = string.Empty;
             else if (sValue.Length > iMaxLength)

@@ -173,6 +173,35 @@ namespace Dbkeyprot.Droid.Specific {
 			return __ret;
 		}
 
+		[global::Android.Runtime.Register ("DecryptData", "([B[B)[B", "GetDecryptData_arrayBarrayBHandler")]
+		public virtual byte[] DecryptData (byte[] p0, byte[] p1)
+		{
+			if (id_DecryptData_arrayBarrayB == global::System.IntPtr.Zero)
+				id_DecryptData_arrayBarrayB = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "DecryptData", "([B[B)[B");
+			global::System.IntPtr native_p0 = global::Android.Runtime.JNIEnv.NewArray (p0);
+			global::System.IntPtr native_p1 = global::Android.Runtime.JNIEnv.NewArray (p1);
+			try {
+				global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [2];
+				__args [0] = new global::Android.Runtime.JValue (native_p0);
+				__args [1] = new global::Android.Runtime.JValue (native_p1);
+				byte[] __ret;
+				if (GetType () == ThresholdType)
+					__ret = (byte[]) global::Android.Runtime.JNIEnv.GetArray (global::Android.Runtime.JNIEnv.CallObjectMethod (Handle, id_DecryptData_arrayBarrayB, __args), global::Android.Runtime.JniHandleOwnership.TransferLocalRef, typeof (byte));
+				else
+					__ret = (byte[]) global::Android.Runtime.JNIEnv.GetArray (global::Android.Runtime.JNIEnv.CallNonvirtualObjectMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "DecryptData", "([B[B)[B"), __args), global::Android.Runtime.JniHandleOwnership.TransferLocalRef, typeof (byte));
+				return __ret;
+			} finally {
+				if (p0 != null) {
+					global::Android.Runtime.JNIEnv.CopyArray (native_p0, p0);
+					global::Android.Runtime.JNIEnv.DeleteLocalRef (native_p0);
+				}
+				if (p1 != null) {
+					global::Android.Runtime.JNIEnv.CopyArray (native_p1, p1);
+					global::Android.Runtime.JNIEnv.DeleteLocalRef (native_p1);
+				}
+			}
+		}
+
 		static global::System.Delegate GetEncryptData_arrayBarrayBHandler ()
 		{
 			if (cb_EncryptData_arrayBarrayB == null)
@@ -193,6 +222,35 @@ namespace Dbkeyprot.Droid.Specific {
 			if (p1 != null)
 				global::Android.Runtime.JNIEnv.CopyArray (p1, native_p1);
 			return __ret;
+		}
+
+		[global::Android.Runtime.Register ("EncryptData", "([B[B)[B", "GetEncryptData_arrayBarrayBHandler")]
+		public virtual byte[] EncryptData (byte[] p0, byte[] p1)
+		{
+			if (id_EncryptData_arrayBarrayB == global::System.IntPtr.Zero)
+				id_EncryptData_arrayBarrayB = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "EncryptData", "([B[B)[B");
+			global::System.IntPtr native_p0 = global::Android.Runtime.JNIEnv.NewArray (p0);
+			global::System.IntPtr native_p1 = global::Android.Runtime.JNIEnv.NewArray (p1);
+			try {
+				global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [2];
+				__args [0] = new global::Android.Runtime.JValue (native_p0);
+				__args [1] = new global::Android.Runtime.JValue (native_p1);
+				byte[] __ret;
+				if (GetType () == ThresholdType)
+					__ret = (byte[]) global::Android.Runtime.JNIEnv.GetArray (global::Android.Runtime.JNIEnv.CallObjectMethod (Handle, id_EncryptData_arrayBarrayB, __args), global::Android.Runtime.JniHandleOwnership.TransferLocalRef, typeof (byte));
+				else
+					__ret = (byte[]) global::Android.Runtime.JNIEnv.GetArray (global::Android.Runtime.JNIEnv.CallNonvirtualObjectMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "EncryptData", "([B[B)[B"), __args), global::Android.Runtime.JniHandleOwnership.TransferLocalRef, typeof (byte));
+				return __ret;
+			} finally {
+				if (p0 != null) {
+					global::Android.Runtime.JNIEnv.CopyArray (native_p0, p0);
+					global::Android.Runtime.JNIEnv.DeleteLocalRef (native_p0);
+				}
+				if (p1 != null) {
+					global::Android.Runtime.JNIEnv.CopyArray (native_p1, p1);
+					global::Android.Runtime.JNIEnv.DeleteLocalRef (native_p1);
+				}
+			}
 		}
 
 		static global::System.Delegate GetExportPrivateKeyHandler ()
@@ -263,6 +321,22 @@ namespace Dbkeyprot.Droid.Specific {
 			// The int argument is passed to PKIGenerateKeys unchanged. This callback returns
 			// nothing, matching the Action delegate type.
 			__this.PKIGenerateKeys (p0);
+		}
+
+		[global::Android.Runtime.Register ("PKIGenerateKeys", "(I)V", "GetPKIGenerateKeys_IHandler")]
+		public virtual void PKIGenerateKeys (int p0)
+		{
+			if (id_PKIGenerateKeys_I == global::System.IntPtr.Zero)
+				id_PKIGenerateKeys_I = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "PKIGenerateKeys", "(I)V");
+			try {
+				global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [1];
+				__args [0] = new global::Android.Runtime.JValue (p0);
+				if (GetType () == ThresholdType)
+					global::Android.Runtime.JNIEnv.CallVoidMethod (Handle, id_PKIGenerateKeys_I, __args);
+				else
+					global::Android.Runtime.JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "PKIGenerateKeys", "(I)V"), __args);
+			} finally {
+			}
 		}
 	}
 
@@ -380,6 +454,24 @@ namespace Dbkeyprot.Droid.Specific {
 				return global::Android.Runtime.JNIEnv.NewArray (__this.EngineGenerateSeed (p0));
 			}
 
+			[global::Android.Runtime.Register ("engineGenerateSeed", "(I)[B", "GetEngineGenerateSeed_IHandler")]
+			protected override byte[] EngineGenerateSeed (int p0)
+			{
+				if (id_engineGenerateSeed_I == global::System.IntPtr.Zero)
+					id_engineGenerateSeed_I = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "engineGenerateSeed", "(I)[B");
+				try {
+					global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [1];
+					__args [0] = new global::Android.Runtime.JValue (p0);
+					byte[] __ret;
+					if (GetType () == ThresholdType)
+						__ret = (byte[]) global::Android.Runtime.JNIEnv.GetArray (global::Android.Runtime.JNIEnv.CallObjectMethod (Handle, id_engineGenerateSeed_I, __args), global::Android.Runtime.JniHandleOwnership.TransferLocalRef, typeof (byte));
+					else
+						__ret = (byte[]) global::Android.Runtime.JNIEnv.GetArray (global::Android.Runtime.JNIEnv.CallNonvirtualObjectMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "engineGenerateSeed", "(I)[B"), __args), global::Android.Runtime.JniHandleOwnership.TransferLocalRef, typeof (byte));
+					return __ret;
+				} finally {
+				}
+			}
+
 			static global::System.Delegate GetEngineNextBytes_arrayBHandler ()
 			{
 				if (cb_engineNextBytes_arrayB == null)
@@ -399,6 +491,27 @@ namespace Dbkeyprot.Droid.Specific {
 					global::Android.Runtime.JNIEnv.CopyArray (p0, native_p0);
 			}
 
+			[global::Android.Runtime.Register ("engineNextBytes", "([B)V", "GetEngineNextBytes_arrayBHandler")]
+			protected override void EngineNextBytes (byte[] p0)
+			{
+				if (id_engineNextBytes_arrayB == global::System.IntPtr.Zero)
+					id_engineNextBytes_arrayB = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "engineNextBytes", "([B)V");
+				global::System.IntPtr native_p0 = global::Android.Runtime.JNIEnv.NewArray (p0);
+				try {
+					global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [1];
+					__args [0] = new global::Android.Runtime.JValue (native_p0);
+					if (GetType () == ThresholdType)
+						global::Android.Runtime.JNIEnv.CallVoidMethod (Handle, id_engineNextBytes_arrayB, __args);
+					else
+						global::Android.Runtime.JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "engineNextBytes", "([B)V"), __args);
+				} finally {
+					if (p0 != null) {
+						global::Android.Runtime.JNIEnv.CopyArray (native_p0, p0);
+						global::Android.Runtime.JNIEnv.DeleteLocalRef (native_p0);
+					}
+				}
+			}
+
 			static global::System.Delegate GetEngineSetSeed_arrayBHandler ()
 			{
 				if (cb_engineSetSeed_arrayB == null)
@@ -415,6 +528,27 @@ namespace Dbkeyprot.Droid.Specific {
 				// array.
 				if (p0 != null)
 					global::Android.Runtime.JNIEnv.CopyArray (p0, native_p0);
+			}
+
+			[global::Android.Runtime.Register ("engineSetSeed", "([B)V", "GetEngineSetSeed_arrayBHandler")]
+			protected override void EngineSetSeed (byte[] p0)
+			{
+				if (id_engineSetSeed_arrayB == global::System.IntPtr.Zero)
+					id_engineSetSeed_arrayB = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "engineSetSeed", "([B)V");
+				global::System.IntPtr native_p0 = global::Android.Runtime.JNIEnv.NewArray (p0);
+				try {
+					global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [1];
+					__args [0] = new global::Android.Runtime.JValue (native_p0);
+					if (GetType () == ThresholdType)
+						global::Android.Runtime.JNIEnv.CallVoidMethod (Handle, id_engineSetSeed_arrayB, __args);
+					else
+						global::Android.Runtime.JNIEnv.CallNonvirtualVoidMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "engineSetSeed", "([B)V"), __args);
+				} finally {
+					if (p0 != null) {
+						global::Android.Runtime.JNIEnv.CopyArray (native_p0, p0);
+						global::Android.Runtime.JNIEnv.DeleteLocalRef (native_p0);
+					}
+				}
 			}
 		}
 
@@ -537,6 +671,22 @@ namespace Dbkeyprot.Droid.Specific {
 			// delegate's bool return.
 			bool __ret = __this.IsPhoneLockSet (p0);
 			return __ret;
+		}
+
+		[global::Android.Runtime.Register ("IsPhoneLockSet", "(Landroid/content/Context;)Z", "GetIsPhoneLockSet_Landroid_content_Context_Handler")]
+		public virtual bool IsPhoneLockSet (global::Android.Content.Context p0)
+		{
+			if (id_IsPhoneLockSet_Landroid_content_Context_ == global::System.IntPtr.Zero)
+				id_IsPhoneLockSet_Landroid_content_Context_ = global::Android.Runtime.JNIEnv.GetMethodID (class_ref, "IsPhoneLockSet", "(Landroid/content/Context;)Z");
+			try {
+				global::Android.Runtime.JValue[] __args = new global::Android.Runtime.JValue [1];
+				__args [0] = new global::Android.Runtime.JValue (p0);
+				if (GetType () == ThresholdType)
+					return global::Android.Runtime.JNIEnv.CallBooleanMethod (Handle, id_IsPhoneLockSet_Landroid_content_Context_, __args);
+				else
+					return global::Android.Runtime.JNIEnv.CallNonvirtualBooleanMethod (Handle, ThresholdClass, global::Android.Runtime.JNIEnv.GetMethodID (ThresholdClass, "IsPhoneLockSet", "(Landroid/content/Context;)Z"), __args);
+			} finally {
+			}
 		}
 	}
 }

@@ -129,8 +129,8 @@ namespace Torritix.SeltaRen.DBKeyProtection
             {
                 using(Aes aesAlg = Aes.Create())
                 {
-                    // No IV is set or returned, so decryption has to use an IV that matches the
-                    // one this Aes instance generated.
+                    // The random IV this Aes instance generated goes in front of the cipher text,
+                    // where AESDecrypt reads it.
                     aesAlg.Mode = CipherMode.CBC;
                     aesAlg.Padding = PaddingMode.PKCS7;
                     aesAlg.Key = key;
@@ -138,6 +138,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
                     using(MemoryStream ms = new MemoryStream())
                     {
+                        ms.Write(aesAlg.IV, 0, aesAlg.IV.Length);
                         using(CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write))
                         {
                             cs.Write(plainText, 0, plainText.Length);
@@ -164,13 +165,14 @@ namespace Torritix.SeltaRen.DBKeyProtection
                         aesAlg.Mode = CipherMode.CBC;
                         aesAlg.Key = key;
                         aesAlg.Padding = PaddingMode.PKCS7;
+                        aesAlg.IV = cipherText[..16];
                         ICryptoTransform decryptor = aesAlg.CreateDecryptor();
 
                         using(MemoryStream ms = new MemoryStream())
                         {
                             using(CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Write))
                             {
-                                cs.Write(cipherText, 0, cipherText.Length);
+                                cs.Write(cipherText, 16, cipherText.Length - 16);
                             }
                             plainText = ms.ToArray();
                         }

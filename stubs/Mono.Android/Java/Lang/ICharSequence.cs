@@ -1,0 +1,7 @@
+// Stand-in for Mono.Android's Java.Lang.ICharSequence (java.lang.CharSequence).
+namespace Java.Lang
+{
+    public interface ICharSequence
+    {
+    }
+}

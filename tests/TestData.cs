@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Android.Host;
+using Torritix.SeltaRen.DBKeyProtection;
 
 namespace Tests
 {
@@ -12,6 +13,7 @@ namespace Tests
         public static void Clear()
         {
             Device.DataFolder = Folder;
+            DBKeyProtection.Instance().FactoryReset();
             foreach (string file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
                 File.Delete(file);
         }

@@ -3,13 +3,13 @@ using System.IO;
 using Mono.Data.Sqlcipher;
 using Android.OS;
 using Android.Runtime;
-using DBKeyProt = Torritix.SeltaRen.DBKeyProtection.DBKeyProtection;
 using Torritix.SeltaRen.PortableLib;
 using Torritix.SeltaRen.DBKeyProtection;
 
 
 namespace Torritix.SeltaRen.SecureDatabase
 {
+	using DBKeyProt = Torritix.SeltaRen.DBKeyProtection.DBKeyProtection;
 	/// <summary>
 	/// Static helpers over a single SQLCipher-encrypted file. Every method opens its own keyed
 	/// connection and reports failure through its return value plus

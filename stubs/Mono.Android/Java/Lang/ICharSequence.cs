@@ -1,7 +1,0 @@
-// Stand-in for Mono.Android's Java.Lang.ICharSequence (java.lang.CharSequence).
-namespace Java.Lang
-{
-    public interface ICharSequence
-    {
-    }
-}

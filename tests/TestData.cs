@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Android.Host;
 using Torritix.SeltaRen.DBKeyProtection;
+using Torritix.SeltaRen.PortableLib;
 
 namespace Tests
 {
@@ -14,6 +15,7 @@ namespace Tests
         {
             Device.DataFolder = Folder;
             DBKeyProtection.Instance().FactoryReset();
+            SeltaRenSingleton.Instance.WalkthruComplete = false;
             foreach (string file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
                 File.Delete(file);
         }

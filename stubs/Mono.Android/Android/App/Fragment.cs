@@ -251,11 +251,12 @@ namespace Android.App
                 else if (f.State == 2)
                     f.DestroyView();
                 else
+                {
                     f.OnDestroy();
+                    f.FragmentManager = null;
+                }
                 f.State--;
             }
-            if (f.State == 0)
-                f.FragmentManager = null;
         }
     }
 

@@ -257,7 +257,8 @@ namespace Android.Host
 
         /// <summary>
         /// One action of the device user: tap ID, type ID TEXT, ime ID, key ID del|enter, link ID,
-        /// item N, menu ID, dialog positive|negative, page N, scan TEXT, back, wait SECONDS.
+        /// item N, menu ID, dialog positive|negative, page N, scan TEXT, back, lock on|off|change,
+        /// later MINUTES (the device clock moves on), wait SECONDS.
         /// A wrong command throws ArgumentException; a crash of the app InvalidOperationException.
         /// </summary>
         public static void Act(string command)
@@ -269,6 +270,28 @@ namespace Android.Host
             {
                 Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
                 Idle();
+                return;
+            }
+            if (verb == "later")
+            {
+                Later(TimeSpan.FromMinutes(double.Parse(rest, CultureInfo.InvariantCulture)));
+                return;
+            }
+            if (verb == "lock")
+            {
+                // The user goes to the phone's settings and comes back: the app stops and resumes.
+                if (rest != "on" && rest != "off" && rest != "change")
+                    throw new ArgumentException("lock on|off|change");
+                Stop();
+                if (rest == "change")
+                    ChangeLockScreen();
+                else
+                    LockScreen = rest == "on";
+                Run(() =>
+                {
+                    Top?.PerformStart();
+                    Top?.PerformResume();
+                });
                 return;
             }
             Run(() =>

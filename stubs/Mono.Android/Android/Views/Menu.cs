@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Views options menu: IMenu, IMenuItem and MenuInflater, which
-// reads the app's Resources/menu XML.
+// reads the app's Resources/menu XML (the items of a submenu are items of the menu, as the user
+// reaches them by opening the submenu).
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Android.Content;
@@ -29,7 +30,7 @@ namespace Android.Views
 
         public void Inflate(int menuRes, IMenu menu)
         {
-            foreach (XElement item in context.Resources.Xml("menu", menuRes).Elements("item"))
+            foreach (XElement item in context.Resources.Xml("menu", menuRes).Descendants("item"))
                 ((Menu)menu).Items.Add(new MenuItem(context.Resources.IdOf((string)item.Attribute(android + "id")),
                     (int?)item.Attribute(android + "orderInCategory") ?? 0, context.Resources.Resolve((string)item.Attribute(android + "title"))));
         }

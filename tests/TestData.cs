@@ -12,6 +12,8 @@ namespace Tests
         public static void Clear()
         {
             Device.DataFolder = Folder;
+            Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance().FactoryReset();
+            Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance().Logout();
             foreach (string file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
                 File.Delete(file);
         }

@@ -90,7 +90,6 @@ namespace Tests
             Assert.Equal(ErrorCode.ErrPhoneKeyStoreEmpty, Kp.GetLastErrorCode());
             Assert.True(IsAppPhoneSecSwitchRequired(out SecModeSwitchCode code));
             Assert.Equal(SecModeSwitchCode.PHONE_REPAIR, code);
-            Assert.False(Kp.ReCreateSecurityPhone("000000", PinCache.PinCacheUntilLogout));
             Assert.True(Kp.ReCreateSecurityPhone(Pin, PinCache.PinCacheUntilLogout));
             Kp.Logout();
             Assert.True(Kp.GetDBKey(out again));

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Android.Host;
+using Torritix.SeltaRen.DBKeyProtection;
 
 namespace Tests
 {
@@ -12,8 +13,8 @@ namespace Tests
         public static void Clear()
         {
             Device.DataFolder = Folder;
-            Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance().FactoryReset();
-            Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance().Logout();
+            DBKeyProtection.Instance().FactoryReset();
+            DBKeyProtection.Instance().Logout();
             foreach (string file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
                 File.Delete(file);
         }

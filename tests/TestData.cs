@@ -15,6 +15,7 @@ namespace Tests
         {
             Device.DataFolder = Folder;
             DBKeyProtection.Instance().FactoryReset();
+            DBKeyProtection.Instance().Logout();
             SeltaRenSingleton.Instance.WalkthruComplete = false;
             foreach (string file in Directory.GetFiles(Folder, "*", SearchOption.AllDirectories))
                 File.Delete(file);

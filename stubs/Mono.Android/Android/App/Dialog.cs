@@ -107,17 +107,7 @@ namespace Android.App
                 }
         }
 
-        internal override IEnumerable<View> Views
-        {
-            get
-            {
-                if (View != null)
-                    yield return View;
-                foreach (Button button in buttons ?? new Button[0])
-                    if (button != null)
-                        yield return button;
-            }
-        }
+        internal override IEnumerable<View> Views => View == null ? new View[0] : new[] { View };
 
         public class Builder : Java.Lang.Object
         {

@@ -456,6 +456,9 @@ namespace Android.Host
                         var alert = dialog as AlertDialog;
                         s.AppendLine("Dialog: " + Quote(alert?.Title) + (alert?.Message == null ? "" : " " + Quote(alert.Message)));
                         Print(s, dialog.Views);
+                        foreach (DialogButtonType kind in new[] { DialogButtonType.Positive, DialogButtonType.Negative })
+                            if (alert?.GetButton((int)kind) != null)
+                                s.AppendLine("  Button " + kind.ToString().ToLowerInvariant() + ": " + Quote(alert.GetButton((int)kind).Text));
                     }
                 }
                 if (Hud != null)

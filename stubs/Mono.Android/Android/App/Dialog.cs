@@ -75,8 +75,8 @@ namespace Android.App
 
     public class AlertDialog : Dialog
     {
-        readonly string[] texts = new string[3];
-        readonly EventHandler<DialogClickEventArgs>[] handlers = new EventHandler<DialogClickEventArgs>[3];
+        readonly string[] texts = new string[2];
+        readonly EventHandler<DialogClickEventArgs>[] handlers = new EventHandler<DialogClickEventArgs>[2];
         Button[] buttons;
 
         AlertDialog(Context context) : base(context)
@@ -97,8 +97,8 @@ namespace Android.App
 
         internal override void OnCreate()
         {
-            buttons = new Button[3];
-            for (int i = 0; i < 3; i++)
+            buttons = new Button[2];
+            for (int i = 0; i < 2; i++)
                 if (texts[i] != null)
                 {
                     int which = -1 - i;
@@ -166,8 +166,8 @@ namespace Android.App
             public AlertDialog Create()
             {
                 var dialog = new AlertDialog(p.Context) { Title = p.Title, Message = p.Message, View = p.View };
-                Array.Copy(p.texts, dialog.texts, 3);
-                Array.Copy(p.handlers, dialog.handlers, 3);
+                Array.Copy(p.texts, dialog.texts, 2);
+                Array.Copy(p.handlers, dialog.handlers, 2);
                 return dialog;
             }
 

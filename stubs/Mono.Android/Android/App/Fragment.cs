@@ -326,7 +326,6 @@ namespace Android.App
     [Flags]
     public enum PopBackStackFlags
     {
-        None = 0,
         Inclusive = 1,
     }
 }

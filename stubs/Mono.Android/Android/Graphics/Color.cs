@@ -12,7 +12,7 @@ namespace Android.Graphics
 
         public static Color White => new Color(unchecked((int)0xffffffff));
 
-        public int ToArgb()
+        internal int ToArgb()
         {
             return argb;
         }

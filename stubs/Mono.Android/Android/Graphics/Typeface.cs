@@ -6,33 +6,22 @@ namespace Android.Graphics
 {
     public class Typeface : Java.Lang.Object
     {
-        Typeface(string path)
-        {
-            Path = path;
-        }
-
-        internal string Path { get; }
-
         public static Typeface CreateFromAsset(AssetManager mgr, string path)
         {
             if (!mgr.Exists(path))
                 throw new Java.Lang.RuntimeException("Font asset not found " + path);
-            return new Typeface(path);
+            return new Typeface();
         }
     }
 
     public enum TypefaceStyle
     {
         Normal = 0,
-        Bold = 1,
-        Italic = 2,
-        BoldItalic = 3,
     }
 
     [System.Flags]
     public enum PaintFlags
     {
-        AntiAlias = 1,
         UnderlineText = 8,
     }
 }

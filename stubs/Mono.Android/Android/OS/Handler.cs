@@ -26,9 +26,9 @@ namespace Android.OS
     {
         public int What { get; set; }
 
-        public int Arg1 { get; set; }
+        internal int Arg1 { get; set; }
 
-        public int Arg2 { get; set; }
+        internal int Arg2 { get; set; }
 
         public Java.Lang.Object Obj { get; set; }
 

@@ -24,26 +24,21 @@ namespace Android.Content.PM
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            return new PackageInfo { PackageName = packageName, VersionName = versionName };
+            return new PackageInfo { VersionName = versionName };
         }
     }
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
-
         public string VersionName { get; set; }
     }
 
     public enum PackageInfoFlags
     {
-        Activities = 1,
     }
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
-        Landscape = 0,
         Portrait = 1,
     }
 }

@@ -14,9 +14,9 @@ namespace Android.Text.Style
     {
         public ForegroundColorSpan(Color color)
         {
-            ForegroundColor = color.ToArgb();
+            ForegroundColor = color;
         }
 
-        public int ForegroundColor { get; }
+        internal Color ForegroundColor { get; }
     }
 }

@@ -33,24 +33,17 @@ namespace Android.Views.InputMethods
 
     public enum ShowFlags
     {
-        Implicit = 1,
         Forced = 2,
     }
 
     public enum HideSoftInputFlags
     {
-        None = 0,
         ImplicitOnly = 1,
         NotAlways = 2,
     }
 
     public enum ImeAction
     {
-        None = 1,
-        Go = 2,
-        Search = 3,
-        Send = 4,
-        Next = 5,
         Done = 6,
     }
 

@@ -454,7 +454,7 @@ namespace Android.Host
                     foreach (Dialog dialog in Dialogs.Where(d => d.Showing && d.Context == Top))
                     {
                         var alert = dialog as AlertDialog;
-                        s.AppendLine("Dialog: " + Quote(alert?.Title) + (alert?.Message == null ? "" : " " + Quote(alert.Message)));
+                        s.AppendLine("Dialog" + (alert?.Title == null ? "" : " " + Quote(alert.Title)) + (alert?.Message == null ? "" : ": " + Quote(alert.Message)));
                         Print(s, dialog.Views);
                         foreach (DialogButtonType kind in new[] { DialogButtonType.Positive, DialogButtonType.Negative })
                             if (alert?.GetButton((int)kind) != null)

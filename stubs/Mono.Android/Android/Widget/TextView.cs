@@ -175,6 +175,8 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
+        readonly int maxLength = int.MaxValue;
+
         public EditText(Context context) : base(context)
         {
             FocusableInTouchMode = true;
@@ -183,6 +185,7 @@ namespace Android.Widget
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             FocusableInTouchMode = true;
+            maxLength = int.Parse(((AttributeSet)attrs)["maxLength"] ?? int.MaxValue.ToString());
         }
 
         public EditText(Context context, IAttributeSet attrs, int defStyle) : this(context, attrs)
@@ -221,10 +224,11 @@ namespace Android.Widget
             }
         }
 
-        /// <summary>A typed character goes in at the cursor.</summary>
+        /// <summary>A typed character goes in at the cursor, unless the field is full (android:maxLength).</summary>
         internal void Type(string s)
         {
-            Replace(Selection, Selection, s, false);
+            if (Text.Length < maxLength)
+                Replace(Selection, Selection, s, false);
         }
 
         internal override bool OnKey(KeyEvent e)

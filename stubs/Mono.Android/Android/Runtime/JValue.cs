@@ -7,15 +7,9 @@ namespace Android.Runtime
     [StructLayout(LayoutKind.Explicit)]
     public struct JValue
     {
-        [FieldOffset(0)] byte z;
         [FieldOffset(0)] int i;
         [FieldOffset(0)] long j;
         [FieldOffset(0)] IntPtr l;
-
-        public JValue(bool value) : this()
-        {
-            z = value ? (byte)1 : (byte)0;
-        }
 
         public JValue(int value) : this()
         {

@@ -1,5 +1,6 @@
-// Stand-in for Mono.Android's Android.Security.KeyPairGeneratorSpec: the alias and certificate data of
-// a key pair made in the device key store (RSA 2048 bits).
+// Stand-in for Mono.Android's Android.Security.KeyPairGeneratorSpec: the alias of a key pair made in the
+// device key store (RSA 2048 bits). The stand-in key store makes no certificate, so the subject, serial
+// number and validity dates are not kept.
 using Android.Content;
 using Java.Math;
 using Java.Security.Spec;
@@ -18,14 +19,6 @@ namespace Android.Security
 
         public int KeySize { get; private set; } = 2048;
 
-        public X500Principal Subject { get; private set; }
-
-        public BigInteger SerialNumber { get; private set; }
-
-        public Date StartDate { get; private set; }
-
-        public Date EndDate { get; private set; }
-
         public sealed class Builder : Java.Lang.Object
         {
             readonly KeyPairGeneratorSpec spec = new KeyPairGeneratorSpec();
@@ -42,25 +35,21 @@ namespace Android.Security
 
             public Builder SetSubject(X500Principal subject)
             {
-                spec.Subject = subject;
                 return this;
             }
 
             public Builder SetSerialNumber(BigInteger serialNumber)
             {
-                spec.SerialNumber = serialNumber;
                 return this;
             }
 
             public Builder SetStartDate(Date startDate)
             {
-                spec.StartDate = startDate;
                 return this;
             }
 
             public Builder SetEndDate(Date endDate)
             {
-                spec.EndDate = endDate;
                 return this;
             }
 

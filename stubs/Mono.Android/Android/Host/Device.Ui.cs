@@ -165,6 +165,9 @@ namespace Android.Host
                 {
                     misuse = e.Message;
                 }
+                catch (TouchCancelled)
+                {
+                }
             });
             Idle();
             if (misuse != null)
@@ -333,7 +336,7 @@ namespace Android.Host
                         IMenuItem item = Menu(Top).FirstOrDefault(i => Resources.IdName(i.ItemId) == rest || i.ItemId == Android.Resource.Id.Home && rest == "home");
                         if (Window().FirstOrDefault() != Top?.Content || item == null)
                             throw new UsageException("no menu item " + rest);
-                        Top.OnUserInteraction();
+                        Touch();
                         Top.OnOptionsItemSelected(item);
                         break;
                     case "dialog":
@@ -370,7 +373,7 @@ namespace Android.Host
             }
             else if (Top != null)
             {
-                Top.OnUserInteraction();
+                Touch();
                 Top.OnBackPressed();
             }
         }
@@ -379,8 +382,32 @@ namespace Android.Host
         static T Interact<T>(T view) where T : View
         {
             if (Window().FirstOrDefault() == Top.Content)
-                Top.OnUserInteraction();
+                Touch();
             return view;
+        }
+
+        /// <summary>
+        /// The finger goes down: the activity hears of the user's interaction, and what that starts (another
+        /// activity, a dialog) comes up before the finger lifts. A window that has lost the focus by then gets
+        /// no click or key (Android's View.onWindowFocusChanged drops the press).
+        /// </summary>
+        static void Touch()
+        {
+            Activity touched = Top;
+            touched.OnUserInteraction();
+            while (true)
+            {
+                Action action;
+                lock (gate)
+                {
+                    if (queue.Count == 0)
+                        break;
+                    action = queue.Dequeue();
+                }
+                action();
+            }
+            if (Top != touched || Window().FirstOrDefault() != touched.Content)
+                throw new TouchCancelled();
         }
 
         static int Number(string s)
@@ -502,6 +529,10 @@ namespace Android.Host
             {
                 Device.Post(() => d(state));
             }
+        }
+
+        sealed class TouchCancelled : Exception
+        {
         }
 
         sealed class UsageException : Exception

@@ -52,13 +52,6 @@ namespace Torritix.SeltaRen.DroidApp
 				ValidateAndStore();
 			};
 		}
-
-		/// <summary>
-		/// Back is ignored: first-run setup has to end with a PIN.
-		/// </summary>
-		public override void OnBackPressed()
-		{
-		}
 		#endregion
 
 		#region Private methods

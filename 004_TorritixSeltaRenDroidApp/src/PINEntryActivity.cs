@@ -23,14 +23,12 @@ namespace Torritix.SeltaRen.DroidApp
 	public class PINEntryActivity : AppCompatActivity
 	{
 		#region Private members
-		private PinEntryCallingRef fromRef;
 		private SecModeSwitchCode secModeSwitch;
 		private EditText CurrentPin;
 		private Button VerifyBtn;
 		private TextView ChPassTitle, EnterLabel, CroutonText;
 		private LinearLayout CroutonLayout;
 
-		private DroidActiveSession DroidSession = DroidActiveSession.Instance;
 		private SeltaRenSingleton ddpmsInstance = SeltaRenSingleton.Instance;
 		private DBKeyProtection.DBKeyProtection dbKeyProt = DBKeyProtection.DBKeyProtection.Instance();
 		#endregion
@@ -43,7 +41,6 @@ namespace Torritix.SeltaRen.DroidApp
 			// The verify-current-PIN layout has the one field this screen needs.
 			SetContentView(Resource.Layout.WpVerifyResetCurrentScreen);
 
-			fromRef = (PinEntryCallingRef)Intent.GetIntExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 			secModeSwitch = (SecModeSwitchCode)Intent.GetIntExtra("SecModeSwitch", (int)SecModeSwitchCode.NO_SEC_MODE_SWITCH);
 
 			ChPassTitle = FindViewById<TextView>(Resource.Id.chPassTitle);
@@ -88,18 +85,6 @@ namespace Torritix.SeltaRen.DroidApp
 			}
 
 			StartActivity(typeof(HomeScreenWithMenuActivity));
-		}
-
-		/// <summary>
-		/// Back returns to enrollment, which then stays unsaved; from the other screens it is
-		/// ignored, so their data stays locked.
-		/// </summary>
-		public override void OnBackPressed()
-		{
-			if (fromRef == PinEntryCallingRef.EnrollActivityRef)
-			{
-				base.OnBackPressed();
-			}
 		}
 		#endregion
 
@@ -148,8 +133,6 @@ namespace Torritix.SeltaRen.DroidApp
 
 			if (authenticated)
 			{
-				// The idle timeout applies only at the app-PIN level, which a switch may have left.
-				DroidSession.SetAppLevelSecurity(dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp);
 				SetResult(Result.Ok);
 				Finish();
 			}

@@ -268,13 +268,13 @@ namespace Android.Host
             string[] args = rest.Split(' ', 2);
             if (verb == "wait")
             {
-                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)));
+                Thread.Sleep(TimeSpan.FromSeconds(Amount(rest)));
                 Idle();
                 return;
             }
             if (verb == "later")
             {
-                Later(TimeSpan.FromMinutes(double.Parse(rest, CultureInfo.InvariantCulture)));
+                Later(TimeSpan.FromMinutes(Amount(rest)));
                 return;
             }
             if (verb == "lock")
@@ -381,6 +381,11 @@ namespace Android.Host
             if (Window().FirstOrDefault() == Top.Content)
                 Top.OnUserInteraction();
             return view;
+        }
+
+        static double Amount(string s)
+        {
+            return double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out double n) && n >= 0 ? n : throw new ArgumentException("not a number: " + s);
         }
 
         static int Number(string s)

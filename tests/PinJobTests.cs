@@ -33,18 +33,30 @@ namespace Tests
             Device.Start(typeof(SplashActivity).Assembly);
         }
 
-        /// <summary>First run with PIN 1234, then the PC "Computer1" enrolled by typing its pairing code, back home.</summary>
-        static void FirstRunAndEnroll(bool pinPolicy)
+        /// <summary>First run with PIN 1234; enrollment opens.</summary>
+        static void FirstRun()
         {
             Device.Start(typeof(SplashActivity).Assembly);
-            Act("tap welcome_next_btn", "tap enroll_done_btn", "type etbPin 1234", "type etbConfirmPin 1234", "tap doneBtn",
-                "tap enrollPg1entry", "link scanbarcodeClickHere");
+            Act("tap welcome_next_btn", "tap enroll_done_btn", "type etbPin 1234", "type etbConfirmPin 1234", "tap doneBtn");
+        }
+
+        /// <summary>On the enrollment screen: the pairing code of the PC is typed in and the verification code confirmed.</summary>
+        static void EnterPairingCode(bool pinPolicy)
+        {
+            Act("tap enrollPg1entry", "link scanbarcodeClickHere");
             string secret = Regex.Match(Device.Screen(), "pairing_code: \"(\\w+)\"").Groups[1].Value;
             IPhoneSecret phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, secret);
             using (IProvisioningData pc = ProvisioningDataFactory.GenerateProvisioningData(ProvisioningType.ManualProvisioning, phoneSecret, pinPolicy, OTPLengths.SixDigits))
                 for (int i = 0; i < 6; i++)
                     Device.Act("type pairing_code_0" + "abcdef"[i] + " " + pc.PairingCode.Substring(4 * i, 4));
             Act("tap pair_devices_button", "tap btn_enroll_verification_done", "dialog positive");
+        }
+
+        /// <summary>First run, then the PC "Computer1" enrolled, back home.</summary>
+        static void FirstRunAndEnroll(bool pinPolicy)
+        {
+            FirstRun();
+            EnterPairingCode(pinPolicy);
             WaitFor("Button enroll_done_button");
             Act("tap enroll_done_button");
             WaitFor("TextView home_page_pc_name: \"Computer1\"");
@@ -104,17 +116,26 @@ namespace Tests
             Assert.Contains("TextView home_page_pc_name: \"Computer1\"", Device.Screen());
         }
 
-        /// <summary>J15: at the app-PIN level a wrong PIN is shown; after the last attempt the lockout holds even the right PIN, and restoring defaults starts the first run again.</summary>
+        /// <summary>
+        /// J15: enrolling a PC whose policy needs a passcode asks for the PIN, a wrong one is shown, the right one lets
+        /// enrollment go on; at a later launch the last wrong attempt locks even the right PIN out, and restoring the
+        /// defaults starts the first run again.
+        /// </summary>
         [Fact]
-        public void WrongPinsLockOutAndOfferRestoreDefaults()
+        public void PinEntryChecksThePinLocksOutAndOffersRestoreDefaults()
         {
             TestData.Clear();
-            FirstRunAndEnroll(true);
+            FirstRun();
             Relaunch();
-            Assert.Contains("PINEntryActivity: ", Device.Screen());
+            Act("tap tryAgain");
+            EnterPairingCode(true);
+            WaitFor("PINEntryActivity: ");
             Act("type etCurrentPin 1111", "tap verifyBtn");
             Assert.Contains("The PIN is not correct.", Device.Screen());
-            Act("type etCurrentPin 2222", "tap verifyBtn", "type etCurrentPin 3333", "tap verifyBtn");
+            Act("type etCurrentPin 1234", "tap verifyBtn");
+            Act("tap enroll_done_button");
+            Relaunch();
+            Act("type etCurrentPin 1111", "tap verifyBtn", "type etCurrentPin 2222", "tap verifyBtn", "type etCurrentPin 3333", "tap verifyBtn");
             string screen = Device.Screen();
             Assert.Contains("PIN entry is locked.", screen);
             Assert.Contains("Too many wrong PINs.", screen);

@@ -16,10 +16,10 @@ namespace Tests
                 Device.Act(command);
         }
 
-        /// <summary>The screen once it shows the text, waiting for what the app does off the UI thread.</summary>
+        /// <summary>The screen once it shows the text and no HUD, waiting for what the app does off the UI thread.</summary>
         static string WaitFor(string text)
         {
-            for (int i = 0; i < 300 && !Device.Screen().Contains(text); i++)
+            for (int i = 0; i < 300 && (!Device.Screen().Contains(text) || Device.Screen().Contains("HUD: ")); i++)
                 Device.Act("wait 0.1");
             string screen = Device.Screen();
             Assert.Contains(text, screen);

@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using Android.Host;
 using Torritix.Client.SecurityTools.OTP;
+using Torritix.SeltaRen.DBKeyProtection;
 using Torritix.SeltaRen.DroidApp;
 using Torritix.SeltaRen.SecureDatabase;
 using Xunit;
@@ -31,11 +32,11 @@ namespace Tests
         static string Screen => Device.Screen();
 
         /// <summary>The PC's side: the pairing code for the phone secret on screen, and what it decodes to.</summary>
-        static Pairing PairingFor(ProvisioningType type, OTPLengths length)
+        static Pairing PairingFor(ProvisioningType type, OTPLengths length, bool passcode = false)
         {
             string phoneSecret = Regex.Match(Screen, "(enrollPg1PairValue|pairing_code): \"(\\w{5})\"").Groups[2].Value;
             var pairing = new Pairing();
-            using (IProvisioningData data = ProvisioningDataFactory.GenerateProvisioningData(type, PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, phoneSecret), false, length))
+            using (IProvisioningData data = ProvisioningDataFactory.GenerateProvisioningData(type, PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, phoneSecret), passcode, length))
             using (IModelData model = ProvisioningDataFactory.GenerateModelData())
                 pairing.Code = type == ProvisioningType.DigitalProvisioning ? data.PairingCode + ";" + model.ModelBase32 : data.PairingCode;
             using (IProvisioningData data = ProvisioningDataFactory.DecodeProvisioningData(type, PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, phoneSecret), pairing.Code.Split(';')[0]))
@@ -124,6 +125,51 @@ namespace Tests
             Assert.Contains("HomeScreenWithMenuActivity: ", screen);
             Assert.Contains("home_page_pc_name: \"Computer1_Office\"", screen);
             Assert.Contains("home_page_pc_value: \"" + Environment.MachineName + "\"", screen);
+        }
+
+        /// <summary>J4 for a PC whose policy needs a passcode, on a phone without a lock screen, when the
+        /// session is not authenticated (as after a new start): the app PIN is asked before the save.</summary>
+        [Fact]
+        public void J4PasscodePolicyAsksForTheAppPinBeforeSaving()
+        {
+            FirstRun();
+            EnrollByQr();
+            DBKeyProtection.Instance().Logout();
+            Device.Act("menu home");
+            Device.Act("item 1");
+            Device.Act("tap enrollPg1entry");
+            Device.Act("scan " + PairingFor(ProvisioningType.DigitalProvisioning, OTPLengths.SixDigits, true).Code);
+            Device.Act("tap btn_enroll_verification_done");
+            Device.Act("dialog positive");
+            Until("PINEntryActivity: ");
+            Device.Act("type etCurrentPin 123456");
+            Device.Act("tap verifyBtn");
+            Until("EditText pc_name_edittext");
+            Device.Act("tap enroll_done_button");
+            Assert.Contains("home_page_pc_name: \"Computer2\"", Screen);
+            Assert.Equal(SecurityLevel.SecLevelApp, DBKeyProtection.Instance().GetCurrentSecurity());
+        }
+
+        /// <summary>A new PC cannot take the name of one already enrolled; the name goes back.</summary>
+        [Fact]
+        public void NamingANewPcRefusesAnotherPcsName()
+        {
+            FirstRun();
+            EnrollByQr();
+            Device.Act("menu home");
+            Device.Act("item 1");
+            Device.Act("tap enrollPg1entry");
+            Device.Act("scan " + PairingFor(ProvisioningType.DigitalProvisioning, OTPLengths.SixDigits).Code);
+            Confirm();
+            Device.Act("type pc_name_edittext");
+            Device.Act("key pc_name_edittext del");
+            Device.Act("type pc_name_edittext 1");
+            Device.Act("tap enroll_done_button");
+            string screen = Screen;
+            Assert.Contains("Toast: \"Another computer already has this name.\"", screen);
+            Assert.Contains("pc_name_edittext: \"Computer2\"", screen);
+            Device.Act("tap enroll_done_button");
+            Assert.Contains("home_page_pc_name: \"Computer2\"", Screen);
         }
 
         [Fact]

@@ -59,12 +59,12 @@ namespace Tests
             return (code % (long)Math.Pow(10, digits)).ToString().PadLeft(digits, '0');
         }
 
-        /// <summary>Waits for the app's background work to show the text.</summary>
-        static void Until(string text)
+        /// <summary>Waits for the app's background work to show (or take away) the text.</summary>
+        static void Until(string text, bool shown = true)
         {
-            for (int i = 0; i < 100 && !Screen.Contains(text); i++)
+            for (int i = 0; i < 100 && Screen.Contains(text) != shown; i++)
                 Device.Act("wait 0.1");
-            Assert.Contains(text, Screen);
+            Assert.Equal(shown, Screen.Contains(text));
         }
 
         /// <summary>First launch: walkthrough, PIN creation, then the app opens enrollment.</summary>
@@ -84,6 +84,8 @@ namespace Tests
             Assert.Contains("Dialog \"Verify enrollment\"", Screen);
             Device.Act("dialog positive");
             Until("EditText pc_name_edittext");
+            // The save's thread ends by taking the HUD away.
+            Until("HUD:", false);
         }
 
         /// <summary>Enrolls by QR scan from the enrollment page, keeping the proposed name.</summary>

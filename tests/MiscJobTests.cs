@@ -177,7 +177,7 @@ namespace Tests
         public void J18RootedPhone()
         {
             TestData.Clear();
-            bool made = !Directory.Exists("/system");
+            // Only the file is removed again: another test run may be using the folder at the same time.
             Directory.CreateDirectory("/system/xbin");
             try
             {
@@ -187,8 +187,6 @@ namespace Tests
             finally
             {
                 File.Delete("/system/xbin/su");
-                if (made)
-                    Directory.Delete("/system", true);
             }
             Act("back");
             Assert.Contains("RootedPhoneDetectionActivity: ", Screen);

@@ -74,7 +74,7 @@ namespace Tests
             Device.Start(typeof(SplashActivity).Assembly);
             foreach (string command in new[] { "tap welcome_next_btn", "tap enroll_done_btn", "type etbPin 123456", "type etbConfirmPin 123456", "ime etbConfirmPin" })
                 Device.Act(command);
-            Assert.Contains("Button enrollPg1entry", Screen);
+            Until("Button enrollPg1entry");
         }
 
         /// <summary>From the verification page: confirm, wait for the save, then the naming page.</summary>

@@ -38,13 +38,14 @@ namespace Tests
         {
             Device.Start(typeof(SplashActivity).Assembly);
             Act("tap welcome_next_btn", "tap enroll_done_btn", "type etbPin 1234", "type etbConfirmPin 1234", "tap doneBtn");
+            WaitFor("Button enrollPg1entry");
         }
 
         /// <summary>On the enrollment screen: the pairing code of the PC is typed in and the verification code confirmed.</summary>
         static void EnterPairingCode(bool pinPolicy)
         {
             Act("tap enrollPg1entry", "link scanbarcodeClickHere");
-            string secret = Regex.Match(Device.Screen(), "pairing_code: \"(\\w+)\"").Groups[1].Value;
+            string secret = Regex.Match(WaitFor("TextView pairing_code: "), "pairing_code: \"(\\w+)\"").Groups[1].Value;
             IPhoneSecret phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, secret);
             using (IProvisioningData pc = ProvisioningDataFactory.GenerateProvisioningData(ProvisioningType.ManualProvisioning, phoneSecret, pinPolicy, OTPLengths.SixDigits))
                 for (int i = 0; i < 6; i++)
@@ -75,7 +76,7 @@ namespace Tests
             Assert.Contains("The PINs do not match.", screen);
             Assert.Contains("EditText etbPin: \"\"", screen);
             Act("type etbPin 1234", "type etbConfirmPin 1234", "tap doneBtn");
-            Assert.Contains("EnrollActivity: ", Device.Screen());
+            Assert.Contains("EnrollActivity: ", WaitFor("Button enrollPg1entry"));
             Act("back", "menu home");
             screen = Device.Screen();
             Assert.Contains("TextView noEnrollComp", screen);
@@ -133,6 +134,7 @@ namespace Tests
             Act("type etCurrentPin 1111", "tap verifyBtn");
             Assert.Contains("The PIN is not correct.", Device.Screen());
             Act("type etCurrentPin 1234", "tap verifyBtn");
+            WaitFor("Button enroll_done_button");
             Act("tap enroll_done_button");
             Relaunch();
             Act("type etCurrentPin 1111", "tap verifyBtn", "type etCurrentPin 2222", "tap verifyBtn", "type etCurrentPin 3333", "tap verifyBtn");

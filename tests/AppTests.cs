@@ -1,6 +1,7 @@
 using Android.Host;
 using Torritix.SeltaRen.DroidApp;
 using Xunit;
+using static Tests.Phone;
 
 namespace Tests
 {
@@ -13,17 +14,17 @@ namespace Tests
         {
             TestData.Clear();
             Device.Start(typeof(SplashActivity).Assembly);
-            Assert.Contains("SplashViewPagerActivity: ", Device.Screen());
-            Device.Act("tap welcome_next_btn");
-            Assert.Contains("Button enroll_done_btn", Device.Screen());
+            Assert.Contains("SplashViewPagerActivity: ", Screen);
+            Act("tap welcome_next_btn");
+            Assert.Contains("Button enroll_done_btn", Screen);
             string[] buttons = { "welcome_next_btn", "splash_screen_next_btn", "manage_dev_btn", "covr_data_next_btn", "enroll_done_btn" };
             for (int page = 0; page < buttons.Length; page++)
             {
-                Device.Act("page " + page);
-                Assert.Contains("Button " + buttons[page], Device.Screen());
+                Act("page " + page);
+                Assert.Contains("Button " + buttons[page], Screen);
             }
-            Device.Act("tap enroll_done_btn");
-            string screen = Device.Screen();
+            Act("tap enroll_done_btn");
+            string screen = Screen;
             Assert.Contains("PINCreateActivity: ", screen);
             Assert.Contains("EditText etbPin", screen);
         }

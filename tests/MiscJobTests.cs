@@ -27,7 +27,7 @@ namespace Tests
             AssertRestored();
         }
 
-        /// <summary>J13: the Retry of a database error dialog restores the defaults.</summary>
+        /// <summary>A database error (the file is gone): the Retry of the error dialog restores the defaults.</summary>
         [Fact]
         public void RestoreDefaultsFromErrorDialogRetry()
         {

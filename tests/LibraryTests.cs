@@ -63,6 +63,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ProvisioningDataDecodesToWhatWasGenerated()
+        {
+            TestData.Clear();
+            string phoneSecret = PhoneSecretFactory.GeneratePhoneSecret(PhoneSecretSize.FiveCharacters, true).PhoneSecret;
+            Assert.True(Secret(phoneSecret).NFCCapability);
+            foreach (ProvisioningType type in new[] { ProvisioningType.ManualProvisioning, ProvisioningType.DigitalProvisioning })
+            {
+                using (IProvisioningData made = ProvisioningDataFactory.GenerateProvisioningData(type, Secret(phoneSecret), true, OTPLengths.TenDigits))
+                using (IProvisioningData read = ProvisioningDataFactory.DecodeProvisioningData(type, Secret(phoneSecret), made.PairingCode))
+                {
+                    Assert.Equal(made.Seed, read.Seed);
+                    Assert.Equal(made.InitialCounter, read.InitialCounter);
+                    Assert.NotEqual(0, read.Step);
+                    Assert.Equal(made.Step, read.Step);
+                    Assert.Equal(OTPLengths.TenDigits, read.OTPLength);
+                    Assert.True(read.RequireMobilePasscode);
+                }
+            }
+        }
+
+        [Fact]
         public void DecodingRefusesBadInput()
         {
             TestData.Clear();

@@ -482,6 +482,23 @@ namespace Android.Runtime
             }
         }
 
+        public static string GetString(IntPtr value, JniHandleOwnership transfer)
+        {
+            if (value == IntPtr.Zero)
+                return null;
+            IntPtr e = Enter();
+            try
+            {
+                string s = JavaString(e, value);
+                Release(value, transfer);
+                return s;
+            }
+            finally
+            {
+                Leave();
+            }
+        }
+
         /// <summary>Copies a Java byte[] into a managed one (the only element type the product passes).</summary>
         public static Array GetArray(IntPtr array_ptr, JniHandleOwnership transfer, Type element_type)
         {

@@ -84,6 +84,16 @@ namespace Tests
         }
 
         [Fact]
+        public void ProvisioningCypherConvertsDataLongerThanABlock()
+        {
+            byte[] secret = Encoding.Unicode.GetBytes("i4uag");
+            byte[] data = Enumerable.Range(1, 21).Select(i => (byte)i).ToArray();
+            byte[] crypt = ProvisioningCypher.Convert(secret, data);
+            Assert.Equal(data, ProvisioningCypher.Convert(secret, crypt));
+            Assert.Equal(ProvisioningCypher.Convert(secret, data.Take(13).ToArray()), crypt.Take(13).ToArray());
+        }
+
+        [Fact]
         public void DecodingRefusesBadInput()
         {
             TestData.Clear();

@@ -30,10 +30,14 @@ namespace Torritix.Client.SecurityTools
                 }
                 aesManaged.IV = _iv;
 
-                byte[] ctr = new byte[16];
+                // Keystream for the whole input, 16 bytes a block: the IV and then zero blocks go
+                // through CBC, so each block after the first is the encryption of the one before it.
+                byte[] ctr = new byte[(plainText.Length / 16 + 1) * 16];
+                byte[] ctrInput = new byte[ctr.Length];
+                Array.Copy(_iv, ctrInput, _iv.Length);
                 byte[] crypt = new byte[plainText.Length];
                 ICryptoTransform xForm = aesManaged.CreateEncryptor(aesManaged.Key, aesManaged.IV);
-                xForm.TransformBlock(_iv, 0, _iv.Length, ctr, 0);
+                xForm.TransformBlock(ctrInput, 0, ctrInput.Length, ctr, 0);
 
                 for (int i = 0; i < plainText.Length; i++)
                 {

@@ -146,8 +146,11 @@ namespace Torritix.Client.SecurityTools.OTP
                     throw new InternalEncodingError(string.Format("Value seed set to an invalid size of {0}.", value.Length));
                 }
 
-                // Copies into the existing array, so fullSeed must already hold 20 bytes from Seed
-                // or SeedBase64. A null fullSeed makes Array.Copy throw.
+                // Copies into the existing array, which is made first when no seed has been set.
+                if (fullSeed == null)
+                {
+                    fullSeed = new byte[_sizeOfLongSeed];
+                }
                 Array.Copy(value, 0, fullSeed, 0, value.Length);
 
                 if (fullSeed.Length != _sizeOfLongSeed)

@@ -202,11 +202,16 @@ namespace Torritix.SeltaRen.Core.MMMLib
 
                         secFlag = dbKeyProt.SetSecurityPhone();
                         
-                        // A keystore write failure gets its own code. Any other SetSecurityPhone
-                        // failure still reports AUTH_NOT_REQUIRED and returns true.
+                        // A keystore write failure gets its own code; any other SetSecurityPhone
+                        // failure is the error case.
                         if (!secFlag && dbKeyProt.GetLastErrorCode() == DBKeyProtection.ErrorCode.ErrKeyStoreIllegalState)
                         {
                             rc = SecResultCode.SEC_ERROR_ANDROID_KEYSTORE;
+                            return false;
+                        }
+                        if (!secFlag)
+                        {
+                            rc = SecResultCode.SEC_ERROR_CASE;
                             return false;
                         }
 
@@ -226,8 +231,11 @@ namespace Torritix.SeltaRen.Core.MMMLib
                             return false;
                         }
 
-                        // The result of SetSecurityApp is ignored; success is reported either way.
-                        dbKeyProt.SetSecurityApp();
+                        if (!dbKeyProt.SetSecurityApp())
+                        {
+                            rc = SecResultCode.SEC_ERROR_CASE;
+                            return false;
+                        }
                         
                         rc = SecResultCode.AUTH_NOT_REQUIRED;
                         dbKeyProt.SetPasscodeRequiredByPolicy();

@@ -55,7 +55,7 @@ namespace Torritix.Client.SecurityTools.OTP
         private void GenerateValues()
         {
             fullSeed = new byte[_sizeOfLongSeed];
-            RNGCryptoServiceProvider rngCrypto = new RNGCryptoServiceProvider();
+            using RNGCryptoServiceProvider rngCrypto = new RNGCryptoServiceProvider();
             rngCrypto.GetBytes(fullSeed);
 
             //Generate initial counter

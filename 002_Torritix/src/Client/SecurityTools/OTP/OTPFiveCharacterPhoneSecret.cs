@@ -65,7 +65,7 @@ namespace Torritix.Client.SecurityTools.OTP
             byte[] phoneSecretBlob = new byte[_sizeOfRandomCharData];
 
             // using RNGCryptoService provider to generate a cryptographically sound random number
-            RNGCryptoServiceProvider rngCrypto = new RNGCryptoServiceProvider();
+            using RNGCryptoServiceProvider rngCrypto = new RNGCryptoServiceProvider();
             rngCrypto.GetBytes(phoneSecretBlob);
 
             if (NFCCapability)

@@ -61,7 +61,7 @@ namespace Torritix.Client.SecurityTools.OTP
         #region Private Methods
         private void GenerateValues()
         {
-            RNGCryptoServiceProvider rngCrypto = new RNGCryptoServiceProvider();
+            using RNGCryptoServiceProvider rngCrypto = new RNGCryptoServiceProvider();
             rngCrypto.GetBytes(shortSeed);
 
             //Generate initial counter

@@ -21,7 +21,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
 
                 if (this.AppOOBE == false)
                 {
-                    FileStream fs = new FileStream(filePath, FileMode.Open);
+                    using FileStream fs = new FileStream(filePath, FileMode.Open);
                     BinaryReader br = new BinaryReader(fs);
                     this.LastSelectedId = br.ReadInt32();
                     br.Close();

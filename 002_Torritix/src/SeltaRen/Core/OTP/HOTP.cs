@@ -25,7 +25,7 @@ namespace Torritix.SeltaRen.Core.OTP
         */
         public string provisioning_uri(string name, int initial_count)
         {
-            return "otpauth://hotp/" + name + "?secret=" + secret + "&counter=" + initial_count;
+            return "otpauth://hotp/" + Uri.EscapeDataString(name) + "?secret=" + secret + "&counter=" + initial_count;
         }
     }
 }

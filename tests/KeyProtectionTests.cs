@@ -1,3 +1,4 @@
+using System.Threading;
 using Android.Host;
 using Torritix.SeltaRen.DBKeyProtection;
 using Xunit;
@@ -110,6 +111,43 @@ namespace Tests
             Assert.True(Kp.Authenticate(Pin, PinCache.PinCacheUntilLogout));
             Assert.True(Kp.GetDBKey(out byte[] again));
             Assert.Equal(key, again);
+        }
+
+        [Fact]
+        public void PinProtectionThatFailsKeepsStoredKey()
+        {
+            TestData.Clear();
+            byte[] key = SetUpWithPinPolicy(false);
+            var app = new ProtectionApplication();
+            app.SetPin(Pin);
+            Assert.Equal(ErrorCode.ErrCryptoError, app.EncryptAndSave(new byte[300]));
+            Assert.True(Kp.Authenticate(Pin, PinCache.PinCacheUntilLogout));
+            Assert.True(Kp.GetDBKey(out byte[] again));
+            Assert.Equal(key, again);
+        }
+
+        [Fact]
+        public void PhoneObfLevelCreatesKey()
+        {
+            TestData.Clear();
+            Device.LockScreen = false;
+            Assert.True(new DBKeyProtInternal().kpSetSecurityObfuscation(true));
+            Assert.True(Kp.GetDBKey(out byte[] key));
+            Assert.True(Kp.GetDBKey(out byte[] again));
+            Assert.Equal(key, again);
+        }
+
+        [Fact]
+        public void LockoutOfHoursIsKeptWhole()
+        {
+            TestData.Clear();
+            Device.LockScreen = false;
+            Assert.True(Kp.SetSecurityApp(Pin, 1, 300));
+            Assert.False(Kp.Authenticate("000000", PinCache.PinCacheUntilLogout));
+            uint secRemaining = 0;
+            for (int i = 0; i < 50 && !Kp.ResumeLockout(out secRemaining); i++)
+                Thread.Sleep(100);
+            Assert.InRange(secRemaining, 300u * 60 - 60, 300u * 60);
         }
 
         [Fact]

@@ -291,7 +291,8 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
         /// <summary>
         /// Only the low byte is written into the 4-byte slot, and the other three bytes keep their
-        /// previous values; the getter reads all four. The same applies to every uint setter below.
+        /// previous values; the getter reads all four. The same applies to SetMaxAttempts and
+        /// SetCurrentAttempt below; SetLockForMinutes and SetLockoutRemaining write all four bytes.
         /// </summary>
         public bool SetSecurityLevel (uint aSecurityLevel)
         {
@@ -366,7 +367,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
         public bool SetLockForMinutes(uint aLockForMinutes)
         {
-            byte[] aLockForMinutesBytes = new[] { (byte)aLockForMinutes };
+            byte[] aLockForMinutesBytes = System.BitConverter.GetBytes(aLockForMinutes);
 
             return WriteInFile(offsetLockForMinutes, aLockForMinutesBytes, lockforMinSize);
         }
@@ -686,7 +687,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         
         public bool SetLockoutRemaining(uint aLockoutRemaining)
         {
-            byte[] lockoutRemainingBytes = new[] { (byte)aLockoutRemaining };
+            byte[] lockoutRemainingBytes = System.BitConverter.GetBytes(aLockoutRemaining);
 
             return WriteInFile(offsetLockoutRemaining, lockoutRemainingBytes, lockoutRemainingSize);
         }

@@ -723,6 +723,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
             _timer.Close();
             _timer.Dispose();
 
+            _errorCode = ErrorCode.ErrSuccess;
             if(_dbAccess.SetLockoutRemaining(0) == false)
             {
                 _errorCode = ErrorCode.ErrDBOperationFailed;
@@ -733,8 +734,6 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 _errorCode = ErrorCode.ErrDBOperationFailed;
             }
 
-            // Success is set unconditionally, which overwrites any database error recorded above.
-            _errorCode = ErrorCode.ErrSuccess;
             _isLockedOut = false;
         }
 
@@ -743,9 +742,8 @@ namespace Torritix.SeltaRen.DBKeyProtection
             // Get the time remaining
             DateTime currentTime = System.DateTime.Now;
             TimeSpan remainingTime = currentTime - _startTime;
-            // Days are ignored, so this value wraps after 24 hours. Example: 1h 2m 5s gives 3725
-            // seconds.
-            int currentSec = remainingTime.Hours * 60 * 60 + remainingTime.Minutes * 60 + remainingTime.Seconds;
+            // Whole seconds elapsed, days included. Example: 1h 2m 5s gives 3725 seconds.
+            int currentSec = (int) remainingTime.TotalSeconds;
 
             return (int)_maxSeconds - currentSec;
         }
@@ -832,6 +830,14 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
                     case SecurityLevel.SecLevelPhone:
                         _errorCode = _protPhone.EncryptAndSave(outputKey);
+                        break;
+
+                    case SecurityLevel.SecLevelPhoneObf:
+                        _errorCode = _protObf.EncryptAndSave(outputKey);
+                        if((_errorCode == ErrorCode.ErrSuccess) && !_dbAccess.SetSecurityLevel((uint) SecurityLevel.SecLevelPhoneObf))
+                        {
+                            _errorCode = ErrorCode.ErrDBOperationFailed;
+                        }
                         break;
 
                     default:
@@ -1014,13 +1020,13 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             uint currentLevel;
 
+            _errorCode = ErrorCode.ErrSuccess;
+            // On a read failure the error stays set; the returned level is then 0 from the failed
+            // out parameter.
             if(_dbAccess.GetSecurityLevel(out currentLevel) == false)
             {
                 _errorCode = ErrorCode.ErrDBOperationFailed;
             }
-            // Success overwrites the read failure; the returned level is then 0 from the failed
-            // out parameter.
-            _errorCode = ErrorCode.ErrSuccess;
             return (SecurityLevel) currentLevel;
         }
 

@@ -42,8 +42,10 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             // Iterations and keySize are cast to int, so values above int.MaxValue become negative
             // and fail.
-            var pbkdf2 = new Rfc2898DeriveBytes(password, salt, (int) iterations);
-            return pbkdf2.GetBytes((int) keySize);
+            using(var pbkdf2 = new Rfc2898DeriveBytes(password, salt, (int) iterations))
+            {
+                return pbkdf2.GetBytes((int) keySize);
+            }
         }
 
         public bool PKIGenerateKeys(uint keySize, out byte[] publicKey, out byte[] privateKey)
@@ -67,9 +69,8 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
         public bool PKIEncrypt(byte[] plainText, byte[] publicKey, out byte[] encryptedRecord)
         {
-            // publicKey.Length is read before the null check below, so a null key throws here,
-            // outside the try block.
-            encryptedRecord = new byte[publicKey.Length + 1];
+            // A null key gives a one-byte record here, and the check below returns false.
+            encryptedRecord = new byte[(publicKey?.Length ?? 0) + 1];
             if(publicKey != null && plainText != null)
             {
                 try
@@ -97,9 +98,9 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
         public bool PKIDecrypt(byte[] encryptedRecord, byte[] privateKey, out byte[] plainText)
         {
-            // The first byte of the record is read as the plaintext length before any null check,
-            // so a null or empty record throws here, outside the try block.
-            uint plainTextLen = encryptedRecord[0];
+            // The first byte of the record is read as the plaintext length; a null or empty record
+            // gives 0, and the check or the decryption below returns false.
+            uint plainTextLen = (encryptedRecord?.Length > 0) ? encryptedRecord[0] : 0u;
             plainText = new byte[plainTextLen];
             if(privateKey != null && encryptedRecord != null && plainTextLen <= privateKey.Length)
             {

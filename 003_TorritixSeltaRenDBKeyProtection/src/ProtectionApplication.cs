@@ -331,20 +331,9 @@ namespace Torritix.SeltaRen.DBKeyProtection
 						return ErrorCode.ErrCryptoError;
 					}
 
-					// Store Public Key as plain
-					if (!_dbAccess.SetPublicKey(publicK))
-					{
-						return ErrorCode.ErrDBOperationFailed;
-					}
-
-					// Create Salt for external key calc and store 
+					// Create Salt for external key calc
 					byte[] saltPin;
 					if (!_dnetCrypto.RandomGenerator(_saltSize, out saltPin))
-					{
-						return ErrorCode.ErrDBOperationFailed;
-					}
-
-					if (!_dbAccess.SetSaltPin(saltPin))
 					{
 						return ErrorCode.ErrDBOperationFailed;
 					}
@@ -359,12 +348,6 @@ namespace Torritix.SeltaRen.DBKeyProtection
 						return ErrorCode.ErrCryptoError;
 					}
 
-					// Store Encrypted private key
-					if (!_dbAccess.SetEncryptedPrivKey(encPrivK))
-					{
-						return ErrorCode.ErrDBOperationFailed;
-					}
-
 					// Encrypt key database
 					if (!_pkiCrypto.PKIEncrypt(dbKey, publicK, out encDBKey))
 					{
@@ -375,6 +358,24 @@ namespace Torritix.SeltaRen.DBKeyProtection
 					if (!CalcAndSetPinHash(userPin))
 					{
 						return ErrorCode.ErrCryptoError;
+					}
+
+					// Stored last, so that a failure above leaves the stored key pair and salt as they were
+					// Store Public Key as plain
+					if (!_dbAccess.SetPublicKey(publicK))
+					{
+						return ErrorCode.ErrDBOperationFailed;
+					}
+
+					if (!_dbAccess.SetSaltPin(saltPin))
+					{
+						return ErrorCode.ErrDBOperationFailed;
+					}
+
+					// Store Encrypted private key
+					if (!_dbAccess.SetEncryptedPrivKey(encPrivK))
+					{
+						return ErrorCode.ErrDBOperationFailed;
 					}
 
 					return ErrorCode.ErrSuccess;
@@ -397,11 +398,17 @@ namespace Torritix.SeltaRen.DBKeyProtection
 		{
 			// Get Pin Hash
 			byte[] dbPinHash;
-			_dbAccess.GetPinHash(out dbPinHash);
+			if (!_dbAccess.GetPinHash(out dbPinHash))
+			{
+				return false;
+			}
 
 			// Get Salt
 			byte[] saltHashPin;
-			_dbAccess.GetSaltHashPin(out saltHashPin);
+			if (!_dbAccess.GetSaltHashPin(out saltHashPin))
+			{
+				return false;
+			}
 
 			// Check if hash is correct
 			byte[] hashPin = _dnetCrypto.Pbkdf2(pin, saltHashPin, _iterations, _symKeySize);

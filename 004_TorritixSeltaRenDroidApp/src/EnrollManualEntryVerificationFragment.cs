@@ -286,8 +286,8 @@ namespace Torritix.SeltaRen.DroidApp
 		public void ShowDialog()
 		{
 			FragmentTransaction transaction = FragmentManager.BeginTransaction();
-			// The dialog shows verCode and gets this fragment so it can call back into it.
-			var enrollDialog = new MyAlertDialogFragment(Resource.String.enroll_verification_message, verCode, this);
+			// The dialog shows verCode and finds this fragment again to call back into it.
+			var enrollDialog = new MyAlertDialogFragment(Resource.String.enroll_verification_message, verCode);
 			enrollDialog.Show(transaction, "Enroll Dialog");
 		}
 

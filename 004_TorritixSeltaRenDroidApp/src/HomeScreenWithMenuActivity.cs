@@ -653,7 +653,7 @@ namespace Torritix.SeltaRen.DroidApp
                     break;
                 case Resource.Id.managerestoredefault:
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    RestoreDefaultsAlert RestoreDefaultsDialg = new RestoreDefaultsAlert(Resource.String.q_restore_defaults, this);
+                    RestoreDefaultsAlert RestoreDefaultsDialg = new RestoreDefaultsAlert(Resource.String.q_restore_defaults);
                     RestoreDefaultsDialg.Show(transaction, "Restore Defaults Dialog");
                     break;
                 case Resource.Id.managehelp:
@@ -717,7 +717,7 @@ namespace Torritix.SeltaRen.DroidApp
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
             pcNameBeingChanged = ddpmsInstance.GetFriendlyName(InitData.LastSelectedId);
-            PcNameDialogFragment PcNameDialog = new PcNameDialogFragment(pcNameBeingChanged, this);
+            PcNameDialogFragment PcNameDialog = new PcNameDialogFragment(pcNameBeingChanged);
             PcNameDialog.Show(transaction, "Change PC Name");
         }
 
@@ -802,7 +802,7 @@ namespace Torritix.SeltaRen.DroidApp
         private void ShowRemoveSelfDialog()
         {
             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-            RemoveSelfAlert removeSelfAlertDialog = new RemoveSelfAlert(Resource.String.q_remove_self, this);
+            RemoveSelfAlert removeSelfAlertDialog = new RemoveSelfAlert(Resource.String.q_remove_self);
             removeSelfAlertDialog.Show(transaction, "Remove Self Dialog");
         }
 

@@ -14,21 +14,21 @@ namespace Torritix.SeltaRen.DroidApp
     class MaxPinRestoreAlert : DialogFragment
     {
         /// <summary>
-        /// Kept only as a field, so it is lost if the fragment is recreated from saved state; a
-        /// recreated dialog has it null and Yes then only dismisses.
+        /// The hosting activity, also after the framework has recreated the dialog.
         /// </summary>
-        PINEntryActivity parentref = null;
+        PINEntryActivity parentref => (PINEntryActivity)Activity;
+
+        public MaxPinRestoreAlert()
+        {
+        }
 
         /// <summary>
-        /// The title resource id travels through Arguments so the system can rebuild the dialog,
-        /// unlike the parent reference.
+        /// The title resource id travels through Arguments so the system can rebuild the dialog.
         /// </summary>
-        public MaxPinRestoreAlert(int title, PINEntryActivity refobj)
+        public MaxPinRestoreAlert(int title)
         {
             Bundle bun = new Bundle();
             bun.PutInt("title", title);
-
-            parentref = refobj;
 
             this.Arguments = bun;
         }

@@ -12,18 +12,21 @@ namespace Torritix.SeltaRen.DroidApp
 	/// </summary>
 	public class MyAlertDialogFragment : DialogFragment
 	{
-		EnrollManualEntryVerificationFragment parentRef;
+		// The verification page under the dialog, also after the framework has recreated it.
+		EnrollManualEntryVerificationFragment parentRef => (EnrollManualEntryVerificationFragment)Activity.FragmentManager.FindFragmentById (Android.Resource.Id.Content);
 
-		public MyAlertDialogFragment (int title, string verifCode, EnrollManualEntryVerificationFragment refobj)
+		public MyAlertDialogFragment ()
+		{
+		}
+
+		public MyAlertDialogFragment (int title, string verifCode)
 		{
 			// Title and code go into Arguments so OnCreateDialog reads them back from the bundle,
-			// which is kept when the fragment is recreated; parentRef is only a field and is not
-			// kept.
+			// which is kept when the fragment is recreated.
 			Bundle arguments = new Bundle ();
 			arguments.PutInt ("title", title);
 			arguments.PutString ("verifCode", verifCode);
 			Arguments = arguments;
-			parentRef = refobj;
 		}
 
 		public override Dialog OnCreateDialog (Bundle savedInstanceState)

@@ -152,7 +152,7 @@ namespace Torritix.SeltaRen.DroidApp
 		private void ShowLockout()
 		{
 			ShowCrouton(Resource.String.pinLockedTryAft);
-			MaxPinRestoreAlert alert = new MaxPinRestoreAlert(Resource.String.AppDlgTitle, this);
+			MaxPinRestoreAlert alert = new MaxPinRestoreAlert(Resource.String.AppDlgTitle);
 			alert.Show(FragmentManager, "Max attempts Dialog");
 		}
 

@@ -17,21 +17,24 @@ namespace Torritix.SeltaRen.DroidApp
     /// </summary>
     public class PcNameDialogFragment : DialogFragment
     {
-        HomeScreenWithMenuActivity parentref = null;
+        // The hosting activity, also after the framework has recreated the dialog.
+        HomeScreenWithMenuActivity parentref => (HomeScreenWithMenuActivity)Activity;
         EditText computerName;
         EditText errorET;
         AlertDialog mDialog;
         Button okayButton = null;
 
+        public PcNameDialogFragment()
+        {
+        }
+
         /// <summary>
-        /// The name goes into Arguments so the framework can restore it. The parent reference is a
-        /// plain field, so it is not restored with the fragment.
+        /// The name goes into Arguments so the framework can restore it.
         /// </summary>
-        public PcNameDialogFragment(string currentName, HomeScreenWithMenuActivity refobj)
+        public PcNameDialogFragment(string currentName)
         {
             Bundle b = new Bundle();
             b.PutString("currentName", currentName);
-            this.parentref = refobj;
             this.Arguments = b;
         }
 
@@ -74,8 +77,8 @@ namespace Torritix.SeltaRen.DroidApp
         {
             base.OnStart();
             // The buttons exist only after the dialog is shown, which is why GetButton is called
-            // here and not in OnCreateDialog.
-            if (mDialog != null)
+            // here and not in OnCreateDialog; the click is hooked on the first start only.
+            if (mDialog != null && okayButton == null)
             {
                 okayButton = (Button)mDialog.GetButton((int)DialogButtonType.Positive);
                 okayButton.Click += delegate(object sender, EventArgs e)

@@ -15,13 +15,17 @@ namespace Torritix.SeltaRen.DroidApp
     public class RemoveSelfAlert : DialogFragment
     {
         const string TAG = "RemoveSelfAlert";
-        HomeScreenWithMenuActivity parentref = null;
+        // The hosting activity, also after the framework has recreated the dialog.
+        HomeScreenWithMenuActivity parentref => (HomeScreenWithMenuActivity)Activity;
 
-        public RemoveSelfAlert(int title, HomeScreenWithMenuActivity refobj)
+        public RemoveSelfAlert()
+        {
+        }
+
+        public RemoveSelfAlert(int title)
         {
             Bundle b = new Bundle();
             b.PutInt("title", title);
-            this.parentref = refobj;
             this.Arguments = b;
         }
 

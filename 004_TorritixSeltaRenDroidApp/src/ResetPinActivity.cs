@@ -179,7 +179,7 @@ namespace Torritix.SeltaRen.DroidApp
 						}
 						else
 						{
-							MaxPinAlert alert = new MaxPinAlert(Resource.String.AppDlgTitle, this);
+							MaxPinAlert alert = new MaxPinAlert(Resource.String.AppDlgTitle);
 							alert.Show(FragmentManager, "Max attempts Dialog");
 						}
 						CurrentPin.EditableText.Clear();
@@ -351,17 +351,21 @@ namespace Torritix.SeltaRen.DroidApp
         # region Maxpin alert dialog
         /// <summary>
         /// This dialog tells the user that attempts have run out. Pressing OK locks input through
-        /// OnMaxAttempts.
+        /// OnMaxAttempts; back does not cancel it, so OK is the only way on.
         /// </summary>
         public class MaxPinAlert : Android.App.DialogFragment
         {
-            ResetPinActivity parentref;
-            public MaxPinAlert(int title, ResetPinActivity refobj)
+            // The hosting activity, also after the framework has recreated the dialog.
+            ResetPinActivity parentref => (ResetPinActivity)Activity;
+            public MaxPinAlert()
+            {
+            }
+            public MaxPinAlert(int title)
             {
                 Bundle args = new Bundle();
                 args.PutInt("title", title);
-                parentref = refobj;
                 Arguments = args;
+                Cancelable = false;
 
             }
             public override Dialog OnCreateDialog(Bundle savedInstanceState)

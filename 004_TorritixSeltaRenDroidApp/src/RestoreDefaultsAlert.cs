@@ -14,12 +14,15 @@ namespace Torritix.SeltaRen.DroidApp
     public class RestoreDefaultsAlert : DialogFragment
     {
         const string TAG = "RestoreDefAlert";
-        HomeScreenWithMenuActivity homeScref = null;
-        public RestoreDefaultsAlert(int title, HomeScreenWithMenuActivity refobj)
+        // The hosting activity, also after the framework has recreated the dialog.
+        HomeScreenWithMenuActivity homeScref => (HomeScreenWithMenuActivity)Activity;
+        public RestoreDefaultsAlert()
+        {
+        }
+        public RestoreDefaultsAlert(int title)
         {
             Bundle b = new Bundle();
             b.PutInt("title", title);
-            this.homeScref = refobj;
             this.Arguments = b;
         }
 

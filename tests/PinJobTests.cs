@@ -1,3 +1,4 @@
+using System.IO;
 using Android.Host;
 using Torritix.Client.SecurityTools.OTP;
 using Torritix.SeltaRen.DroidApp;
@@ -49,6 +50,31 @@ namespace Tests
             Assert.Contains("The PIN is not correct.", Screen);
             Act("type etCurrentPin 5678", "tap verifyBtn");
             Assert.Contains("TextView home_page_pc_name: \"Computer1\"", Screen);
+        }
+
+        /// <summary>J12: the lock dialog after the last wrong current PIN stays on back; its OK locks the entry.</summary>
+        [Fact]
+        public void ChangePinLockDialogLocksEntry()
+        {
+            TestData.Clear();
+            FirstRun();
+            Act("back", "menu managechangeAppPin", "type etCurrentPin 1111", "tap verifyBtn", "type etCurrentPin 2222", "tap verifyBtn", "type etCurrentPin 3333", "tap verifyBtn");
+            Act("back", "dialog negative");
+            Assert.Contains("EditText etCurrentPin: \"\" (disabled)", Screen);
+        }
+
+        /// <summary>J12: a PIN change that fails (the key file is gone) shows the error, not the success message.</summary>
+        [Fact]
+        public void ChangePinFailureIsShown()
+        {
+            TestData.Clear();
+            FirstRun();
+            Act("back", "menu managechangeAppPin", "type etCurrentPin 1234", "tap verifyBtn", "type etbPin 5678", "type etbConfirmPin 5678");
+            File.Delete(Path.Combine(Device.DataFolder, "DBFile.bin"));
+            Act("tap doneBtn");
+            string screen = WaitFor("Button doneBtn");
+            Assert.Contains("Error: 402", screen);
+            Assert.DoesNotContain("Your PIN has been changed.", screen);
         }
 
         /// <summary>

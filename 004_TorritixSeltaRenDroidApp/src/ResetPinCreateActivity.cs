@@ -202,14 +202,21 @@ namespace Torritix.SeltaRen.DroidApp
 					// below.
 					AndHUD.Shared.Show(this, GetString(Resource.String.progress_msg_initialize_settings), -1);
 
-					// ChangePIN runs off the UI thread so the screen does not freeze. Its return
-					// value is not checked, and the success view is shown in every case.
+					// ChangePIN runs off the UI thread so the screen does not freeze. A failure
+					// shows the error that ChangePIN set instead of the success view.
 					new System.Threading.Thread(new System.Threading.ThreadStart(() =>
 					{
 						var retVal = SecureKpAccess.ChangePIN(pin1);
 						AndHUD.Shared.Dismiss();
 						RunOnUiThread(() =>
 						{
+							if (!retVal)
+							{
+								Android.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
+								DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+								errorDialog.Show(transaction, "ChangePIN Error");
+								return;
+							}
 							ShowSuccessDialog();
 							// The flag is set on the UI thread, after the fields are hidden, so
 							// the next press of the done button goes home.

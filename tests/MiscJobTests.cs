@@ -41,7 +41,21 @@ namespace Tests
             AssertRestored();
         }
 
-        /// <summary>J14: About shows the manifest's version and the copyright; Terms and Legal open their texts.</summary>
+        /// <summary>A database error (the file is gone) while the second of two PCs is selected: home shows the error, not a crash.</summary>
+        [Fact]
+        public void DatabaseErrorWithSecondPcSelectedShowsError()
+        {
+            TestData.Clear();
+            FirstRun();
+            EnrollByQr();
+            Act("menu home", "item 1");
+            EnrollByQr();
+            File.Delete(Path.Combine(Device.DataFolder, "ddp-ma.db"));
+            Act("menu managechangeAppPin", "back");
+            Assert.Contains("Button positive: \"Retry\"", Screen);
+        }
+
+        /// <summary>J14: About shows the manifest's version and the copyright; Terms and Legal open their texts, with no error dialog.</summary>
         [Fact]
         public void J14About()
         {
@@ -54,9 +68,11 @@ namespace Tests
             Act("tap TermsTV");
             Assert.Contains("TermsOfServiceActivity: ", Screen);
             Assert.Contains(Application.Context.GetString(Resource.String.TermsD34), Screen);
+            Assert.DoesNotContain("Dialog", Screen);
             Act("back", "tap LegalTV");
             Assert.Contains("LegalNoticeActivity: ", Screen);
             Assert.Contains(Application.Context.GetString(Resource.String.gpolLegal3), Screen);
+            Assert.DoesNotContain("Dialog", Screen);
         }
 
         /// <summary>

@@ -310,6 +310,7 @@ namespace Torritix.SeltaRen.DroidApp
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                     DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
                     DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
+                    menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow).ToString(), ActionType = DrawerMenuItem.MenuType.EnrollAction });
                     return;
                 }
 
@@ -348,7 +349,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             // The adapter exists only after ShowHomeWithMenu has run; before that only menuItems
             // is refreshed.
-            if (drawerList.Adapter != null)
+            if (drawerList?.Adapter != null)
             {
                 DrawerMenuAdapter d = (DrawerMenuAdapter)drawerList.Adapter;
                 d.UpdateItems(menuItems);
@@ -488,20 +489,20 @@ namespace Torritix.SeltaRen.DroidApp
             SupportFragmentManager.PopBackStack(null, (int)PopBackStackFlags.Inclusive);
 
             // Positions below the last index are stored as the selection; the last index is the
-            // enroll entry and is shown without being stored. A position past the end, such as the
-            // initial -1 stored as a large value or a stale index after a removal, falls back to
-            // Count - 2, the last computer. Example: with 3 computers plus the enroll entry (Count
-            // 4), position 7 becomes 2.
-            if (position < menuItems.Count() - 1)
+            // enroll entry and is shown without being stored. A position out of range, such as the
+            // initial -1 or a stale index after a removal, falls back to Count - 2, the last
+            // computer. Example: with 3 computers plus the enroll entry (Count 4), position 7
+            // becomes 2.
+            if (position >= 0 && position < menuItems.Count() - 1)
             {
                 SelectedMenuPosition = position;
             }
-            else if (position >= menuItems.Count())
+            else if (position < 0 || position >= menuItems.Count())
             {
-                // When only the enroll entry exists (Count 1) this yields -1, so ElementAt below
-                // would throw; callers must not pass an out-of-range position with an empty list.
+                // When only the enroll entry exists (Count 1) the selection becomes -1 and the
+                // enroll entry is shown.
                 SelectedMenuPosition = menuItems.Count() - 2;
-                position = SelectedMenuPosition;
+                position = System.Math.Max(SelectedMenuPosition, 0);
             }
 
             Log.Debug(Tag, "Item {0} has been selected.", position);
@@ -696,20 +697,23 @@ namespace Torritix.SeltaRen.DroidApp
                 // Keeps the HUD visible for at least two seconds.
                 await Task.Delay(2000);
 
-                AndHUD.Shared.Dismiss(this);
+                RunOnUiThread(() =>
+                {
+                    AndHUD.Shared.Dismiss(this);
 
-                if (resDBDelete && resInitData)
-                {
-                    // After a successful reset a new home activity starts; with init data removed,
-                    // its OnCreate begins first-run setup again.
-                    StartActivity(typeof(HomeScreenWithMenuActivity));
-                }
-                else
-                {
-                    FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
-                    DdpErrorHandler.Show(transaction, "HomeScreenWithMenuActivity activity RestoreDefaultsFn Error");
-                }
+                    if (resDBDelete && resInitData)
+                    {
+                        // After a successful reset a new home activity starts; with init data removed,
+                        // its OnCreate begins first-run setup again.
+                        StartActivity(typeof(HomeScreenWithMenuActivity));
+                    }
+                    else
+                    {
+                        FragmentTransaction transaction = FragmentManager.BeginTransaction();
+                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                        DdpErrorHandler.Show(transaction, "HomeScreenWithMenuActivity activity RestoreDefaultsFn Error");
+                    }
+                });
             })).Start();
         }
 

@@ -45,6 +45,21 @@ namespace Tests
             Assert.Contains("home_page_pc_value: \"" + Environment.MachineName + "\"", screen);
         }
 
+        /// <summary>A QR code without the model part enrolls too; the PC has no model.</summary>
+        [Fact]
+        public void QrCodeWithoutTheModelEnrolls()
+        {
+            TestData.Clear();
+            FirstRun();
+            Act("tap enrollPg1entry");
+            Pairing pairing = PairingFor(ProvisioningType.DigitalProvisioning, OTPLengths.SixDigits);
+            Act("scan " + pairing.Code.Split(';')[0]);
+            Assert.Contains("oneTimePassword: \"" + Hotp(pairing.Seed, pairing.Counter) + "\"", Screen);
+            Confirm();
+            Act("tap enroll_done_button");
+            Assert.Contains("home_page_pc_value: \"\"", WaitFor("home_page_pc_name: \"Computer1\""));
+        }
+
         /// <summary>A new PC cannot take the name of one already enrolled; the name goes back.</summary>
         [Fact]
         public void NamingANewPcRefusesAnotherPcsName()

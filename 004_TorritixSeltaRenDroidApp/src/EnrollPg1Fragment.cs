@@ -220,7 +220,7 @@ namespace Torritix.SeltaRen.DroidApp
 					// Default name is "Computer" plus the singleton's PcIndex, for example
 					// "Computer2" when PcIndex is 2.
 					EnrollActivity.NewEnrollPc.PCfriendlyName = "Computer" + ddpmsInstance.PcIndex;
-					if (qrData [1] != null) {
+					if (qrData.Length > 1) {
 						var mmd = new MobileModelData (qrData [1]);
 						EnrollActivity.NewEnrollPc.PcModelName = mmd.Model;
 					}

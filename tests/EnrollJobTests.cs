@@ -13,7 +13,8 @@ namespace Tests
     /// <summary>
     /// J3-J11: enrolling PCs (QR scan, manual entry), one-time passwords, and managing the PCs, driven
     /// through the stand-in device as examples/Phone drives it; the PC's side is played with 002's
-    /// public calls as examples/PairingCode does. The PCs need no passcode, so no PIN entry comes up.
+    /// public calls as examples/PairingCode does. The PCs need no passcode, so no PIN entry comes up
+    /// but where a test times the session out.
     /// </summary>
     public class EnrollJobTests
     {
@@ -58,6 +59,20 @@ namespace Tests
             Confirm();
             Act("tap enroll_done_button");
             Assert.Contains("home_page_pc_value: \"\"", WaitFor("home_page_pc_name: \"Computer1\""));
+        }
+
+        /// <summary>A PC that needs a passcode: the session times out on the naming page and its PIN prompt is left with Back; Done asks for the PIN, then saves the name.</summary>
+        [Fact]
+        public void NamingAfterATimeoutAsksForThePinThenSaves()
+        {
+            TestData.Clear();
+            FirstRun();
+            Act("tap enrollPg1entry", "scan " + PairingFor(ProvisioningType.DigitalProvisioning, OTPLengths.SixDigits, true).Code);
+            Confirm();
+            Act("type pc_name_edittext _Lab", "later 6", "tap enroll_done_button", "back", "tap enroll_done_button");
+            WaitFor("PINEntryActivity: ");
+            Act("type etCurrentPin 1234", "tap verifyBtn");
+            WaitFor("home_page_pc_name: \"Computer1_Lab\"");
         }
 
         /// <summary>A new PC cannot take the name of one already enrolled; the name goes back.</summary>

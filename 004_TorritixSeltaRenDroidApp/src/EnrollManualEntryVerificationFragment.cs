@@ -102,9 +102,10 @@ namespace Torritix.SeltaRen.DroidApp
 			// The loading HUD shown here is dismissed at the end of AsynWork.
 			AndHUD.Shared.Show(Activity, GetString(Resource.String.msg_loading));
 
-			ThreadStart work = AsynWork;
+			ThreadStart work = () => Activity.RunOnUiThread(AsynWork);
 
-			// The access check and the database write run on a separate thread.
+			// A separate thread hands the access check and the database write to the UI thread,
+			// which the pages and dialogs they lead to must be shown from.
 			Thread threadWork = new Thread(work);
 			threadWork.Start();
 		}
@@ -259,9 +260,9 @@ namespace Torritix.SeltaRen.DroidApp
 		{
 			EnrollManualEntryDoneFragment fragment = new EnrollManualEntryDoneFragment();
 
-			// The pcname is forwarded from this fragment's arguments, which still hold the
-			// placeholder name even when a re-enrollment renamed the record.
-			string pcName = Arguments.GetString("pcname", string.Empty);
+			// The pcname is the name stored: the re-enrolled PC's name, else the one in this
+			// fragment's arguments.
+			string pcName = EnrollActivity.ReEnrollPc ?? Arguments.GetString("pcname", string.Empty);
 
 			Bundle args = new Bundle();
 			args.PutString("pcname", pcName);
@@ -312,6 +313,7 @@ namespace Torritix.SeltaRen.DroidApp
 					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 					errorDialog.Cancelable = false;
 					errorDialog.Show(transaction, "SEC_ERROR_ANDROID_KEYSTORE");
+					AndHUD.Shared.Dismiss(null);
 					return;
 				}
 				else if (checkResult == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -320,6 +322,7 @@ namespace Torritix.SeltaRen.DroidApp
 					FragmentTransaction transaction = FragmentManager.BeginTransaction();
 					var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
 					errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
+					AndHUD.Shared.Dismiss(null);
 					return;
 				}
 				else
@@ -342,8 +345,7 @@ namespace Torritix.SeltaRen.DroidApp
 				appActiveSession.SetAppLevelSecurity(false);
 			}
 
-			// The early error returns above skip this line, so the HUD stays shown under the error
-			// dialog.
+			// The early error returns above dismiss the HUD themselves.
 			AndHUD.Shared.Dismiss(null);
 		} //AsynWork
 

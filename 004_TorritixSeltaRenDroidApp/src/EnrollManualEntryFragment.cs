@@ -25,7 +25,7 @@ namespace Torritix.SeltaRen.DroidApp
 		/// <summary>
 		/// Static so the nested watcher and key listener classes can reach all six boxes. Each
 		/// OnCreateView overwrites the entries, so they always refer to the most recently inflated
-		/// view.
+		/// view; OnDestroy clears them while they are still this fragment's.
 		/// </summary>
 		private static ManualEditText[] pairingCodeEditTexts = new ManualEditText[6];
 
@@ -133,6 +133,15 @@ namespace Torritix.SeltaRen.DroidApp
 			else
 			{
 				pairDevicesButton.SetBackgroundColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.pair_devices_btn_inactive));
+			}
+		}
+
+		public override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (frag != null && frag.FindViewById(Resource.Id.pairing_code_0a) == pairingCodeEditTexts[0])
+			{
+				Array.Clear(pairingCodeEditTexts, 0, pairingCodeEditTexts.Length);
 			}
 		}
 

@@ -94,14 +94,16 @@ namespace Torritix.SeltaRen.DroidApp
 
 
 			// This headless state fragment is added by tag so Nav2Verify can find it and post
-			// messages to its Handler.
+			// messages to its Handler; a recreated view keeps the one already added.
 			Fragment fragment = new QrcodeScanStateFragment ();
 
 			fm = Activity.FragmentManager;
-			FragmentTransaction transaction = fm.BeginTransaction ();
-			transaction.Add (fragment, QrcodeScanStateFragment.TagConstant);
+			if (fm.FindFragmentByTag (QrcodeScanStateFragment.TagConstant) == null) {
+				FragmentTransaction transaction = fm.BeginTransaction ();
+				transaction.Add (fragment, QrcodeScanStateFragment.TagConstant);
 
-			transaction.Commit ();
+				transaction.Commit ();
+			}
 
 			manEntry.Click += async delegate {
 				scanOptions = new MobileBarcodeScanningOptions ();
@@ -142,7 +144,7 @@ namespace Torritix.SeltaRen.DroidApp
 				spanTxt1.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpm_green)), 0, spanTxt1.Length (), SpanTypes.ExclusiveExclusive);
 
 				footer5.TextFormatted = spanTxt1;
-				footer5.PaintFlags = PaintFlags.UnderlineText;
+				footer5.PaintFlags |= PaintFlags.UnderlineText;
 				footer5.MovementMethod = LinkMovementMethod.Instance;
 
 				scanner.CustomOverlay = customView;

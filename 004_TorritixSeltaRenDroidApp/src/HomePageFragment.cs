@@ -235,9 +235,9 @@ namespace Torritix.SeltaRen.DroidApp
 						refreshOTPBtn.SetBackgroundResource (Resource.Drawable.ddpmdark_button);
 						delayOTPtimer.Interval = 30000;
 						delayOTPtimer.AutoReset = false;
-						// A new Elapsed handler is added on every cooldown, and none is removed,
-						// so each later expiry runs OnTimeEvent once for each handler added so
-						// far.
+						// The handler of an earlier cooldown is taken off first, so each expiry
+						// runs OnTimeEvent once.
+						delayOTPtimer.Elapsed -= new System.Timers.ElapsedEventHandler (OnTimeEvent);
 						delayOTPtimer.Elapsed += new System.Timers.ElapsedEventHandler (OnTimeEvent);
 						delayOTPtimer.Start ();
 					} else {

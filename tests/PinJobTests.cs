@@ -72,8 +72,7 @@ namespace Tests
             Act("back", "menu managechangeAppPin", "type etCurrentPin 1234", "tap verifyBtn", "type etbPin 5678", "type etbConfirmPin 5678");
             File.Delete(Path.Combine(Device.DataFolder, "DBFile.bin"));
             Act("tap doneBtn");
-            string screen = WaitFor("Button doneBtn");
-            Assert.Contains("Error: 402", screen);
+            string screen = WaitFor("Error: 402");
             Assert.DoesNotContain("Your PIN has been changed.", screen);
         }
 

@@ -360,8 +360,8 @@ namespace Torritix.SeltaRen.DBKeyProtection
 						return ErrorCode.ErrCryptoError;
 					}
 
-					// Stored last, so that a failure above leaves the stored key pair and salt as they were
-					// Store Public Key as plain
+					// Store Public Key as plain; the key pair and salt are stored last, so that a failure
+					// above leaves the stored ones as they were
 					if (!_dbAccess.SetPublicKey(publicK))
 					{
 						return ErrorCode.ErrDBOperationFailed;

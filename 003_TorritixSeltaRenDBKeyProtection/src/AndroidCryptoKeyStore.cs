@@ -72,7 +72,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
              KeyPairGenerator generator = KeyPairGenerator.GetInstance("RSA", "AndroidKeyStore"); // Only support for RSA as Asymetric
 
                     generator.Initialize(spec);
-                    KeyPair keyPair = generator.GenerateKeyPair();
+                    generator.GenerateKeyPair();
 
                 UTF8Encoding decoder = new UTF8Encoding();
                 publicKey = decoder.GetBytes(_keyAlias);
@@ -188,8 +188,6 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 // An Android key store must be loaded, with a null parameter, before entries can
                 // be read.
                 keyStore.Load(null);
-                KeyStore.IEntry entry = keyStore.GetEntry(myAlias, null);
-
                 keyEntry = (KeyStore.PrivateKeyEntry)keyStore.GetEntry(myAlias, null);
 
             }

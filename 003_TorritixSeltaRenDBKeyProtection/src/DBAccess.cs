@@ -562,7 +562,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool GetSaltHashPin(out byte[] aSaltHashPin)
         {
             
-           aSaltHashPin = new byte [8];
+           aSaltHashPin = null;
            return ReadFromFile(offsetSaltHashSize, saltHashSize, out aSaltHashPin); 
             
         }
@@ -582,7 +582,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
             aPasscodePolicy = 0;
             
             
-            byte[] BufPasscodePolicy = new[] { aPasscodePolicy };
+            byte[] BufPasscodePolicy = null;
             
             if (!ReadFromFile(offsetPasscodePolicy, passcodePolicySize, out BufPasscodePolicy))
             {
@@ -772,7 +772,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
             aRootCheck = 0;
 
 
-            byte[] BufRootCheckPolicy = new[] { aRootCheck };
+            byte[] BufRootCheckPolicy = null;
 
             if (!ReadFromFile(offsetRootCheckPolicy, rootCheckPolicySize, out BufRootCheckPolicy))
             {
@@ -804,9 +804,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool SetVersion(uint aVersion = _versionDB)
         {
 
-            byte[] BufVersion = new byte[4];
-
-            BufVersion = System.BitConverter.GetBytes(aVersion);
+            byte[] BufVersion = System.BitConverter.GetBytes(aVersion);
             return WriteInFile(offsetVersionDB, BufVersion, versionDBSize);
         }
 
@@ -867,9 +865,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         /// </summary>
         public bool SetSkipBackup()
         {
-            bool flag = true;
-
-            return flag;
+            return true;
         }
 
 

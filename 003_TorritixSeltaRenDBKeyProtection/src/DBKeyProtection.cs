@@ -453,9 +453,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         /// </summary>
         public bool SetSkipBackup()
         {
-            bool flag = true;
-
-            return flag;
+            return true;
         }
 
 		

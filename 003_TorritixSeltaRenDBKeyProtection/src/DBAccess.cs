@@ -572,7 +572,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool SetPasscodePolicy(byte aPasscodePolicy)
         {
             
-            byte[] PasscodePolicyArr = new[] { (byte)aPasscodePolicy };
+            byte[] PasscodePolicyArr = new[] { aPasscodePolicy };
 
             return WriteInFile(offsetPasscodePolicy, PasscodePolicyArr, passcodePolicySize);
         }
@@ -762,7 +762,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool SetRootCheckPolicy(byte aRootCheck)
         {
 
-            byte[] rootCheckArr = new[] { (byte)aRootCheck };
+            byte[] rootCheckArr = new[] { aRootCheck };
 
             return WriteInFile(offsetRootCheckPolicy, rootCheckArr, rootCheckPolicySize);
         }

@@ -100,7 +100,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
                         errorCode = _protObf.EncryptAndSave(dbKey);
                         // Of all the targets, only PhoneObf records the level explicitly here; the
                         // other protectors' EncryptAndSave is relied on to record it.
-                        if((errorCode == ErrorCode.ErrSuccess) && !_dbAccess.SetSecurityLevel((int)SecurityLevel.SecLevelPhoneObf))
+                        if((errorCode == ErrorCode.ErrSuccess) && !_dbAccess.SetSecurityLevel((uint) SecurityLevel.SecLevelPhoneObf))
                         {
                             errorCode = ErrorCode.ErrDBOperationFailed;
                         }

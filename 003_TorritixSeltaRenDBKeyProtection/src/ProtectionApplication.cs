@@ -413,7 +413,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 			// Check if hash is correct
 			byte[] hashPin = _dnetCrypto.Pbkdf2(pin, saltHashPin, _iterations, _symKeySize);
 
-			if (dbPinHash.SequenceEqual<byte>(hashPin))
+			if (dbPinHash.SequenceEqual(hashPin))
 			{
 				// Cache Pin
 				if (cacheThePin > PinCache.PinCacheDisabled)

@@ -1156,7 +1156,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 {
                     // Version 1 or higher is already migrated; older stores tell the protectors to
                     // use the legacy format.
-                    if(curVersion >= 1)
+                    if(curVersion >= DBAccess._versionDBNewCrypto)
                     {
                         _isUpgraded = true;
                         return;
@@ -1182,7 +1182,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
                         Array.Clear(oldKey, 0, oldKey.Length);
                         // The version is bumped only after both protectors have migrated, so a
                         // failure is retried at the next login.
-                        if(_dbAccess.SetVersion(1) == true)
+                        if(_dbAccess.SetVersion(DBAccess._versionDBNewCrypto) == true)
                         {
                             Console.WriteLine("DB key version is updated");
                             _isUpgraded = true;

@@ -452,7 +452,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 		public void SetCrypto(uint version)
 		{
 			// adjust crypto capabilities to needed
-			if (version == 0)
+			if (version == DBAccess._versionDBOldCrypto)
 			{ // old version previous V2.2
 				_pkiCrypto.SetAlgorithm(AlgorithmPKI.PKCS1);
 				_iterations = _iterationsV0;
@@ -479,14 +479,14 @@ namespace Torritix.SeltaRen.DBKeyProtection
 				PinCache.PinCacheDisabled : PinCache.PinCacheUntilLogout);
 
 			// decrypt
-			SetCrypto(0);
+			SetCrypto(DBAccess._versionDBOldCrypto);
 			if (Decrypt(out dbKey, cacheThePin != PinCache.PinCacheDisabled) != ErrorCode.ErrSuccess || dbKey == null)
 			{
 				return false;
 			}
 
 			// re-encrypt
-			SetCrypto(1);
+			SetCrypto(DBAccess._versionDBNewCrypto);
 			if (ReEncryptChangePin((SecurityLevel)numLevel, dbKey, pin) == ErrorCode.ErrSuccess)
 			{
 				Console.WriteLine("DB key is re-encrypted (application security)");

@@ -166,7 +166,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 		public void SetCrypto(uint version)
 		{
 			// adjust crypto capabilities to needed
-			if (version == 0) // old version previous V2.2
+			if (version == DBAccess._versionDBOldCrypto) // old version previous V2.2
 			{ 
 				_pkiCrypto.SetAlgorithm(AlgorithmPKI.PKCS1);
 			}
@@ -188,7 +188,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 			if (numLevel != (uint)SecurityLevel.SecLevelPhone)
 			{ // secpolicy change
 				// set new capabilities
-				SetCrypto(1);
+				SetCrypto(DBAccess._versionDBNewCrypto);
 				return true;
 			}
 
@@ -198,7 +198,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
 				{ // passcode should be set
 
 					// decrypt
-					SetCrypto(0);
+					SetCrypto(DBAccess._versionDBOldCrypto);
 					if (Decrypt(out dbKey) != ErrorCode.ErrSuccess || dbKey == null)
 					{
 						return false;
@@ -207,12 +207,12 @@ namespace Torritix.SeltaRen.DBKeyProtection
 			}
 
 			// encrypt
-			SetCrypto(1);
+			SetCrypto(DBAccess._versionDBNewCrypto);
 			if (EncryptAndSave(dbKey) != ErrorCode.ErrSuccess)
 			{
 				if (dbKey != null)
 					Array.Clear(dbKey, 0, dbKey.Length);
-				SetCrypto(0);
+				SetCrypto(DBAccess._versionDBOldCrypto);
 				return false;
 			}
 

@@ -74,8 +74,8 @@ namespace Torritix.SeltaRen.DBKeyProtection
                     generator.Initialize(spec);
                     generator.GenerateKeyPair();
 
-                UTF8Encoding decoder = new UTF8Encoding();
-                publicKey = decoder.GetBytes(_keyAlias);
+                UTF8Encoding encoder = new UTF8Encoding();
+                publicKey = encoder.GetBytes(_keyAlias);
 
 
             return true;
@@ -95,10 +95,10 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
             // Check Method to validate and check the keystrongbox is existing
 
-            string inputKeys =System.Text.Encoding.UTF8.GetString(key);
+            string alias =System.Text.Encoding.UTF8.GetString(key);
 
             KeyStore.PrivateKeyEntry privateKeyEntry = null;
-            KeyStoreFunction(inputKeys, out privateKeyEntry);
+            KeyStoreFunction(alias, out privateKeyEntry);
 
             // KeyStoreFunction can succeed while still leaving the entry null when the alias is
             // absent, so the entry itself is checked and not the bool result.
@@ -139,12 +139,12 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 return false; // Not supported
             }
 
-            string inputKeys = System.Text.Encoding.UTF8.GetString(key);
+            string alias = System.Text.Encoding.UTF8.GetString(key);
             plainText = null;
             // Check Method to validate and check the keystrongbox is existing
 
             KeyStore.PrivateKeyEntry privateKeyEntry = null;
-            KeyStoreFunction(inputKeys, out privateKeyEntry);
+            KeyStoreFunction(alias, out privateKeyEntry);
 
             if (privateKeyEntry == null)
             {

@@ -741,9 +741,9 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             // Get the time remaining
             DateTime currentTime = System.DateTime.Now;
-            TimeSpan remainingTime = currentTime - _startTime;
+            TimeSpan elapsedTime = currentTime - _startTime;
             // Whole seconds elapsed, days included. Example: 1h 2m 5s gives 3725 seconds.
-            int currentSec = (int) remainingTime.TotalSeconds;
+            int currentSec = (int) elapsedTime.TotalSeconds;
 
             return (int)_maxSeconds - currentSec;
         }
@@ -1075,10 +1075,10 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
         public bool IsPhoneRooted()
         {
-            bool isEmulator = false;
+            bool isRooted = false;
             // The out value is returned, and the call's own result is not used.
-            _phoneState.IsPhoneRooted(out isEmulator);
-            return isEmulator;
+            _phoneState.IsPhoneRooted(out isRooted);
+            return isRooted;
         }
 
         public bool SetSecurityPhone()

@@ -98,9 +98,9 @@ namespace Torritix.SeltaRen.DBKeyProtection
             string alias =System.Text.Encoding.UTF8.GetString(key);
 
             KeyStore.PrivateKeyEntry privateKeyEntry = null;
-            KeyStoreFunction(alias, out privateKeyEntry);
+            GetPrivateKeyEntry(alias, out privateKeyEntry);
 
-            // KeyStoreFunction can succeed while still leaving the entry null when the alias is
+            // GetPrivateKeyEntry can succeed while still leaving the entry null when the alias is
             // absent, so the entry itself is checked and not the bool result.
             if (privateKeyEntry == null)
             {
@@ -144,7 +144,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
             // Check Method to validate and check the keystrongbox is existing
 
             KeyStore.PrivateKeyEntry privateKeyEntry = null;
-            KeyStoreFunction(alias, out privateKeyEntry);
+            GetPrivateKeyEntry(alias, out privateKeyEntry);
 
             if (privateKeyEntry == null)
             {
@@ -178,7 +178,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         /// Returns true even when the alias is missing, with keyEntry left null; it returns false
         /// only when a KeyStoreException occurs. Callers must therefore check keyEntry.
         /// </summary>
-        public bool KeyStoreFunction(String myAlias , out KeyStore.PrivateKeyEntry keyEntry )
+        public bool GetPrivateKeyEntry(String myAlias , out KeyStore.PrivateKeyEntry keyEntry )
         {
             keyEntry = null;
             try

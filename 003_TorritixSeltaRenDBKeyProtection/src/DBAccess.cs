@@ -156,10 +156,10 @@ namespace Torritix.SeltaRen.DBKeyProtection
         uint offsetLockForMinutes = secLevelSize + hashSize + maxAttempSize;
         uint offsetEncrDbKey = secLevelSize + hashSize + maxAttempSize + lockforMinSize;
         uint offsetCurrentAttempts = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize;
-        uint offsetPrivKeySize = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize;
-        uint offsetPublicKeySize = (secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize);
-        uint offsetSaltSize = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize;
-        uint offsetSaltHashSize = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize + saltSize;
+        uint offsetEncrPrivKey = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize;
+        uint offsetPublicKey = (secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize);
+        uint offsetSalt = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize;
+        uint offsetSaltHash = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize + saltSize;
         uint offsetPasscodePolicy = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize + saltSize + saltHashSize;
         uint offsetenscrDBKeyPin = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize + saltSize + saltHashSize + passcodePolicySize;
         uint offsetpublicKeyPhone = secLevelSize + hashSize + maxAttempSize + lockforMinSize + enscrDBKeySize + currAttemptSize + enscrPrivKeySize + publicKeySize + saltSize + saltHashSize + passcodePolicySize + enscrDBKeyPinSize;
@@ -469,12 +469,12 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             int bufferLength = aEncryptedPrivKey.Length;
 
-            if (!WriteInFile(offsetPrivKeySize, System.BitConverter.GetBytes(bufferLength), 4))
+            if (!WriteInFile(offsetEncrPrivKey, System.BitConverter.GetBytes(bufferLength), 4))
             {
                 return false;
             }
 
-            if (!WriteInFile(offsetPrivKeySize + 4, aEncryptedPrivKey, (uint)bufferLength))
+            if (!WriteInFile(offsetEncrPrivKey + 4, aEncryptedPrivKey, (uint)bufferLength))
             {
                 return false;
             }
@@ -487,13 +487,13 @@ namespace Torritix.SeltaRen.DBKeyProtection
             aEncryptedPrivKey = null;
 
             byte[] BufEncryptedSize;
-            if (!ReadFromFile(offsetPrivKeySize, 4, out BufEncryptedSize))
+            if (!ReadFromFile(offsetEncrPrivKey, 4, out BufEncryptedSize))
             {
                 return false;
             }
             uint bufferLength = System.BitConverter.ToUInt32(BufEncryptedSize, 0);
 
-            if (!ReadFromFile(offsetPrivKeySize + 4, bufferLength, out aEncryptedPrivKey))
+            if (!ReadFromFile(offsetEncrPrivKey + 4, bufferLength, out aEncryptedPrivKey))
             {
                 return false;
             }
@@ -505,12 +505,12 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool SetPublicKey(byte[] aPublicKey)
         {
             int bufferLength = aPublicKey.Length;
-            if (!WriteInFile(offsetPublicKeySize, System.BitConverter.GetBytes(bufferLength), 4))
+            if (!WriteInFile(offsetPublicKey, System.BitConverter.GetBytes(bufferLength), 4))
             {
                 return false;
             }
 
-            if (!WriteInFile(offsetPublicKeySize + 4, aPublicKey, (uint)bufferLength))
+            if (!WriteInFile(offsetPublicKey + 4, aPublicKey, (uint)bufferLength))
             {
                 return false;
             }
@@ -523,13 +523,13 @@ namespace Torritix.SeltaRen.DBKeyProtection
             aPublicKey = null;
 
             byte[] BufPublicKeySize;
-            if (!ReadFromFile(offsetPublicKeySize, 4, out BufPublicKeySize))
+            if (!ReadFromFile(offsetPublicKey, 4, out BufPublicKeySize))
             {
                 return false;
             }
             uint bufferLength = System.BitConverter.ToUInt32(BufPublicKeySize, 0);
 
-            if (!ReadFromFile(offsetPublicKeySize + 4, (bufferLength), out aPublicKey))
+            if (!ReadFromFile(offsetPublicKey + 4, (bufferLength), out aPublicKey))
             {
                 return false;
             }
@@ -540,7 +540,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         
         public bool SetSaltPin(byte[] aSaltPin)
         {
-            return WriteInFile(offsetSaltSize, aSaltPin, saltSize);
+            return WriteInFile(offsetSalt, aSaltPin, saltSize);
         }
 
 
@@ -548,14 +548,14 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             aSaltPin = null;
              
-             return ReadFromFile(offsetSaltSize, saltSize, out aSaltPin); 
+             return ReadFromFile(offsetSalt, saltSize, out aSaltPin); 
            
         }
 
 
         public bool SetSaltHashPin(byte[] aSaltHashPin)
         {
-            return WriteInFile(offsetSaltHashSize, aSaltHashPin, saltHashSize);
+            return WriteInFile(offsetSaltHash, aSaltHashPin, saltHashSize);
         }
 
 
@@ -563,7 +563,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             
            aSaltHashPin = null;
-           return ReadFromFile(offsetSaltHashSize, saltHashSize, out aSaltHashPin); 
+           return ReadFromFile(offsetSaltHash, saltHashSize, out aSaltHashPin); 
             
         }
 

@@ -1085,7 +1085,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             int osVersion = GetOSVersion();
             // OS versions below 18 use the PhoneObf level and only require a device passcode.
-            if(osVersion < 18)
+            if(osVersion < (int) Android.OS.BuildVersionCodes.JellyBeanMr2)
             {
                 if(kpIsPhoneSecurityPossible())
                 {
@@ -1129,7 +1129,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool IsPhoneSecurityPossible()
         {
             int osVersion = GetOSVersion();
-            if(osVersion < 18)
+            if(osVersion < (int) Android.OS.BuildVersionCodes.JellyBeanMr2)
             {
                 if(kpIsPhoneSecurityPossible())
                 {

@@ -72,10 +72,10 @@ namespace Torritix.SeltaRen.DBKeyProtection
              KeyPairGenerator generator = KeyPairGenerator.GetInstance("RSA", "AndroidKeyStore"); // Only support for RSA as Asymetric
 
                     generator.Initialize(spec);
-                    KeyPair keyPair = generator.GenerateKeyPair();
+                    generator.GenerateKeyPair();
 
-                UTF8Encoding decoder = new UTF8Encoding();
-                publicKey = decoder.GetBytes(_keyAlias);
+                UTF8Encoding encoder = new UTF8Encoding();
+                publicKey = encoder.GetBytes(_keyAlias);
 
 
             return true;
@@ -95,12 +95,12 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
             // Check Method to validate and check the keystrongbox is existing
 
-            string inputKeys =System.Text.Encoding.UTF8.GetString(key);
+            string alias =System.Text.Encoding.UTF8.GetString(key);
 
             KeyStore.PrivateKeyEntry privateKeyEntry = null;
-            KeyStoreFunction(inputKeys, out privateKeyEntry);
+            GetPrivateKeyEntry(alias, out privateKeyEntry);
 
-            // KeyStoreFunction can succeed while still leaving the entry null when the alias is
+            // GetPrivateKeyEntry can succeed while still leaving the entry null when the alias is
             // absent, so the entry itself is checked and not the bool result.
             if (privateKeyEntry == null)
             {
@@ -139,12 +139,12 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 return false; // Not supported
             }
 
-            string inputKeys = System.Text.Encoding.UTF8.GetString(key);
+            string alias = System.Text.Encoding.UTF8.GetString(key);
             plainText = null;
             // Check Method to validate and check the keystrongbox is existing
 
             KeyStore.PrivateKeyEntry privateKeyEntry = null;
-            KeyStoreFunction(inputKeys, out privateKeyEntry);
+            GetPrivateKeyEntry(alias, out privateKeyEntry);
 
             if (privateKeyEntry == null)
             {
@@ -178,7 +178,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         /// Returns true even when the alias is missing, with keyEntry left null; it returns false
         /// only when a KeyStoreException occurs. Callers must therefore check keyEntry.
         /// </summary>
-        public bool KeyStoreFunction(String myAlias , out KeyStore.PrivateKeyEntry keyEntry )
+        public bool GetPrivateKeyEntry(String myAlias , out KeyStore.PrivateKeyEntry keyEntry )
         {
             keyEntry = null;
             try
@@ -188,8 +188,6 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 // An Android key store must be loaded, with a null parameter, before entries can
                 // be read.
                 keyStore.Load(null);
-                KeyStore.IEntry entry = keyStore.GetEntry(myAlias, null);
-
                 keyEntry = (KeyStore.PrivateKeyEntry)keyStore.GetEntry(myAlias, null);
 
             }

@@ -100,7 +100,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
                         errorCode = _protObf.EncryptAndSave(dbKey);
                         // Of all the targets, only PhoneObf records the level explicitly here; the
                         // other protectors' EncryptAndSave is relied on to record it.
-                        if((errorCode == ErrorCode.ErrSuccess) && !_dbAccess.SetSecurityLevel((int)SecurityLevel.SecLevelPhoneObf))
+                        if((errorCode == ErrorCode.ErrSuccess) && !_dbAccess.SetSecurityLevel((uint) SecurityLevel.SecLevelPhoneObf))
                         {
                             errorCode = ErrorCode.ErrDBOperationFailed;
                         }
@@ -741,9 +741,9 @@ namespace Torritix.SeltaRen.DBKeyProtection
         {
             // Get the time remaining
             DateTime currentTime = System.DateTime.Now;
-            TimeSpan remainingTime = currentTime - _startTime;
+            TimeSpan elapsedTime = currentTime - _startTime;
             // Whole seconds elapsed, days included. Example: 1h 2m 5s gives 3725 seconds.
-            int currentSec = (int) remainingTime.TotalSeconds;
+            int currentSec = (int) elapsedTime.TotalSeconds;
 
             return (int)_maxSeconds - currentSec;
         }
@@ -1075,17 +1075,17 @@ namespace Torritix.SeltaRen.DBKeyProtection
 
         public bool IsPhoneRooted()
         {
-            bool isEmulator = false;
+            bool isRooted = false;
             // The out value is returned, and the call's own result is not used.
-            _phoneState.IsPhoneRooted(out isEmulator);
-            return isEmulator;
+            _phoneState.IsPhoneRooted(out isRooted);
+            return isRooted;
         }
 
         public bool SetSecurityPhone()
         {
             int osVersion = GetOSVersion();
             // OS versions below 18 use the PhoneObf level and only require a device passcode.
-            if(osVersion < 18)
+            if(osVersion < (int) Android.OS.BuildVersionCodes.JellyBeanMr2)
             {
                 if(kpIsPhoneSecurityPossible())
                 {
@@ -1129,7 +1129,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
         public bool IsPhoneSecurityPossible()
         {
             int osVersion = GetOSVersion();
-            if(osVersion < 18)
+            if(osVersion < (int) Android.OS.BuildVersionCodes.JellyBeanMr2)
             {
                 if(kpIsPhoneSecurityPossible())
                 {
@@ -1156,7 +1156,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
                 {
                     // Version 1 or higher is already migrated; older stores tell the protectors to
                     // use the legacy format.
-                    if(curVersion >= 1)
+                    if(curVersion >= DBAccess._versionDBNewCrypto)
                     {
                         _isUpgraded = true;
                         return;
@@ -1182,7 +1182,7 @@ namespace Torritix.SeltaRen.DBKeyProtection
                         Array.Clear(oldKey, 0, oldKey.Length);
                         // The version is bumped only after both protectors have migrated, so a
                         // failure is retried at the next login.
-                        if(_dbAccess.SetVersion(1) == true)
+                        if(_dbAccess.SetVersion(DBAccess._versionDBNewCrypto) == true)
                         {
                             Console.WriteLine("DB key version is updated");
                             _isUpgraded = true;

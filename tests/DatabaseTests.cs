@@ -18,9 +18,9 @@ namespace Tests
             Assert.True(DBKeyProt.Instance().SetSecurityObfuscation());
         }
 
-        static Table_1 Pc(string name, int counter, byte step)
+        static PcRecord Pc(string name, int counter, byte step)
         {
-            return new Table_1
+            return new PcRecord
             {
                 OtpSeedArray = Enumerable.Range(1, 20).Select(i => (byte)(i + counter)).ToArray(),
                 OtpStep = step, OtpCounter = counter, OtpLen = 6, PinPolicy = false, ProvType = 1,

@@ -24,7 +24,7 @@ namespace Torritix.SeltaRen.DroidApp
         /// </summary>
         public static string ReEnrollPc = null;
         public bool WaitQrState;
-        public static Table_1 NewEnrollPc = null;
+        public static PcRecord NewEnrollPc = null;
         PersistentDataInitializations InitData = PersistentDataInitializations.Instance;
         DBKeyProtection.DBKeyProtection dbKeyProt = Torritix.SeltaRen.DBKeyProtection.DBKeyProtection.Instance();
         public bool BlockBack = false;

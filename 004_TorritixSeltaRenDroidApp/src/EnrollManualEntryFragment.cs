@@ -203,7 +203,7 @@ namespace Torritix.SeltaRen.DroidApp
 					{
 						// NewEnrollPc is static on EnrollActivity. The verification fragment reads
 						// it to build the verification code and later stores it in the database.
-						EnrollActivity.NewEnrollPc = new SecureDatabase.Table_1();
+						EnrollActivity.NewEnrollPc = new SecureDatabase.PcRecord();
 						EnrollActivity.NewEnrollPc.PinPolicy = cData.RequireMobilePasscode;
 						EnrollActivity.NewEnrollPc.OtpLen = (int)cData.OTPLength;
 						EnrollActivity.NewEnrollPc.ProvType = (int)ProvisioningType.ManualProvisioning;

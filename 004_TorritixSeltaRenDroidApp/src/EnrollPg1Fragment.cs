@@ -211,7 +211,7 @@ namespace Torritix.SeltaRen.DroidApp
 
 				using (IProvisioningData localProData = ProvisioningDataFactory.DecodeProvisioningData (
 					                                       ProvisioningType.DigitalProvisioning, localPhoneSecret, qrData [0])) {
-					EnrollActivity.NewEnrollPc = new Table_1 ();
+					EnrollActivity.NewEnrollPc = new PcRecord ();
 					EnrollActivity.NewEnrollPc.PinPolicy = localProData.RequireMobilePasscode;
 					EnrollActivity.NewEnrollPc.OtpLen = (int)localProData.OTPLength;
 					EnrollActivity.NewEnrollPc.ProvType = (int)ProvisioningType.DigitalProvisioning;

@@ -150,7 +150,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 		/// 
 		/// Writes the OTP seed and PC data; creates the table first if the DB file does not exist.
 		/// 
-		public static bool EnrollNewPCdata ( Table_1 table1_Items, int recordIndex )
+		public static bool EnrollNewPCdata ( PcRecord table1_Items, int recordIndex )
 		{
 			bool returnstatus = false;
 			string dbpath = DDPMA_DatabaseFilePath;

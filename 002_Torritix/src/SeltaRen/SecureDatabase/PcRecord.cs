@@ -2,7 +2,7 @@ using System;
 
 namespace  Torritix.SeltaRen.SecureDatabase
 {
-    public class Table_1
+    public class PcRecord
     {
         // =================================================================================
         // Table : T_1
@@ -20,7 +20,7 @@ namespace  Torritix.SeltaRen.SecureDatabase
         //  REC_IDX       INT (Primary Key)
 
 
-        public Table_1()
+        public PcRecord()
         {
         }
 

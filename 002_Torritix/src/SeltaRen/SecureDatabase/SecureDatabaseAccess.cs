@@ -150,7 +150,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 		/// 
 		/// Writes the OTP seed and PC data; creates the table first if the DB file does not exist.
 		/// 
-		public static bool EnrollNewPCdata ( PcRecord table1_Items, int recordIndex )
+		public static bool EnrollNewPCdata ( PcRecord pcRecord, int recordIndex )
 		{
 			bool returnstatus = false;
 			string dbpath = DDPMA_DatabaseFilePath;
@@ -204,14 +204,14 @@ namespace Torritix.SeltaRen.SecureDatabase
 
 							// Named parameters: each name must match a @name in schema_insert, and
 							// order does not matter.
-							command.Parameters.Add(new SqliteParameter("@seed",table1_Items.OtpSeedArray));
-							command.Parameters.Add(new SqliteParameter("@step",table1_Items.OtpStep));
-							command.Parameters.Add(new SqliteParameter("@count",table1_Items.OtpCounter));
-							command.Parameters.Add(new SqliteParameter("@length",table1_Items.OtpLen));
-							command.Parameters.Add(new SqliteParameter("@pinpolicy",table1_Items.PinPolicy));
-							command.Parameters.Add(new SqliteParameter("@provtype",table1_Items.ProvType));
-							command.Parameters.Add(new SqliteParameter("@model",table1_Items.PcModelName));
-							command.Parameters.Add(new SqliteParameter("@pcfname",table1_Items.PCfriendlyName));
+							command.Parameters.Add(new SqliteParameter("@seed",pcRecord.OtpSeedArray));
+							command.Parameters.Add(new SqliteParameter("@step",pcRecord.OtpStep));
+							command.Parameters.Add(new SqliteParameter("@count",pcRecord.OtpCounter));
+							command.Parameters.Add(new SqliteParameter("@length",pcRecord.OtpLen));
+							command.Parameters.Add(new SqliteParameter("@pinpolicy",pcRecord.PinPolicy));
+							command.Parameters.Add(new SqliteParameter("@provtype",pcRecord.ProvType));
+							command.Parameters.Add(new SqliteParameter("@model",pcRecord.PcModelName));
+							command.Parameters.Add(new SqliteParameter("@pcfname",pcRecord.PCfriendlyName));
 							command.Parameters.Add(new SqliteParameter("@pcindex",recordIndex));
 
 							command.ExecuteNonQuery ();
@@ -280,15 +280,15 @@ namespace Torritix.SeltaRen.SecureDatabase
 							// catch.
 							command.CommandText = schema_insert;
 
-							command.Parameters.Add(new SqliteParameter("@seed",table1_Items.OtpSeedArray));
-							command.Parameters.Add(new SqliteParameter("@step",table1_Items.OtpStep));
-							command.Parameters.Add(new SqliteParameter("@count",table1_Items.OtpCounter));
-							command.Parameters.Add(new SqliteParameter("@length",table1_Items.OtpLen));
+							command.Parameters.Add(new SqliteParameter("@seed",pcRecord.OtpSeedArray));
+							command.Parameters.Add(new SqliteParameter("@step",pcRecord.OtpStep));
+							command.Parameters.Add(new SqliteParameter("@count",pcRecord.OtpCounter));
+							command.Parameters.Add(new SqliteParameter("@length",pcRecord.OtpLen));
 							
-							command.Parameters.Add(new SqliteParameter("@pinpolicy",table1_Items.PinPolicy));
-							command.Parameters.Add(new SqliteParameter("@provtype",table1_Items.ProvType));
-							command.Parameters.Add(new SqliteParameter("@model",table1_Items.PcModelName));
-							command.Parameters.Add(new SqliteParameter("@pcfname",table1_Items.PCfriendlyName));
+							command.Parameters.Add(new SqliteParameter("@pinpolicy",pcRecord.PinPolicy));
+							command.Parameters.Add(new SqliteParameter("@provtype",pcRecord.ProvType));
+							command.Parameters.Add(new SqliteParameter("@model",pcRecord.PcModelName));
+							command.Parameters.Add(new SqliteParameter("@pcfname",pcRecord.PCfriendlyName));
 							command.Parameters.Add(new SqliteParameter("@pcindex",recordIndex));
 							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32,  recordIndex));
 

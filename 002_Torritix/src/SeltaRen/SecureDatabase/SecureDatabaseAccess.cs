@@ -326,10 +326,10 @@ namespace Torritix.SeltaRen.SecureDatabase
 
 
 		/// <summary>
-		/// Overwrites only the PC descriptive fields of the row at t2.RecordIndex; seed and counter
+		/// Overwrites only the PC descriptive fields of the row at pcInfo.RecordIndex; seed and counter
 		/// are untouched. A missing index changes zero rows and still returns true.
 		/// </summary>
-		public static bool UpdatePCdata ( UserPcInfo t2 )
+		public static bool UpdatePCdata ( UserPcInfo pcInfo )
 		{
 			bool returnstatus = false;
 			string dbpath = DDPMA_DatabaseFilePath;
@@ -375,11 +375,11 @@ namespace Torritix.SeltaRen.SecureDatabase
 
 							// PinPolicy goes in as a Boolean, so RetrievePCdata treats a stored 1
 							// as true and anything else as false.
-							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Boolean, t2.PinPolicy));
-							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32, t2.ProvType));
-							command.Parameters.Add(new SqliteParameter(System.Data.DbType.String, t2.PcModelName));
-							command.Parameters.Add(new SqliteParameter(System.Data.DbType.String, t2.PCfriendlyName));
-							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32,  t2.RecordIndex));
+							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Boolean, pcInfo.PinPolicy));
+							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32, pcInfo.ProvType));
+							command.Parameters.Add(new SqliteParameter(System.Data.DbType.String, pcInfo.PcModelName));
+							command.Parameters.Add(new SqliteParameter(System.Data.DbType.String, pcInfo.PCfriendlyName));
+							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32,  pcInfo.RecordIndex));
 
 							command.ExecuteNonQuery ();
 
@@ -421,13 +421,13 @@ namespace Torritix.SeltaRen.SecureDatabase
 
 
 		/// <summary>
-		/// t2 is always non-null on return, but holds default values unless the method returns
+		/// pcInfo is always non-null on return, but holds default values unless the method returns
 		/// true.
 		/// </summary>
-		public static bool RetrievePCdata( int recordIndex, out UserPcInfo t2)
+		public static bool RetrievePCdata( int recordIndex, out UserPcInfo pcInfo)
 		{
 			bool returnstatus = false;
-			t2 = new UserPcInfo ();
+			pcInfo = new UserPcInfo ();
 
 			string dbpath = DDPMA_DatabaseFilePath;
 			bool dbpath_exists = System.IO.File.Exists(dbpath);
@@ -479,12 +479,12 @@ namespace Torritix.SeltaRen.SecureDatabase
 								r.Read ();
 								
 								// Get all the PC data from DB First*
-								t2.RecordIndex = Convert.ToInt32(r["PCIndex"]);
+								pcInfo.RecordIndex = Convert.ToInt32(r["PCIndex"]);
 								// Only an exact 1 maps to true.
-								t2.PinPolicy = Convert.ToInt32(r["PinPolicy"]) == 1 ? true : false;
-								t2.ProvType = Convert.ToInt32(r["ProvType"]);
-								t2.PcModelName = r["PCModel"].ToString();
-								t2.PCfriendlyName = r["PCfName"].ToString();
+								pcInfo.PinPolicy = Convert.ToInt32(r["PinPolicy"]) == 1 ? true : false;
+								pcInfo.ProvType = Convert.ToInt32(r["ProvType"]);
+								pcInfo.PcModelName = r["PCModel"].ToString();
+								pcInfo.PCfriendlyName = r["PCfName"].ToString();
 
 							}
 						}
@@ -526,15 +526,15 @@ namespace Torritix.SeltaRen.SecureDatabase
 
 		/// <summary>
 		/// Reads the seed, step, counter and length for one record, advances the counter by the
-		/// step, and writes it back. t1 carries the already advanced counter. Example: a stored
+		/// step, and writes it back. otpInfo carries the already advanced counter. Example: a stored
 		/// count of 10 with step 1 returns OtpCounter 11 and stores 11.
 		/// </summary>
-		public static bool ProcessOTPdata( int recordIndex, out UserOtpInfo t1)
+		public static bool ProcessOTPdata( int recordIndex, out UserOtpInfo otpInfo)
 		{
 			bool returnstatus = false;
 			string schema_updateCounter = "UPDATE [Items] SET [OTPCount] = ? WHERE [PCIndex] = ?;";
 			string schema_queryOTPdata = "SELECT [PCIndex],[OTPSeed],[OTPStep],[OTPCount],[OTPLen] from [Items] WHERE [PCIndex] = ?;";
-			t1 = new UserOtpInfo ();
+			otpInfo = new UserOtpInfo ();
 
 			string dbpath = DDPMA_DatabaseFilePath;
 			bool dbpath_exists = System.IO.File.Exists(dbpath);
@@ -585,21 +585,21 @@ namespace Torritix.SeltaRen.SecureDatabase
 							using (SqliteDataReader r = command.ExecuteReader()) 
 							{
 								r.Read ();
-								// Copies 20 bytes of seed into t1.OtpSeedArray, so that array must
+								// Copies 20 bytes of seed into otpInfo.OtpSeedArray, so that array must
 								// already exist with at least 20 elements.
-								r.GetBytes(r.GetOrdinal("OTPSeed"),0,t1.OtpSeedArray,0,20);
+								r.GetBytes(r.GetOrdinal("OTPSeed"),0,otpInfo.OtpSeedArray,0,20);
 								// Only a single byte is read for the step, so steps are taken as 0
 								// to 255.
-								t1.OtpStep = r.GetByte(r.GetOrdinal("OTPStep"));
-								t1.OtpCounter = Convert.ToInt32(r["OTPCount"]);
-								t1.OtpLen = Convert.ToInt32(r["OTPLen"]);
+								otpInfo.OtpStep = r.GetByte(r.GetOrdinal("OTPStep"));
+								otpInfo.OtpCounter = Convert.ToInt32(r["OTPCount"]);
+								otpInfo.OtpLen = Convert.ToInt32(r["OTPLen"]);
 
 							}
 						}
 		
 						// The read and the write below use the same connection but two separate
 						// statements. The stored counter moves only when the update succeeds.
-						t1.OtpCounter = t1.OtpCounter + t1.OtpStep;
+						otpInfo.OtpCounter = otpInfo.OtpCounter + otpInfo.OtpStep;
 
 						using (SqliteCommand command = connection.CreateCommand ())
 						{   
@@ -608,7 +608,7 @@ namespace Torritix.SeltaRen.SecureDatabase
 
 							// Order matches schema_updateCounter: the new counter first, then
 							// PCIndex.
-							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32,  t1.OtpCounter));
+							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32,  otpInfo.OtpCounter));
 							command.Parameters.Add(new SqliteParameter(System.Data.DbType.Int32,  recordIndex));
 
 							command.ExecuteNonQuery ();

@@ -11,7 +11,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
 
         private PersistentDataInitializations()
         {
-            SeltaRenSingleton mlandsWrapper = SeltaRenSingleton.Instance;
+            SeltaRenSingleton seltaRenSingleton = SeltaRenSingleton.Instance;
 
             string filePath = this.PersistentDataFilePath;
 
@@ -35,7 +35,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 System.Console.WriteLine("PersistentDataInitializations exception:{0}", e.Message);
-                mlandsWrapper.AppGlobalError = ErrorCodes.GeneralReadIOException;
+                seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralReadIOException;
                 throw;
             }
         }
@@ -76,7 +76,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             bool retStat = false;
 
             // Ensure the Wrapper
-            SeltaRenSingleton mlandsWrapper = SeltaRenSingleton.Instance;
+            SeltaRenSingleton seltaRenSingleton = SeltaRenSingleton.Instance;
 
             string filePath = this.PersistentDataFilePath;
 
@@ -93,7 +93,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 Console.WriteLine("RemoveInitData exception:{0}", e.Message);
-                mlandsWrapper.AppGlobalError = ErrorCodes.GeneralRemoveDataException;
+                seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralRemoveDataException;
             }
 
             return retStat;
@@ -103,7 +103,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
         {
             bool retStat = false;
 
-            SeltaRenSingleton mlandsWrapper = SeltaRenSingleton.Instance;
+            SeltaRenSingleton seltaRenSingleton = SeltaRenSingleton.Instance;
 
             string filePath = this.PersistentDataFilePath;
 
@@ -119,7 +119,7 @@ namespace Torritix.SeltaRen.Core.MMMLib
             catch (Exception e)
             {
                 Console.WriteLine("StoreInitData exception:{0}", e.Message);
-                mlandsWrapper.AppGlobalError = ErrorCodes.GeneralStoreDataException;
+                seltaRenSingleton.AppGlobalError = ErrorCodes.GeneralStoreDataException;
             }
             return retStat;
         }

@@ -11,11 +11,11 @@ namespace Torritix.SeltaRen.Core.MMMLib
     public class PasscodeHasher
     {
         protected string filename = "BinaryBlob.bin";
-        static int SHA1ByteLength;
+        static int SHA256ByteLength;
 
         static PasscodeHasher()
         {
-            SHA1ByteLength = 32; // the length of a SHA256-hashed passcode.
+            SHA256ByteLength = 32; // the length of a SHA256-hashed passcode.
         }
 
         public PasscodeHasher()
@@ -85,20 +85,20 @@ namespace Torritix.SeltaRen.Core.MMMLib
         // perform a SHA256 hash on the DDP App Pin, no Salt.
         protected byte[] GeneratePinHash(byte[] DDPAppPin)
         {
-            SHA256Managed SHA1Handler = new SHA256Managed();
-            byte[] SaltyPinDataHash = SHA1Handler.ComputeHash(DDPAppPin, 0, DDPAppPin.Length);
-            return SaltyPinDataHash;
+            SHA256Managed SHA256Handler = new SHA256Managed();
+            byte[] PinDataHash = SHA256Handler.ComputeHash(DDPAppPin, 0, DDPAppPin.Length);
+            return PinDataHash;
         }
 
         // First we read data from the application secure memory (BinaryBlob.bin)
         protected byte[] RetrieveAppPinHash()
         {
-            byte[] ReadPinDataHash = new byte[SHA1ByteLength];
+            byte[] ReadPinDataHash = new byte[SHA256ByteLength];
             string folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             string filePath = Path.Combine(folder, filename);
             FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
-            fs.Read(ReadPinDataHash, 0, SHA1ByteLength);
+            fs.Read(ReadPinDataHash, 0, SHA256ByteLength);
             br.Close();
             fs.Close();
 

@@ -84,7 +84,7 @@ namespace Torritix.Client.SecurityTools.OTP
             // the final blob is CRC'd for validation
 
             byte[] encryptedBytes;
-            MemoryStream memStream = new MemoryStream((int)_sizeOfDataBlob);
+            MemoryStream memStream = new MemoryStream(_sizeOfDataBlob);
 
             memStream.Write(fullSeed, 0, _sizeOfLongSeed);
             memStream.Write(initialCounter, 0, 2);

@@ -124,9 +124,9 @@ namespace Torritix.Client.SecurityTools.OTP
 
             // generate data blob
 
-            MemoryStream memStream = new MemoryStream((int)_sizeOfDataBlob);
+            MemoryStream memStream = new MemoryStream(_sizeOfDataBlob);
 
-            memStream.Write(shortSeed, 0, (int)_sizeOfShortSeed);
+            memStream.Write(shortSeed, 0, _sizeOfShortSeed);
             memStream.Write(initialCounter, 0, 2);
             memStream.WriteByte(step[0]);
             memStream.WriteByte((byte)policyFlags);

@@ -78,7 +78,7 @@ namespace Torritix.Client.SecurityTools.OTP
             }
 
             byte[] checkedPhoneSecretBlob = new byte[_sizeOfCheckedPhoneSecret];
-            Array.Copy(phoneSecretBlob, 0, checkedPhoneSecretBlob, 0, 2);
+            Array.Copy(phoneSecretBlob, 0, checkedPhoneSecretBlob, 0, _sizeOfRandomCharData);
             checkedPhoneSecretBlob[2] = Crc8.ComputeChecksum(phoneSecretBlob);
 
             PhoneSecret = phoneSecretBase32.Encode(checkedPhoneSecretBlob);
@@ -96,7 +96,7 @@ namespace Torritix.Client.SecurityTools.OTP
             byte[] phoneSecretBlob = this.phoneSecretBase32.Decode(this.PhoneSecret);
 
             byte crc = phoneSecretBlob[2];
-            Array.Resize(ref phoneSecretBlob, 2);
+            Array.Resize(ref phoneSecretBlob, _sizeOfRandomCharData);
             byte computedCrc = Crc8.ComputeChecksum(phoneSecretBlob);
 
             bool validated = crc == computedCrc;
@@ -111,7 +111,7 @@ namespace Torritix.Client.SecurityTools.OTP
         private void DecodePhoneSecret()
         {
             byte[] phoneSecretBlob = this.phoneSecretBase32.Decode(this.PhoneSecret);
-            NFCCapability = ((phoneSecretBlob[0] & OTPPhoneSecret.NFCTypeMask) == 0x80);
+            NFCCapability = ((phoneSecretBlob[0] & OTPPhoneSecret.NFCTypeMask) == OTPPhoneSecret.NFCTypeMask);
 
             Array.Clear(phoneSecretBlob, 0, phoneSecretBlob.Length);
         }

@@ -164,7 +164,7 @@ namespace Torritix.Client.SecurityTools.OTP
             byte[] finalBlob = pairingCodeBase32.Decode(PairingCode);
 
             // Check pairing code type.
-            if ((finalBlob[0] & _pairingCodeTypeMask) != 0x80)
+            if ((finalBlob[0] & _pairingCodeTypeMask) != _pairingCodeTypeMask)
             {
                 throw new PairingCodeTypeMismatchException(
                     string.Format("Pairing code type mismatch. Expected: 0x80, received: 0x{0}.",

@@ -1,10 +1,11 @@
 using System;
+using Torritix.Client.SecurityTools.OTP;
 
 namespace Torritix.SeltaRen.Core.OTP
 {
     public class HOTP : OTP
     {
-        public HOTP(byte[] buffer20) : base(buffer20, 10, HashAlgorithm.SHA1) { }
+        public HOTP(byte[] buffer20) : base(buffer20, (int)OTPLengths.TenDigits, HashAlgorithm.SHA1) { }
 
         public int at(int count)
         {

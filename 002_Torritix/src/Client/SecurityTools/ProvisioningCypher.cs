@@ -82,7 +82,7 @@ namespace Torritix.Client.SecurityTools
         }
 
         /// <summary>
-        /// A static method to encrypt using AEC
+        /// A static method to encrypt using AES
         /// </summary>
         /// <param name="input">the array of bytes to encrypt</param>
         /// <param name="key">the key to use for the encryption process</param>
@@ -126,7 +126,7 @@ namespace Torritix.Client.SecurityTools
 
 
         /// <summary>
-        /// A static method to decrypt using AEC
+        /// A static method to decrypt using AES
         /// </summary>
         /// <param name="cipherText">the array of bytes to encrypt</param>
         /// <param name="key">the key to use for the encryption process</param>

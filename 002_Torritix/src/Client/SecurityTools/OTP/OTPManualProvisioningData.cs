@@ -124,9 +124,9 @@ namespace Torritix.Client.SecurityTools.OTP
 
             // generate data blob
 
-            MemoryStream memStream = new MemoryStream((int)_sizeOfDataBlob);
+            MemoryStream memStream = new MemoryStream(_sizeOfDataBlob);
 
-            memStream.Write(shortSeed, 0, (int)_sizeOfShortSeed);
+            memStream.Write(shortSeed, 0, _sizeOfShortSeed);
             memStream.Write(initialCounter, 0, 2);
             memStream.WriteByte(step[0]);
             memStream.WriteByte((byte)policyFlags);
@@ -164,7 +164,7 @@ namespace Torritix.Client.SecurityTools.OTP
             byte[] finalBlob = pairingCodeBase32.Decode(PairingCode);
 
             // Check pairing code type.
-            if ((finalBlob[0] & _pairingCodeTypeMask) != 0x80)
+            if ((finalBlob[0] & _pairingCodeTypeMask) != _pairingCodeTypeMask)
             {
                 throw new PairingCodeTypeMismatchException(
                     string.Format("Pairing code type mismatch. Expected: 0x80, received: 0x{0}.",

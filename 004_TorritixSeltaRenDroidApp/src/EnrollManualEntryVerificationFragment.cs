@@ -70,7 +70,7 @@ namespace Torritix.SeltaRen.DroidApp
 			// in NewEnrollPc.
 			enrollActivity.SetBlockingBackButton();
 
-			// here is where we connect desktop and mobile - Part 5  : Enroll side complete
+			// here is where we connect desktop and mobile
 			enrollManualEntryPCButton.Click += (sender, e) =>
 			{
 				ShowDialog();

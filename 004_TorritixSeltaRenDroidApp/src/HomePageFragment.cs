@@ -103,7 +103,7 @@ namespace Torritix.SeltaRen.DroidApp
 			OtpInfoText.Typeface = museofont;
 			refreshOTPBtn.SetTypeface (museofont, TypefaceStyle.Normal);
 
-			// HA901 - Need to check security locker
+			// Need to check security locker
 			SecResultCode sec = default (SecResultCode);
 
 			// A PIN challenge opens PIN entry, "fromref" 2, and skips loading. An error case
@@ -170,7 +170,7 @@ namespace Torritix.SeltaRen.DroidApp
 		//Lifecycle Methods  
 		public override void OnPause ()
 		{
-			// 2794-1  Code analysis reported possible memory leak
+			// Code analysis reported possible memory leak
 			base.OnPause ();
 
 			// Stops any running cooldown on pause; since the button is enabled again below,

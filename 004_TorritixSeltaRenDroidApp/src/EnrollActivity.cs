@@ -9,6 +9,7 @@ using Android.Content.PM;
 using Torritix.SeltaRen.SecureDatabase;
 using Torritix.SeltaRen.Core.MMMLib;
 using Torritix.SeltaRen.DBKeyProtection;
+using Torritix.SeltaRen.PortableLib;
 
 namespace Torritix.SeltaRen.DroidApp
 {
@@ -60,8 +61,8 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Intent newview = new Intent(this, typeof(PINEntryActivity));
-                // "fromref" 1 tells PINEntryActivity that the request came from enrollment.
-                newview.PutExtra("fromref", 1);
+                // "fromref" EnrollActivityRef tells PINEntryActivity that the request came from enrollment.
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.EnrollActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
                 // Nothing else runs after a timeout, so the enrollment UI is not refreshed while
@@ -77,7 +78,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Intent newview = new Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 1);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.EnrollActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
             }

@@ -106,12 +106,12 @@ namespace Torritix.SeltaRen.DroidApp
 			// Need to check security locker
 			SecResultCode sec = default (SecResultCode);
 
-			// A PIN challenge opens PIN entry, "fromref" 2, and skips loading. An error case
-			// shows an error and returns early, so the button setup below is skipped.
+			// A PIN challenge opens PIN entry, "fromref" HomeScreenActivityRef, and skips loading. An
+			// error case shows an error and returns early, so the button setup below is skipped.
 			bool res = SecureKpAccess.IsDBAccessPossibleNormalOp (out sec);
 			if (!res && sec == SecResultCode.AUTH_REQUIRED) {
 				var intent = new Intent (Activity, typeof(PINEntryActivity));
-				intent.PutExtra ("fromref", 2);
+				intent.PutExtra ("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult (intent, 0);
 			} else if (sec == SecResultCode.SEC_ERROR_CASE) {
 				ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;

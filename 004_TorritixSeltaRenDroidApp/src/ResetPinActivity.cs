@@ -218,7 +218,7 @@ namespace Torritix.SeltaRen.DroidApp
 			if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
 			{
 				Intent nextPage = new Intent(this, typeof(PINEntryActivity));
-				nextPage.PutExtra("fromref", 2);
+				nextPage.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult(nextPage, 0);
 				EnablePINentry();
 			}
@@ -285,7 +285,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 				return;
@@ -298,7 +298,7 @@ namespace Torritix.SeltaRen.DroidApp
 			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult(pinIntend, 0);
 			}
 			else if (resultCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -321,7 +321,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 			}

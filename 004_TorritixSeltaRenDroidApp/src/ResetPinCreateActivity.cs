@@ -265,7 +265,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 				return;
@@ -276,7 +276,7 @@ namespace Torritix.SeltaRen.DroidApp
 			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult(pinIntend, 0);
 			}
 			else if (resultCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -297,7 +297,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 			}

@@ -81,8 +81,8 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                // "fromref" 2 marks the information screens as the caller of PIN entry.
-                newview.PutExtra("fromref", 2);
+                // "fromref" HomeScreenActivityRef marks the information screens as the caller of PIN entry.
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
                 // Returns so that the database check below is not run after logging out.
@@ -96,7 +96,7 @@ namespace Torritix.SeltaRen.DroidApp
             if ((ret == false) && (err == SecureKpAccess.SecResultCode.AUTH_REQUIRED))
             {
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 2);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 StartActivityForResult(newview, 0);
             }
             else if (err == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -118,7 +118,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 2);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
             }

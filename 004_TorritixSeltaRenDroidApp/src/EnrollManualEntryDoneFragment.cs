@@ -249,7 +249,7 @@ namespace Torritix.SeltaRen.DroidApp
             intent.PutExtra("pcname", pcName);
 
             // Enter the appropriate product state to start the app on.
-            intent.PutExtra("nextstate", 4);
+            intent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 
             StartActivity(intent);
         }

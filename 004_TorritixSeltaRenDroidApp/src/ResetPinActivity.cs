@@ -269,7 +269,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Intent homeIntent = new Intent();
             homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-            homeIntent.PutExtra("nextstate", 4);
+            homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
             StartActivity(homeIntent);
         }
 
@@ -339,11 +339,11 @@ namespace Torritix.SeltaRen.DroidApp
 		protected override void OnActivityResult(int requestCode, Result resultCode, Intent? data)
 		{
 			// Whatever comes back from PIN entry, the user always goes to the home screen with
-			// state 4, whatever the request or result code.
+			// HomeScreenState, whatever the request or result code.
 			base.OnActivityResult(requestCode, resultCode, data);
 			Intent homeIntent = new Intent();
 			homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-			homeIntent.PutExtra("nextstate", 4);
+			homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 			StartActivity(homeIntent);
 		}
         #endregion

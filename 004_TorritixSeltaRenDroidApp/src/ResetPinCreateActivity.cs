@@ -97,7 +97,7 @@ namespace Torritix.SeltaRen.DroidApp
 				{
 					Intent homeIntent = new Intent();
 					homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-					homeIntent.PutExtra("nextstate", 4);
+					homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 					StartActivity(homeIntent);
 				}
 			};
@@ -249,7 +249,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Intent homeIntent = new Intent();
             homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-            homeIntent.PutExtra("nextstate", 4);
+            homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
             StartActivity(homeIntent);
         }
 
@@ -315,11 +315,11 @@ namespace Torritix.SeltaRen.DroidApp
 		/// <param name="data">data</param>
 		protected override void OnActivityResult(int requestCode, Result resultCode, Intent? data)
 		{
-			// Whatever comes back from PIN entry, the user always goes home with state 4.
+			// Whatever comes back from PIN entry, the user always goes home with HomeScreenState.
 			base.OnActivityResult(requestCode, resultCode, data);
 			Intent homeIntent = new Intent();
 			homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-			homeIntent.PutExtra("nextstate", 4);
+			homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 			StartActivity(homeIntent);
 		}
 

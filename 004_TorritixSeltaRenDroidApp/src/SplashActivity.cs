@@ -10,6 +10,7 @@ using Android.Text.Method;
 using Android.Widget;
 
 using Torritix.SeltaRen.Core.MMMLib;
+using Torritix.SeltaRen.PortableLib;
 
 namespace Torritix.SeltaRen.DroidApp
 {
@@ -211,23 +212,23 @@ namespace Torritix.SeltaRen.DroidApp
         }
 
         /// <summary>
-        /// Opens the home screen in state 3 with the page it came from. The reverse flag is reset
-        /// so a later carousel starts forward again.
+        /// Opens the home screen in CreatePinState with the page it came from. The reverse flag is
+        /// reset so a later carousel starts forward again.
         /// </summary>
         public void StartNext(int position)
         {
             Intent i = new Intent();
             i.SetClass(Activity, typeof(HomeScreenWithMenuActivity));
             i.PutExtra("position", position);
-            i.PutExtra("nextstate", 3);
+            i.PutExtra("nextstate", (int)AppState.CreatePinState);
             StartActivity(i);
             goReverse = false;
         }
     }
 
     /// <summary>
-    /// Launcher entry point: state 2 for a first run, 4 otherwise, passed to the home screen as
-    /// "nextstate".
+    /// Launcher entry point: WalkThruState for a first run, HomeScreenState otherwise, passed to
+    /// the home screen as "nextstate".
     /// </summary>
     [Activity(Theme = "@style/Theme.Splash", MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait)]
     public class SplashActivity : Activity
@@ -246,11 +247,11 @@ namespace Torritix.SeltaRen.DroidApp
             Intent intent = new Intent();
             if (pdi.IsAppFirstTime())
             {
-                intent.PutExtra("nextstate", 2);
+                intent.PutExtra("nextstate", (int)AppState.WalkThruState);
             }
             else
             {
-                intent.PutExtra("nextstate", 4);
+                intent.PutExtra("nextstate", (int)AppState.HomeScreenState);
             }
 
             // Enter the appropriate product state to start the app on.

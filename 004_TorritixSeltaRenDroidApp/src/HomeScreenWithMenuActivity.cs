@@ -151,14 +151,14 @@ namespace Torritix.SeltaRen.DroidApp
                         {
                             ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbkeySwitcherror;
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                            DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                            DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                             DdpErrorHandler.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
                         }
                         else if (smCode == SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR)
                         {
                             ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                            DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                            DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                             // A keystore that needs a reset cannot be used, so this dialog must
                             // not be dismissed without the user acting on it.
                             DdpErrorHandler.Cancelable = false;
@@ -208,7 +208,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                 DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                 return;
             }
@@ -222,7 +222,7 @@ namespace Torritix.SeltaRen.DroidApp
                 if (!bRet)
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                     DdpErrorHandler.Show(transaction, "DB CheckCurrentDBversion API Error");
                 }
                 else
@@ -266,7 +266,7 @@ namespace Torritix.SeltaRen.DroidApp
             if (!bRet)
             {
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.ErrorWarning);
+                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
                 DdpErrorHandler.Show(transaction, "DB RetrievePcCacheInfo Error");
             }
             else
@@ -308,7 +308,7 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                     DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                     menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow).ToString(), ActionType = DrawerMenuItem.MenuType.EnrollAction });
                     return;
@@ -320,7 +320,7 @@ namespace Torritix.SeltaRen.DroidApp
                 if (!bRet)
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                     DdpErrorHandler.Show(transaction, "DB RetriveAllPcFriendlyNames Error");
                 }
                 else if (retArray.Length > 0)
@@ -412,14 +412,14 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbkeySwitcherror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                     DdpErrorHandler.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
                 }
                 else if (!bRet && smCode == SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR)
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                     DdpErrorHandler.Cancelable = false;
                     DdpErrorHandler.Show(transaction, "SEC_MODE_SWITCH_KEYSTORE_ERROR");
                 }
@@ -477,7 +477,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 System.Console.WriteLine("HomeScreenActivity..OnStop section; StoreInitData Error");
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                 DdpErrorHandler.Show(transaction, "HomeScreenActivity..OnStop section; StoreInitData Error");
             }
         }
@@ -710,7 +710,7 @@ namespace Torritix.SeltaRen.DroidApp
                     else
                     {
                         FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                         DdpErrorHandler.Show(transaction, "HomeScreenWithMenuActivity activity RestoreDefaultsFn Error");
                     }
                 });
@@ -744,7 +744,7 @@ namespace Torritix.SeltaRen.DroidApp
                     if (!bRet) 
                     {
                         FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this);
+                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                         DdpErrorHandler.Show(transaction, "DB RetrievePCdata Error");
                     }
                     
@@ -766,7 +766,7 @@ namespace Torritix.SeltaRen.DroidApp
                             {
                                 ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.ErrorWarning);
+                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
                                 DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                                 return false;
                             }
@@ -788,7 +788,7 @@ namespace Torritix.SeltaRen.DroidApp
                             else
                             {
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, 0x00, this, DdpErrorType.ErrorWarning);
+                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
                                 DdpErrorHandler.Show(transaction, "DB UpdatePCdata API Error");
                             }
                         }
@@ -829,7 +829,7 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, 0x00, this);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, AppErrorState.Generic, this);
                     DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                     return;
                 }
@@ -844,7 +844,7 @@ namespace Torritix.SeltaRen.DroidApp
                 else
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, 0x00, this, DdpErrorType.ErrorWarning);
+                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
                     DdpErrorHandler.Show(transaction, "DB DeleteOneSecureRecord Error");
                 }                
             }

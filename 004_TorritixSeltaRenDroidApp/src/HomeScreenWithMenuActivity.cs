@@ -622,9 +622,9 @@ namespace Torritix.SeltaRen.DroidApp
         {
             Log.Debug(Tag, "onOptionItem {0} has been selected.", item.Order);
 
-            // 16908332 is the platform id of the action bar home/up button; it and id 0 are routed
-            // to the drawer toggle so the hamburger opens and closes the drawer.
-            if (item.ItemId == 16908332 || item.ItemId == 0)
+            // Android.Resource.Id.Home is the platform id of the action bar home/up button; it and
+            // id 0 are routed to the drawer toggle so the hamburger opens and closes the drawer.
+            if (item.ItemId == Android.Resource.Id.Home || item.ItemId == 0)
             {
                 if (drawerToggle.OnOptionsItemSelected(item))
                 {

@@ -102,7 +102,7 @@ namespace Torritix.SeltaRen.DroidApp
                         {
                             // The keyboard is hidden before Dismiss so it does not stay up over
                             // the home screen.
-                            InputMethodManager inputManager = parentref.GetSystemService("input_method") as InputMethodManager;
+                            InputMethodManager inputManager = parentref.GetSystemService(Context.InputMethodService) as InputMethodManager;
                             if (inputManager != null)
                                 inputManager.HideSoftInputFromWindow(computerName.WindowToken, 0);
                             Dismiss();

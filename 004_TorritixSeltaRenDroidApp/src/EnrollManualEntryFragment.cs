@@ -283,7 +283,7 @@ namespace Torritix.SeltaRen.DroidApp
 				string inputTxt = et.Text;
 				// Each box holds four characters. Filling a box moves focus to the next one;
 				// filling the last box activates the pair button and moves focus onto it.
-				if (4 == inputTxt.Length)
+				if (SeltaRenSingleton.Instance.pairingCodeGroupedSize == inputTxt.Length)
 				{
 					switch (et.Id)
 					{
@@ -420,7 +420,7 @@ namespace Torritix.SeltaRen.DroidApp
 										}
 								}
 							}
-							else if (4 > inputTxt.Length)
+							else if (SeltaRenSingleton.Instance.pairingCodeGroupedSize > inputTxt.Length)
 							{
 								switch (et.Id)
 								{

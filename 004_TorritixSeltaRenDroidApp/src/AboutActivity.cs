@@ -46,8 +46,8 @@ namespace Torritix.SeltaRen.DroidApp
             TextView BldRevName = FindViewById<TextView>(Resource.Id.BldRevName);
             TextView AppVerBD = FindViewById<TextView>(Resource.Id.VersionString);
 
-            BldRevName.Text = Resources.GetString(Resource.String.ScreenAboutTitle).ToString() + " | "
-                + Resources.GetString(Resource.String.DDetailsBldRevname).ToString();
+            BldRevName.Text = Resources.GetString(Resource.String.ScreenAboutTitle) + " | "
+                + Resources.GetString(Resource.String.DDetailsBldRevname);
 
             Typeface font = Typeface.CreateFromAsset(Assets, "MuseoSansForTorritix-300.otf");
             BldRevName.Typeface = font;
@@ -55,8 +55,8 @@ namespace Torritix.SeltaRen.DroidApp
             TermsTV.Typeface = font;
             LegalTV.Typeface = font;
 
-            string AppVerCode = Resources.GetString(Resource.String.VersionCode).ToString();
-            string CopyrightMsg = Resources.GetString(Resource.String.AboutDDPCopyrightMessage).ToString();
+            string AppVerCode = Resources.GetString(Resource.String.VersionCode);
+            string CopyrightMsg = Resources.GetString(Resource.String.AboutDDPCopyrightMessage);
             string[] VerParts = pkgInfo.VersionName.Split(new char[] { '.' });
             string AppVerName = VerParts[0]+"."+VerParts[1]+"."+VerParts[2];
             AppVerBD.Text = AppVerCode + " " + AppVerName;

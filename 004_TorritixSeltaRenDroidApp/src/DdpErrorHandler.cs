@@ -93,7 +93,7 @@ namespace Torritix.SeltaRen.DroidApp
                 // The dialog is shown here because GetButton returns a button only after the
                 // dialog has been shown; recolouring before that point would fail.
                 adialog.Show();
-                ((TextView)((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive)).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
+                ((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
             }
             else if (ErrorType == DdpErrorType.ErrorFatal)
             {
@@ -153,7 +153,7 @@ namespace Torritix.SeltaRen.DroidApp
                     .SetTitle(title);
                 adialog = builder.Create();
                 adialog.Show();
-                ((TextView)((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive)).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
+                ((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
             }
             // Some branches have already shown the dialog before it is returned.
             return adialog;

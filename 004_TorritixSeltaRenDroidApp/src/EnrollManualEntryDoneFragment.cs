@@ -133,7 +133,7 @@ namespace Torritix.SeltaRen.DroidApp
         /// </summary>
         public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            base.OnActivityResult(requestCode, (Result)resultCode, data);
+            base.OnActivityResult(requestCode, resultCode, data);
 
             if (resultCode == Result.Ok)
             {
@@ -222,7 +222,7 @@ namespace Torritix.SeltaRen.DroidApp
             // used by another PC.
             if (!(pcName.Equals(PcInfo.PCfriendlyName)) && !ddpmsInstance.IsPcNameAvailable(pcName))
             {
-                Toast.MakeText(Activity, Resources.GetString(Resource.String.pcNameConflictsMssg).ToString(), ToastLength.Long).Show();
+                Toast.MakeText(Activity, Resources.GetString(Resource.String.pcNameConflictsMssg), ToastLength.Long).Show();
                 pcNameET.Text = PcInfo.PCfriendlyName; // revert back 
                 return;
             }
@@ -237,7 +237,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // If the update fails, the home screen is given the default title instead of the
                 // typed name. The home screen still opens after the warning.
-                pcName = Resources.GetString(Resource.String.enroll_buffer_pcName_title).ToString();
+                pcName = Resources.GetString(Resource.String.enroll_buffer_pcName_title);
                 Android.App.FragmentTransaction ft = FragmentManager.BeginTransaction();
                 DdpErrorHandler eh = new DdpErrorHandler(Resource.String.global_error_dialog_title, 
                     AppErrorState.EnrollPCname,Activity, DdpErrorType.ErrorWarning);

@@ -116,7 +116,7 @@ namespace Torritix.SeltaRen.DroidApp
 		/// </summary>
 		public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
 		{
-			base.OnActivityResult(requestCode, (Result)resultCode, data);
+			base.OnActivityResult(requestCode, resultCode, data);
 			if (resultCode == Result.Ok)
 			{
 				//the user has provided the DB PIN

@@ -233,12 +233,12 @@ namespace Torritix.SeltaRen.DroidApp
 				}
 
 			} catch (PhoneSecretException) {
-				Nav2Verify (Resources.GetString (Resource.String.errInvQrCode).ToString (), QrCodeHandler.Msg.ShowScanErrorDlg, fm);
+				Nav2Verify (Resources.GetString (Resource.String.errInvQrCode), QrCodeHandler.Msg.ShowScanErrorDlg, fm);
 			} catch (BaseProvisioningException) {
 				scanner.Cancel ();   // closes webcam view to display DP/EP Mobile App
-				Nav2Verify (Resources.GetString (Resource.String.errInvQrCode).ToString (), QrCodeHandler.Msg.ShowScanErrorDlg, fm);
+				Nav2Verify (Resources.GetString (Resource.String.errInvQrCode), QrCodeHandler.Msg.ShowScanErrorDlg, fm);
 			} catch (System.Exception) {
-				Nav2Verify (Resources.GetString (Resource.String.errInvQrCode).ToString (), QrCodeHandler.Msg.ShowScanErrorDlg, fm);
+				Nav2Verify (Resources.GetString (Resource.String.errInvQrCode), QrCodeHandler.Msg.ShowScanErrorDlg, fm);
 			}
 		}
 
@@ -262,7 +262,7 @@ namespace Torritix.SeltaRen.DroidApp
 				Log.Debug ("EnrollPgFragment", "{0} is caught.", new object [] { e });
 				ddpmsInstance.AppGlobalError = ErrorCodes.EnrollQRException;
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				var newFragment = new DdpErrorHandler ((int)Resource.String.errEnrlmt, AppErrorState.Generic, Activity);
+				var newFragment = new DdpErrorHandler (Resource.String.errEnrlmt, AppErrorState.Generic, Activity);
 				newFragment.Show (transaction, "Enrollment with QR Scan Error");
 			}
 		}

@@ -116,7 +116,7 @@ namespace Torritix.SeltaRen.DroidApp
 			} else if (sec == SecResultCode.SEC_ERROR_CASE) {
 				ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity);
+				var newFragment = new DdpErrorHandler (Resource.String.errProcess, AppErrorState.Generic, Activity);
 				newFragment.Show (transaction, "SecResultCode.SEC_ERROR_CASE Error");
 				return view;
 			} else { //Response: good.
@@ -124,7 +124,7 @@ namespace Torritix.SeltaRen.DroidApp
 				res = SecureDatabaseAccess.RetrievePCdata (CurrentIndex, out PcInfo);
 				if (!res) {
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity);
+					var newFragment = new DdpErrorHandler (Resource.String.errProcess, AppErrorState.Generic, Activity);
 					newFragment.Show (transaction, "DB RetrievePCdata Error");
 				} else {
 					// Setup visuals for user
@@ -215,9 +215,9 @@ namespace Torritix.SeltaRen.DroidApp
 
 				if (!success) {
 					refreshOTPBtn.SetTextSize (ComplexUnitType.Sp, 16);
-					refreshOTPBtn.SetText (Resources.GetString (Resource.String.errNoToken).ToString (), TextView.BufferType.Normal);
+					refreshOTPBtn.SetText (Resources.GetString (Resource.String.errNoToken), TextView.BufferType.Normal);
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity, DdpErrorType.ErrorWarning);
+					var newFragment = new DdpErrorHandler (Resource.String.errProcess, AppErrorState.Generic, Activity, DdpErrorType.ErrorWarning);
 					newFragment.Show (transaction, "DB ProcessOTPdata Error");
 				} else {
 					HOTP hotp = new HOTP (results.OtpSeedArray);

@@ -244,7 +244,7 @@ namespace Torritix.SeltaRen.DroidApp
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
             base.OnActivityResult(requestCode, resultCode, data);
-            if (resultCode == (Result)Result.Ok)
+            if (resultCode == Result.Ok)
             {
                 Log.Debug(Tag, "test message OnActivityResult in enrolldone frag");
                 ShowHomeScreenStateFn();
@@ -310,7 +310,7 @@ namespace Torritix.SeltaRen.DroidApp
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
                     DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                     DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
-                    menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow).ToString(), ActionType = DrawerMenuItem.MenuType.EnrollAction });
+                    menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow), ActionType = DrawerMenuItem.MenuType.EnrollAction });
                     return;
                 }
 
@@ -340,7 +340,7 @@ namespace Torritix.SeltaRen.DroidApp
                     NoEnrollments = true;
                 }
             }
-            menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow).ToString(), ActionType = DrawerMenuItem.MenuType.EnrollAction });
+            menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow), ActionType = DrawerMenuItem.MenuType.EnrollAction });
         }
 
         public void RefreshDrawerMenu(bool reloadfragment)

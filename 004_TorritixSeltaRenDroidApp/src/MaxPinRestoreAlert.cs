@@ -48,7 +48,7 @@ namespace Torritix.SeltaRen.DroidApp
             // been shown, and the recolouring below needs it.
             dlg.Show();
 
-            TextView postBtn = (TextView)dlg.GetButton((int)DialogButtonType.Positive);
+            TextView postBtn = dlg.GetButton((int)DialogButtonType.Positive);
             postBtn.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.torritix_blue));
 
             return dlg;

@@ -48,7 +48,7 @@ namespace Torritix.SeltaRen.DroidApp
             myNoEnrollments.Typeface = custom_font;
             myTryAgain.SetTypeface(custom_font, TypefaceStyle.Normal);
             // Message and prompt are joined with a blank line between them.
-            myNoEnrollments.Text = Resources.GetString(Resource.String.noEnroll).ToString() + "\n\n" + Resources.GetString(Resource.String.enrollPromptTrailer).ToString();
+            myNoEnrollments.Text = Resources.GetString(Resource.String.noEnroll) + "\n\n" + Resources.GetString(Resource.String.enrollPromptTrailer);
             
 
             myTryAgain.Click += delegate(System.Object sender, System.EventArgs e)

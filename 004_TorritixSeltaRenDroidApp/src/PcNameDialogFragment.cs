@@ -80,7 +80,7 @@ namespace Torritix.SeltaRen.DroidApp
             // here and not in OnCreateDialog; the click is hooked on the first start only.
             if (mDialog != null && okayButton == null)
             {
-                okayButton = (Button)mDialog.GetButton((int)DialogButtonType.Positive);
+                okayButton = mDialog.GetButton((int)DialogButtonType.Positive);
                 okayButton.Click += delegate(object sender, EventArgs e)
                 {
                     // A blank or whitespace-only name is ignored without any message, and the

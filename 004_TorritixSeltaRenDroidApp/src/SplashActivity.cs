@@ -83,7 +83,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if (goReverse)
                 {
-                    welcomenextbtn.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    welcomenextbtn.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 welcomenextbtn.Click += delegate
@@ -109,7 +109,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if(goReverse)
                 {
-                    splashnextbtn.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    splashnextbtn.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 splashnextbtn.Click += delegate
@@ -137,7 +137,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if (goReverse)
                 {
-                    manageDevBtn.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    manageDevBtn.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 manageDevBtn.Click += delegate
@@ -163,7 +163,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if (goReverse)
                 {
-                    CYDNextBut.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    CYDNextBut.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 CYDNextBut.Click += delegate
@@ -188,7 +188,7 @@ namespace Torritix.SeltaRen.DroidApp
                 congoMssg.MovementMethod = new ScrollingMovementMethod();
                 congoMssg.Typeface = tf;
 
-                congoMssg.Text = ((Resources.GetString(Resource.String.congratulation_msg)).ToString() + "\n\n" + Convert.ToString(Resources.GetString(Resource.String.enroll_done_text)));
+                congoMssg.Text = Resources.GetString(Resource.String.congratulation_msg) + "\n\n" + Resources.GetString(Resource.String.enroll_done_text);
                 doneEBut.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
                 EDPage.Typeface = tf;
 

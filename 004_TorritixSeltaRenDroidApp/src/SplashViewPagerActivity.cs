@@ -62,7 +62,7 @@ namespace Torritix.SeltaRen.DroidApp
             this.SetContentView(Resource.Layout.splash_viewpager);
 
             pageAdapter = new SplashFragmentAdapter(SupportFragmentManager);
-            pager = (ViewPager)FindViewById<ViewPager>(Resource.Id.splash_view_pager);
+            pager = FindViewById<ViewPager>(Resource.Id.splash_view_pager);
             pager.Adapter = pageAdapter;
             
             pager.AddOnPageChangeListener(new ViewPageListenerForUpdate(pageAdapter));

@@ -87,7 +87,7 @@ namespace Torritix.SeltaRen.DroidApp
                 builder = new AlertDialog.Builder(ParentRef)
                     .SetIcon(Resource.Drawable.ExclamationMarkIcon)
                     .SetMessage(errmsg)
-                    .SetPositiveButton(Resource.String.RetryMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs args) => { DoPositiveClick(); }))
+                    .SetPositiveButton(Resource.String.RetryMsg, (sender, args) => { DoPositiveClick(); })
                     .SetTitle(title);
                 adialog = builder.Create();
                 // The dialog is shown here because GetButton returns a button only after the
@@ -129,7 +129,7 @@ namespace Torritix.SeltaRen.DroidApp
                 builder = new AlertDialog.Builder(ParentRef)
                     .SetIcon(Resource.Drawable.ExclamationMarkIcon1)
                     .SetMessage(errmsg)
-                    .SetPositiveButton(Resource.String.OKMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs args) => { DoNothingClick(); }))
+                    .SetPositiveButton(Resource.String.OKMsg, (sender, args) => { DoNothingClick(); })
                     .SetTitle(title);
                 adialog = builder.Create();
             }
@@ -148,8 +148,8 @@ namespace Torritix.SeltaRen.DroidApp
                 builder = new AlertDialog.Builder(ParentRef)
                     .SetIcon(Resource.Drawable.ExclamationMarkIcon)
                     .SetMessage(errmsg)
-                    .SetNegativeButton(Resource.String.OKMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs e) => { DoNegativeClick(); }))
-                    .SetPositiveButton(Resource.String.RetryMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs args) => { DoPositiveClick(); }))
+                    .SetNegativeButton(Resource.String.OKMsg, (sender, e) => { DoNegativeClick(); })
+                    .SetPositiveButton(Resource.String.RetryMsg, (sender, args) => { DoPositiveClick(); })
                     .SetTitle(title);
                 adialog = builder.Create();
                 adialog.Show();

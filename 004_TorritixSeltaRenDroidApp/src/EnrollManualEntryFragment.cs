@@ -366,7 +366,7 @@ namespace Torritix.SeltaRen.DroidApp
 				if ((keyCode == Keycode.Del) || (keyCode == Keycode.Enter))
 				{
 					ret = true;
-					if (true == (e.Action == KeyEventActions.Down))
+					if (e.Action == KeyEventActions.Down)
 					{
 						if (keyCode == Keycode.Del)
 						{

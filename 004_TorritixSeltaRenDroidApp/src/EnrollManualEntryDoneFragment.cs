@@ -72,8 +72,6 @@ namespace Torritix.SeltaRen.DroidApp
             pcEnrollInfo.Typeface = tf;
             enrollDoneButton.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
 
-            EnrollActivity activity = (EnrollActivity)Activity;
-
             // A PC being re-enrolled keeps its name. Otherwise the default name ends with PcIndex
             // - 1: with PcIndex 3 the suffix is 2.
             if (EnrollActivity.ReEnrollPc != null)

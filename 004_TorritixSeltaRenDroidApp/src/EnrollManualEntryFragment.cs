@@ -192,11 +192,10 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				try
 				{ 
-					IPhoneSecret phoneSecret = null;
 					// The phone secret from MobileCode is needed to decode the manual-entry
 					// provisioning data. A bad code throws, and the catch blocks turn that into
 					// the enrollment error alert.
-					phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, ddpmsInstance.MobileCode);
+					IPhoneSecret phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, ddpmsInstance.MobileCode);
 					// The provisioning data is disposed when this block ends, so every value
 					// needed later is copied into NewEnrollPc first.
 					using (IProvisioningData cData = ProvisioningDataFactory.DecodeProvisioningData(ProvisioningType.ManualProvisioning, phoneSecret, allInputs))

@@ -86,7 +86,6 @@ namespace Torritix.SeltaRen.DroidApp
 
 		private string GenerateVerificationCode()
 		{
-			SeltaRenSingleton ddpmsInstance = SeltaRenSingleton.Instance;
 			// The HOTP value is taken at the current counter and cut with truncRight to OtpLen.
 			// The counter is then advanced by OtpStep, so the stored record starts past the value
 			// shown. For example, counter 10 with step 1 shows the code for 10 and stores 11.
@@ -269,7 +268,6 @@ namespace Torritix.SeltaRen.DroidApp
 			fragment.Arguments = args;
 
 			FragmentTransaction transaction = FragmentManager.BeginTransaction();
-			int bkStackCount = FragmentManager.BackStackEntryCount;
 			transaction.Replace(Android.Resource.Id.Content, fragment);
 			// Not added to the back stack: should not go back to verification
 			// Commit the transaction

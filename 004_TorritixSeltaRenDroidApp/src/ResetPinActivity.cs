@@ -134,7 +134,6 @@ namespace Torritix.SeltaRen.DroidApp
 					// The count goes up before authentication, so every non-empty submission
 					// counts toward the limit whether or not it passes.
 					pinAttempts++;
-					var dbKeyProt = SeltaRen.DBKeyProtection.DBKeyProtection.Instance();
 					if (dbKeyProt.IsAuthenticated())
 					{
 						dbKeyProt.Logout();

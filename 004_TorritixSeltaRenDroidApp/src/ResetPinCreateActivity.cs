@@ -144,7 +144,7 @@ namespace Torritix.SeltaRen.DroidApp
 		{
 			var Request = new ExtractedTextRequest();
 			var pin1Editable = new ExtractedText();
-			var pin2Editable = new ExtractedText(); ;
+			var pin2Editable = new ExtractedText();
 			if (etCreatePin.ExtractText(Request, pin1Editable) && etConfirmPin.ExtractText(Request, pin2Editable))
 			{
 				var pin1 = pin1Editable.Text.ToString();

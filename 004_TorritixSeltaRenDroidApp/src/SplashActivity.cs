@@ -63,8 +63,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
         {
-            int position = this.Arguments.GetInt("pos", 0);
-            position = this.FragPosition;
+            int position = this.FragPosition;
             Android.Views.View V = null;
 
             Typeface tf = Typeface.CreateFromAsset(Activity.Assets, "MuseoSansForTorritix-300.otf");

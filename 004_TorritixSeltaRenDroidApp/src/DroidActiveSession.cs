@@ -61,14 +61,14 @@ namespace Torritix.SeltaRen.DroidApp
         {
             if (AppLvlSecEnabled)
             {
-                long tempTime = JavaSystem.CurrentTimeMillis();
-                long elapsedWives = tempTime - LastInteractionTime;
+                long currentTime = JavaSystem.CurrentTimeMillis();
+                long elapsedTime = currentTime - LastInteractionTime;
                 if (LastInteractionTime == 0)
-                    elapsedWives = 0;
-                LastInteractionTime = tempTime;
-                if (elapsedWives < 0)
+                    elapsedTime = 0;
+                LastInteractionTime = currentTime;
+                if (elapsedTime < 0)
                     return false;
-                if ((InactiveTimeOut - elapsedWives) > 0)
+                if ((InactiveTimeOut - elapsedTime) > 0)
                     return true;
                 else
                     return false;

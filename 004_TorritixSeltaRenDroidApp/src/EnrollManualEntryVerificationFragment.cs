@@ -169,16 +169,16 @@ namespace Torritix.SeltaRen.DroidApp
 						EnrollActivity.NewEnrollPc.PCfriendlyName = EnrollActivity.ReEnrollPc;
 
 						// remove the older enrollment.
-						int iddpErrord = ddpmsInstance.GetRecordId(EnrollActivity.ReEnrollPc);
-						if (SecureDatabaseAccess.DeleteOneSecureRecord(iddpErrord))
+						int recordId = ddpmsInstance.GetRecordId(EnrollActivity.ReEnrollPc);
+						if (SecureDatabaseAccess.DeleteOneSecureRecord(recordId))
 						{
-							ddpmsInstance.RemoveRecord(iddpErrord);
+							ddpmsInstance.RemoveRecord(recordId);
 						}
 						else
 						{
-							FragmentTransaction t = FragmentManager.BeginTransaction();
+							FragmentTransaction transaction = FragmentManager.BeginTransaction();
 							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity, DdpErrorType.ErrorWarning);
-							errorDialog.Show(t, "Database Access Error");
+							errorDialog.Show(transaction, "Database Access Error");
 						}
 					}
 
@@ -198,9 +198,9 @@ namespace Torritix.SeltaRen.DroidApp
 					// Database enrolling here.
 					if (!SecureDatabaseAccess.EnrollNewPCdata(EnrollActivity.NewEnrollPc, ddpmsInstance.PcIndex))
 					{
-						FragmentTransaction t = FragmentManager.BeginTransaction();
+						FragmentTransaction transaction = FragmentManager.BeginTransaction();
 						var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity, DdpErrorType.ErrorWarning);
-						errorDialog.Show(t, "Enrollment New PC Error");
+						errorDialog.Show(transaction, "Enrollment New PC Error");
 					}
 					else
 					{
@@ -246,9 +246,9 @@ namespace Torritix.SeltaRen.DroidApp
 						}
 						else
 						{
-							FragmentTransaction t = FragmentManager.BeginTransaction();
+							FragmentTransaction transaction = FragmentManager.BeginTransaction();
 							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
-							errorDialog.Show(t, "Enrollment New PC StoreInitData Error");
+							errorDialog.Show(transaction, "Enrollment New PC StoreInitData Error");
 						}
 					}
 				}

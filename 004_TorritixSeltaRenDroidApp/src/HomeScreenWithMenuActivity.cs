@@ -151,18 +151,18 @@ namespace Torritix.SeltaRen.DroidApp
                         {
                             ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbkeySwitcherror;
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                            DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                            DdpErrorHandler.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
+                            DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                            errorDialog.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
                         }
                         else if (smCode == SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR)
                         {
                             ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                             FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                            DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                            DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
                             // A keystore that needs a reset cannot be used, so this dialog must
                             // not be dismissed without the user acting on it.
-                            DdpErrorHandler.Cancelable = false;
-                            DdpErrorHandler.Show(transaction, "SEC_MODE_SWITCH_KEYSTORE_ERROR");
+                            errorDialog.Cancelable = false;
+                            errorDialog.Show(transaction, "SEC_MODE_SWITCH_KEYSTORE_ERROR");
                         }
                         else
                         {
@@ -208,8 +208,8 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
+                DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                 return;
             }
 
@@ -222,8 +222,8 @@ namespace Torritix.SeltaRen.DroidApp
                 if (!bRet)
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                    DdpErrorHandler.Show(transaction, "DB CheckCurrentDBversion API Error");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                    errorDialog.Show(transaction, "DB CheckCurrentDBversion API Error");
                 }
                 else
                 {
@@ -266,8 +266,8 @@ namespace Torritix.SeltaRen.DroidApp
             if (!bRet)
             {
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
-                DdpErrorHandler.Show(transaction, "DB RetrievePcCacheInfo Error");
+                DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
+                errorDialog.Show(transaction, "DB RetrievePcCacheInfo Error");
             }
             else
             {
@@ -308,8 +308,8 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                    DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                    errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                     menuItems.Add(new DrawerMenuItem() { MenuAction = Resources.GetString(Resource.String.InitActionEnrollNow), ActionType = DrawerMenuItem.MenuType.EnrollAction });
                     return;
                 }
@@ -320,8 +320,8 @@ namespace Torritix.SeltaRen.DroidApp
                 if (!bRet)
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                    DdpErrorHandler.Show(transaction, "DB RetriveAllPcFriendlyNames Error");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                    errorDialog.Show(transaction, "DB RetriveAllPcFriendlyNames Error");
                 }
                 else if (retArray.Length > 0)
                 {
@@ -412,16 +412,16 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbkeySwitcherror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                    DdpErrorHandler.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                    errorDialog.Show(transaction, "IsAppPhoneSecSwitchRequired SEC_ERROR_CASE Error");
                 }
                 else if (!bRet && smCode == SecModeSwitchCode.SEC_MODE_SWITCH_KEYSTORE_ERROR)
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralAndroidErrKeyStoreIllegalState;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                    DdpErrorHandler.Cancelable = false;
-                    DdpErrorHandler.Show(transaction, "SEC_MODE_SWITCH_KEYSTORE_ERROR");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                    errorDialog.Cancelable = false;
+                    errorDialog.Show(transaction, "SEC_MODE_SWITCH_KEYSTORE_ERROR");
                 }
                 // Only bRet actually triggers PIN entry; the OOBE and app-security terms have
                 // no effect because the inner check requires bRet.
@@ -477,8 +477,8 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 System.Console.WriteLine("HomeScreenActivity..OnStop section; StoreInitData Error");
                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                DdpErrorHandler.Show(transaction, "HomeScreenActivity..OnStop section; StoreInitData Error");
+                DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                errorDialog.Show(transaction, "HomeScreenActivity..OnStop section; StoreInitData Error");
             }
         }
 
@@ -710,8 +710,8 @@ namespace Torritix.SeltaRen.DroidApp
                     else
                     {
                         FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                        DdpErrorHandler.Show(transaction, "HomeScreenWithMenuActivity activity RestoreDefaultsFn Error");
+                        DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                        errorDialog.Show(transaction, "HomeScreenWithMenuActivity activity RestoreDefaultsFn Error");
                     }
                 });
             })).Start();
@@ -744,8 +744,8 @@ namespace Torritix.SeltaRen.DroidApp
                     if (!bRet) 
                     {
                         FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                        DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
-                        DdpErrorHandler.Show(transaction, "DB RetrievePCdata Error");
+                        DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this);
+                        errorDialog.Show(transaction, "DB RetrievePCdata Error");
                     }
                     
                     else if (pcdata != null)
@@ -766,8 +766,8 @@ namespace Torritix.SeltaRen.DroidApp
                             {
                                 ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
-                                DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
+                                DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
+                                errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                                 return false;
                             }
                             if (SecureDatabaseAccess.UpdatePCdata(pcdata))
@@ -788,8 +788,8 @@ namespace Torritix.SeltaRen.DroidApp
                             else
                             {
                                 FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                                DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
-                                DdpErrorHandler.Show(transaction, "DB UpdatePCdata API Error");
+                                DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.app_name, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
+                                errorDialog.Show(transaction, "DB UpdatePCdata API Error");
                             }
                         }
                         newPCavailable = true;
@@ -829,8 +829,8 @@ namespace Torritix.SeltaRen.DroidApp
                 {
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, AppErrorState.Generic, this);
-                    DdpErrorHandler.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.deleting_pc, AppErrorState.Generic, this);
+                    errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                     return;
                 }
 
@@ -844,8 +844,8 @@ namespace Torritix.SeltaRen.DroidApp
                 else
                 {
                     FragmentTransaction transaction = FragmentManager.BeginTransaction();
-                    DdpErrorHandler DdpErrorHandler = new DdpErrorHandler(Resource.String.deleting_pc, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
-                    DdpErrorHandler.Show(transaction, "DB DeleteOneSecureRecord Error");
+                    DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.deleting_pc, AppErrorState.Generic, this, DdpErrorType.ErrorWarning);
+                    errorDialog.Show(transaction, "DB DeleteOneSecureRecord Error");
                 }                
             }
         }

@@ -351,8 +351,8 @@ namespace Torritix.SeltaRen.DroidApp
             // is refreshed.
             if (drawerList?.Adapter != null)
             {
-                DrawerMenuAdapter d = (DrawerMenuAdapter)drawerList.Adapter;
-                d.UpdateItems(menuItems);
+                DrawerMenuAdapter adapter = (DrawerMenuAdapter)drawerList.Adapter;
+                adapter.UpdateItems(menuItems);
 
                 if (reloadfragment)
                 {

@@ -124,14 +124,14 @@ namespace Torritix.SeltaRen.DroidApp
 				footer5.Typeface = museofont;
 
 				// String concatenation download token (pieces in different color)
-				string st1 = context.Resources.GetString (Resource.String.com_manualenroll);
+				string label = context.Resources.GetString (Resource.String.com_manualenroll);
 				// Two spaces separate the label and the code; the second colour span starts at
-				// st1.Length + 1, one space after the label, so it also covers the second space
+				// label.Length + 1, one space after the label, so it also covers the second space
 				// and the code.
-				var ss = new SpannableString (String.Concat (st1, "  ", ddpmsInstance.MobileCode));
-				ss.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpmdark_green)), 0, st1.Length, SpanTypes.ExclusiveExclusive);
-				ss.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpm_green)), st1.Length + 1, ss.Length (), SpanTypes.ExclusiveExclusive);
-				footer4.TextFormatted = ss;
+				var labelAndCode = new SpannableString (String.Concat (label, "  ", ddpmsInstance.MobileCode));
+				labelAndCode.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpmdark_green)), 0, label.Length, SpanTypes.ExclusiveExclusive);
+				labelAndCode.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpm_green)), label.Length + 1, labelAndCode.Length (), SpanTypes.ExclusiveExclusive);
+				footer4.TextFormatted = labelAndCode;
 
 
 				// Underlined text +  Handling of the link
@@ -139,17 +139,17 @@ namespace Torritix.SeltaRen.DroidApp
 				hyperLink.Click += v => {
 					PrepForManualEntry ();
 				};
-				var spanTxt1 = new SpannableString (context.Resources.GetString (Resource.String.com_scanner_text_enroll));
-				spanTxt1.SetSpan (hyperLink, 0, spanTxt1.Length (), SpanTypes.ExclusiveExclusive);
-				spanTxt1.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpm_green)), 0, spanTxt1.Length (), SpanTypes.ExclusiveExclusive);
+				var linkText = new SpannableString (context.Resources.GetString (Resource.String.com_scanner_text_enroll));
+				linkText.SetSpan (hyperLink, 0, linkText.Length (), SpanTypes.ExclusiveExclusive);
+				linkText.SetSpan (new ForegroundColorSpan (HomeScreenWithMenuActivity.ddpIntToColor (context, Resource.Color.ddpm_green)), 0, linkText.Length (), SpanTypes.ExclusiveExclusive);
 
-				footer5.TextFormatted = spanTxt1;
+				footer5.TextFormatted = linkText;
 				footer5.PaintFlags |= PaintFlags.UnderlineText;
 				footer5.MovementMethod = LinkMovementMethod.Instance;
 
 				scanner.CustomOverlay = customView;
-				var active = (EnrollActivity)context;
-				active.WaitQrState = true;
+				var enrollActivity = (EnrollActivity)context;
+				enrollActivity.WaitQrState = true;
 				// fm is replaced with this fragment's own FragmentManager before the await, so the
 				// scan result is routed through it.
 				fm = FragmentManager;
@@ -249,8 +249,8 @@ namespace Torritix.SeltaRen.DroidApp
 				// If no manager was captured, it falls back to the hosting EnrollActivity's
 				// manager.
 				if (fm == null) {
-					var a = (EnrollActivity)context;
-					fm = a.GetFragmentManager ();
+					var enrollActivity = (EnrollActivity)context;
+					fm = enrollActivity.GetFragmentManager ();
 				}
 
 				var queryFragment = (QrcodeScanStateFragment)fm.FindFragmentByTag (QrcodeScanStateFragment.TagConstant);

@@ -223,10 +223,10 @@ namespace Torritix.SeltaRen.DroidApp
 					HOTP hotp = new HOTP (results.OtpSeedArray);
 					// OtpCounter is lowered by OtpStep before use, so the code is made from the
 					// reduced counter. For example counter 100 and step 1 give hotp.at(99).
-					var x = hotp.at (results.OtpCounter-= results.OtpStep);   // sets the ready for next visit
+					var otp = hotp.at (results.OtpCounter-= results.OtpStep);   // sets the ready for next visit
 					refreshOTPBtn.SetTextSize (ComplexUnitType.Sp, 28);
 
-					refreshOTPBtn.SetText (x.ToString ().truncRight (results.OtpLen), TextView.BufferType.Normal);
+					refreshOTPBtn.SetText (otp.ToString ().truncRight (results.OtpLen), TextView.BufferType.Normal);
 					OtpInfoText.SetText (GetString (Resource.String.ddpm_text_press_otp), TextView.BufferType.Normal);
 					// define delay after OTP is displayed to user.
 					if (afterFirstOTPgeneration) {

@@ -23,7 +23,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)
         {
-            string TestTOSinner;
+            string legalHtml;
             // GetString is called before base.OnCreate. It only reads resources, so it does not
             // need the window to exist.
             string mygpol = GetString(Resource.String.gpol);
@@ -33,13 +33,13 @@ namespace Torritix.SeltaRen.DroidApp
             // Create your application here
             SetContentView(Resource.Layout.InformationHolder);
 
-            Android.Widget.TextView myTerms = this.FindViewById<Android.Widget.TextView>(Resource.Id.informationHolder);
+            Android.Widget.TextView myLegalNotice = this.FindViewById<Android.Widget.TextView>(Resource.Id.informationHolder);
             Android.Graphics.Typeface custom_font = Android.Graphics.Typeface.CreateFromAsset(Assets, "MuseoSansForTorritix-300.otf");
-            myTerms.Typeface = custom_font;
+            myLegalNotice.Typeface = custom_font;
 
             // Joined as HTML: "<b>" tags bold the headings and "<br>" makes the breaks. The gpol
             // lines and legal13 to legal15 appear twice on purpose, once in each section.
-            TestTOSinner = "<b>"+ GetString(Resource.String.legalbold1) + "</b><br><br>" +
+            legalHtml = "<b>"+ GetString(Resource.String.legalbold1) + "</b><br><br>" +
                              GetString(Resource.String.legal1) + "<br><br>" +
                              GetString(Resource.String.AppName) + " " + GetString(Resource.String.Version) + "<br><br>" +
                              mygpol + "<br><br>" +
@@ -68,7 +68,7 @@ namespace Torritix.SeltaRen.DroidApp
                              GetString(Resource.String.gpolLegal2) + "<br>" +
                              GetString(Resource.String.gpolLegal3) + "<br><br>";
 
-            myTerms.TextFormatted = Html.FromHtml(TestTOSinner);
+            myLegalNotice.TextFormatted = Html.FromHtml(legalHtml);
         }
 
         protected override void OnResume()

@@ -34,7 +34,7 @@ namespace Torritix.SeltaRen.DroidApp
             
             // The strings are joined as HTML, so line breaks must be "<br>"; plain newlines
             // collapse in Html.FromHtml. Any markup inside the resources is rendered as well.
-            string TestTOSinner = GetString(Resource.String.TermsD0) + "<br>" +
+            string termsHtml = GetString(Resource.String.TermsD0) + "<br>" +
                              GetString(Resource.String.TermsD1) + "<br><br><br>" +
                              GetString(Resource.String.TermsD2) + "<br><br>" +
                              GetString(Resource.String.TermsD3) + "<br><br>" +
@@ -69,7 +69,7 @@ namespace Torritix.SeltaRen.DroidApp
                              GetString(Resource.String.TermsD32) + "<br><br>" +
                              GetString(Resource.String.TermsD33) + "<br>" +
                              GetString(Resource.String.TermsD34) + "<br><br>";
-            myTerms.TextFormatted = Html.FromHtml(TestTOSinner);
+            myTerms.TextFormatted = Html.FromHtml(termsHtml);
           }
 
         protected override void OnResume()

@@ -48,8 +48,8 @@ namespace Torritix.SeltaRen.DroidApp
             // been shown, and the recolouring below needs it.
             dlg.Show();
 
-            TextView postBtn = dlg.GetButton((int)DialogButtonType.Positive);
-            postBtn.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.torritix_blue));
+            TextView positiveBtn = dlg.GetButton((int)DialogButtonType.Positive);
+            positiveBtn.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.torritix_blue));
 
             return dlg;
         }

@@ -48,12 +48,12 @@ namespace Torritix.SeltaRen.DroidApp
                 PrepForManualEntry();
             };
 
-            var s = new SpannableString(Activity.Resources.GetString(Resource.String.EnrollQRcodeManualReEntry2));
+            var linkText = new SpannableString(Activity.Resources.GetString(Resource.String.EnrollQRcodeManualReEntry2));
             // Spans cover the whole string, so the entire text is the clickable link.
-            s.SetSpan(clickableSpan, 0, s.Length(), SpanTypes.ExclusiveExclusive);
-            s.SetSpan(new ForegroundColorSpan(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.TorritixBlue)), 0, s.Length(), SpanTypes.ExclusiveExclusive);
+            linkText.SetSpan(clickableSpan, 0, linkText.Length(), SpanTypes.ExclusiveExclusive);
+            linkText.SetSpan(new ForegroundColorSpan(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.TorritixBlue)), 0, linkText.Length(), SpanTypes.ExclusiveExclusive);
 
-            scanErrorV.TextFormatted = s;
+            scanErrorV.TextFormatted = linkText;
             scanErrorV.PaintFlags = Android.Graphics.PaintFlags.UnderlineText;
             // LinkMovementMethod is needed or the ClickableSpan never receives taps.
             scanErrorV.MovementMethod = LinkMovementMethod.Instance;

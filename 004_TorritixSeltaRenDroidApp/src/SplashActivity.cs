@@ -216,11 +216,11 @@ namespace Torritix.SeltaRen.DroidApp
         /// </summary>
         public void StartNext(int position)
         {
-            Intent i = new Intent();
-            i.SetClass(Activity, typeof(HomeScreenWithMenuActivity));
-            i.PutExtra("position", position);
-            i.PutExtra("nextstate", (int)AppState.CreatePinState);
-            StartActivity(i);
+            Intent homeIntent = new Intent();
+            homeIntent.SetClass(Activity, typeof(HomeScreenWithMenuActivity));
+            homeIntent.PutExtra("position", position);
+            homeIntent.PutExtra("nextstate", (int)AppState.CreatePinState);
+            StartActivity(homeIntent);
             goReverse = false;
         }
     }

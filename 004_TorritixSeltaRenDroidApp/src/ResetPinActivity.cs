@@ -411,13 +411,13 @@ namespace Torritix.SeltaRen.DroidApp
         public class etPinWatcher : Java.Lang.Object, ITextWatcher
         {
             Button _verifyButton;
-            EditText _et1;
+            EditText _etCurrentPin;
             private bool _isFormatting;
             ResetPinActivity _ParentRef;
-            public etPinWatcher(Button doneButton, EditText et1, ResetPinActivity refobj)
+            public etPinWatcher(Button verifyButton, EditText etCurrentPin, ResetPinActivity refobj)
             {
-                _verifyButton = doneButton;
-                _et1 = et1;
+                _verifyButton = verifyButton;
+                _etCurrentPin = etCurrentPin;
                 _ParentRef = refobj;
             }
             public void AfterTextChanged(IEditable s)
@@ -429,7 +429,7 @@ namespace Torritix.SeltaRen.DroidApp
                     return;
                 }
                 _isFormatting = true;
-                if (!string.IsNullOrEmpty(_et1.Text))
+                if (!string.IsNullOrEmpty(_etCurrentPin.Text))
                 {
                     _verifyButton.SetBackgroundResource(Resource.Drawable.shape_rectangle_blue);
                     _verifyButton.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(_ParentRef, Resource.Color.black));

@@ -331,16 +331,16 @@ namespace Torritix.SeltaRen.DroidApp
 		public class etPinWatcher : Java.Lang.Object, ITextWatcher
 		{
 			Button _doneButton;
-			EditText _et1;
-			EditText _et2;
+			EditText _etCreatePin;
+			EditText _etConfirmPin;
 			private bool _isFormatting;
 			SeltaRenSingleton _ddpmsInstance = SeltaRenSingleton.Instance;
 			ResetPinCreateActivity _ParentRef;
-			public etPinWatcher(Button doneButton, EditText et1, EditText et2, ResetPinCreateActivity refobj)
+			public etPinWatcher(Button doneButton, EditText etCreatePin, EditText etConfirmPin, ResetPinCreateActivity refobj)
 			{
 				_doneButton = doneButton;
-				_et1 = et1;
-				_et2 = et2;
+				_etCreatePin = etCreatePin;
+				_etConfirmPin = etConfirmPin;
 				_ParentRef = refobj;
 			}
 			public void AfterTextChanged(IEditable s)
@@ -352,7 +352,7 @@ namespace Torritix.SeltaRen.DroidApp
 				_isFormatting = true;
 				// The button turns blue only when both fields reach the minimum length. For
 				// example, with a minimum of 4, lengths 4 and 3 keep it gray.
-				if (_ddpmsInstance.minPasswordLength <= _et1.Text.Length && _ddpmsInstance.minPasswordLength <= _et2.Text.Length)
+				if (_ddpmsInstance.minPasswordLength <= _etCreatePin.Text.Length && _ddpmsInstance.minPasswordLength <= _etConfirmPin.Text.Length)
 				{
 					_doneButton.SetBackgroundResource(Resource.Drawable.shape_rectangle_blue);
 					_doneButton.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(_ParentRef, Resource.Color.black));

@@ -11,7 +11,7 @@ namespace Torritix.SeltaRen.DroidApp
     {
         int _count = 5;
 
-        public SplashFragmentAdapter(FragmentManager p0) : base(p0)
+        public SplashFragmentAdapter(FragmentManager fm) : base(fm)
         {
         }
 

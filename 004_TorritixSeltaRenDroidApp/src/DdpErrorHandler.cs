@@ -22,7 +22,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         private ErrorCodes ErrorNum;
 
-        private AppErrorState AppState;
+        private AppErrorState ErrorState;
 
         private SeltaRenSingleton ddpmsInstance = SeltaRenSingleton.Instance;
 
@@ -39,7 +39,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Bundle args = new Bundle();
 			args.PutInt ("title", title);
-            this.AppState = appstate;
+            this.ErrorState = appstate;
             ParentRef = refobj;
 			this.Arguments = args;
 		}
@@ -53,7 +53,7 @@ namespace Torritix.SeltaRen.DroidApp
             this.ErrorType = errtype;
             Bundle args = new Bundle();
             args.PutInt("title", title);
-            this.AppState = appstate;
+            this.ErrorState = appstate;
             ParentRef = refobj;
             this.Arguments = args;
         }
@@ -67,7 +67,7 @@ namespace Torritix.SeltaRen.DroidApp
             this.ErrorType = errtype;
             Bundle args = new Bundle();
             args.PutInt("title", title);
-            this.AppState = appstate;
+            this.ErrorState = appstate;
             ParentRef = refobj;
             this.Arguments = args;
         }
@@ -109,15 +109,15 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // A keystore error picks its advice by app state; any state other than these three
                 // falls through to the restore-defaults wording.
-                if (AppState == AppErrorState.OOBE)
+                if (ErrorState == AppErrorState.OOBE)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.RebootRetry) + " " + Resources.GetString(Resource.String.RebootSuggestion);
                 }
-                else if (AppState == AppErrorState.Upgrading)
+                else if (ErrorState == AppErrorState.Upgrading)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.InvalidUpgrade);
                 }
-                else if (AppState == AppErrorState.Generic)
+                else if (ErrorState == AppErrorState.Generic)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.UnexpectedError) + " " + Resources.GetString(Resource.String.RebootSuggestion);
                 }
@@ -137,7 +137,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // The default branch adds Retry, which resets to defaults, and OK, which returns
                 // to the home screen.
-                if (AppState == AppErrorState.OOBE)
+                if (ErrorState == AppErrorState.OOBE)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.RebootRetry) + " " + Resources.GetString(Resource.String.ContactAdminMsg);
                 }

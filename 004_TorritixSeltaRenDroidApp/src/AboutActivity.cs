@@ -117,9 +117,9 @@ namespace Torritix.SeltaRen.DroidApp
                 {
             
                     ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
-                    FragmentTransaction ft1 = FragmentManager.BeginTransaction();
+                    FragmentTransaction ft = FragmentManager.BeginTransaction();
                     DdpErrorHandler CPErrBox = new DdpErrorHandler(Resource.String.message, AppErrorState.Generic, this, DdpErrorType.ErrorFatal);
-                    CPErrBox.Show(ft1, "IsDBAccessPossibleNormalOp Error");
+                    CPErrBox.Show(ft, "IsDBAccessPossibleNormalOp Error");
                     
                 }
             }

@@ -199,9 +199,9 @@ namespace Torritix.SeltaRen.DroidApp
                     if ((verifyResult == Core.MMMLib.SecureKpAccess.SecResultCode.SEC_ERROR_CASE))
                     { 
                         ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
-                        Android.App.FragmentTransaction hft = FragmentManager.BeginTransaction();
-                        DdpErrorHandler hd = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.EnrollPCname, Activity);
-                        hd.Show(hft, "SecResultCode.SEC_ERROR_CASE Error");
+                        Android.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
+                        DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.EnrollPCname, Activity);
+                        errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                         return;
                     }
 

@@ -22,7 +22,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         private ErrorCodes ErrorNum;
 
-        private AppErrorState AppState;
+        private AppErrorState ErrorState;
 
         private SeltaRenSingleton ddpmsInstance = SeltaRenSingleton.Instance;
 
@@ -39,7 +39,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Bundle args = new Bundle();
 			args.PutInt ("title", title);
-            this.AppState = appstate;
+            this.ErrorState = appstate;
             ParentRef = refobj;
 			this.Arguments = args;
 		}
@@ -53,7 +53,7 @@ namespace Torritix.SeltaRen.DroidApp
             this.ErrorType = errtype;
             Bundle args = new Bundle();
             args.PutInt("title", title);
-            this.AppState = appstate;
+            this.ErrorState = appstate;
             ParentRef = refobj;
             this.Arguments = args;
         }
@@ -67,7 +67,7 @@ namespace Torritix.SeltaRen.DroidApp
             this.ErrorType = errtype;
             Bundle args = new Bundle();
             args.PutInt("title", title);
-            this.AppState = appstate;
+            this.ErrorState = appstate;
             ParentRef = refobj;
             this.Arguments = args;
         }
@@ -87,13 +87,13 @@ namespace Torritix.SeltaRen.DroidApp
                 builder = new AlertDialog.Builder(ParentRef)
                     .SetIcon(Resource.Drawable.ExclamationMarkIcon)
                     .SetMessage(errmsg)
-                    .SetPositiveButton(Resource.String.RetryMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs args) => { DoPositiveClick(); }))
+                    .SetPositiveButton(Resource.String.RetryMsg, (sender, args) => { DoPositiveClick(); })
                     .SetTitle(title);
                 adialog = builder.Create();
                 // The dialog is shown here because GetButton returns a button only after the
                 // dialog has been shown; recolouring before that point would fail.
                 adialog.Show();
-                ((TextView)((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive)).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
+                ((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
             }
             else if (ErrorType == DdpErrorType.ErrorFatal)
             {
@@ -109,15 +109,15 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // A keystore error picks its advice by app state; any state other than these three
                 // falls through to the restore-defaults wording.
-                if (AppState == AppErrorState.OOBE)
+                if (ErrorState == AppErrorState.OOBE)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.RebootRetry) + " " + Resources.GetString(Resource.String.RebootSuggestion);
                 }
-                else if (AppState == AppErrorState.Upgrading)
+                else if (ErrorState == AppErrorState.Upgrading)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.InvalidUpgrade);
                 }
-                else if (AppState == AppErrorState.Generic)
+                else if (ErrorState == AppErrorState.Generic)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.UnexpectedError) + " " + Resources.GetString(Resource.String.RebootSuggestion);
                 }
@@ -129,7 +129,7 @@ namespace Torritix.SeltaRen.DroidApp
                 builder = new AlertDialog.Builder(ParentRef)
                     .SetIcon(Resource.Drawable.ExclamationMarkIcon1)
                     .SetMessage(errmsg)
-                    .SetPositiveButton(Resource.String.OKMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs args) => { DoNothingClick(); }))
+                    .SetPositiveButton(Resource.String.OKMsg, (sender, args) => { DoNothingClick(); })
                     .SetTitle(title);
                 adialog = builder.Create();
             }
@@ -137,7 +137,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // The default branch adds Retry, which resets to defaults, and OK, which returns
                 // to the home screen.
-                if (AppState == AppErrorState.OOBE)
+                if (ErrorState == AppErrorState.OOBE)
                 {
                     errmsg = errmsg + "\n\n" + Resources.GetString(Resource.String.ErrorTryAgain) + " " + Resources.GetString(Resource.String.RebootRetry) + " " + Resources.GetString(Resource.String.ContactAdminMsg);
                 }
@@ -148,12 +148,12 @@ namespace Torritix.SeltaRen.DroidApp
                 builder = new AlertDialog.Builder(ParentRef)
                     .SetIcon(Resource.Drawable.ExclamationMarkIcon)
                     .SetMessage(errmsg)
-                    .SetNegativeButton(Resource.String.OKMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs e) => { DoNegativeClick(); }))
-                    .SetPositiveButton(Resource.String.RetryMsg, new System.EventHandler<DialogClickEventArgs>((object sender, DialogClickEventArgs args) => { DoPositiveClick(); }))
+                    .SetNegativeButton(Resource.String.OKMsg, (sender, e) => { DoNegativeClick(); })
+                    .SetPositiveButton(Resource.String.RetryMsg, (sender, args) => { DoPositiveClick(); })
                     .SetTitle(title);
                 adialog = builder.Create();
                 adialog.Show();
-                ((TextView)((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive)).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
+                ((AlertDialog)adialog).GetButton((int)DialogButtonType.Positive).SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(Activity, Resource.Color.button_text_blue1));
             }
             // Some branches have already shown the dialog before it is returned.
             return adialog;

@@ -72,8 +72,6 @@ namespace Torritix.SeltaRen.DroidApp
             pcEnrollInfo.Typeface = tf;
             enrollDoneButton.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
 
-            EnrollActivity activity = (EnrollActivity)Activity;
-
             // A PC being re-enrolled keeps its name. Otherwise the default name ends with PcIndex
             // - 1: with PcIndex 3 the suffix is 2.
             if (EnrollActivity.ReEnrollPc != null)
@@ -133,7 +131,7 @@ namespace Torritix.SeltaRen.DroidApp
         /// </summary>
         public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
-            base.OnActivityResult(requestCode, (Result)resultCode, data);
+            base.OnActivityResult(requestCode, resultCode, data);
 
             if (resultCode == Result.Ok)
             {
@@ -201,9 +199,9 @@ namespace Torritix.SeltaRen.DroidApp
                     if ((verifyResult == Core.MMMLib.SecureKpAccess.SecResultCode.SEC_ERROR_CASE))
                     { 
                         ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
-                        Android.App.FragmentTransaction hft = FragmentManager.BeginTransaction();
-                        DdpErrorHandler hd = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.EnrollPCname, Activity);
-                        hd.Show(hft, "SecResultCode.SEC_ERROR_CASE Error");
+                        Android.App.FragmentTransaction transaction = FragmentManager.BeginTransaction();
+                        DdpErrorHandler errorDialog = new DdpErrorHandler(Resource.String.global_error_dialog_title, AppErrorState.EnrollPCname, Activity);
+                        errorDialog.Show(transaction, "SecResultCode.SEC_ERROR_CASE Error");
                         return;
                     }
 
@@ -222,7 +220,7 @@ namespace Torritix.SeltaRen.DroidApp
             // used by another PC.
             if (!(pcName.Equals(PcInfo.PCfriendlyName)) && !ddpmsInstance.IsPcNameAvailable(pcName))
             {
-                Toast.MakeText(Activity, Resources.GetString(Resource.String.pcNameConflictsMssg).ToString(), ToastLength.Long).Show();
+                Toast.MakeText(Activity, Resources.GetString(Resource.String.pcNameConflictsMssg), ToastLength.Long).Show();
                 pcNameET.Text = PcInfo.PCfriendlyName; // revert back 
                 return;
             }
@@ -237,7 +235,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 // If the update fails, the home screen is given the default title instead of the
                 // typed name. The home screen still opens after the warning.
-                pcName = Resources.GetString(Resource.String.enroll_buffer_pcName_title).ToString();
+                pcName = Resources.GetString(Resource.String.enroll_buffer_pcName_title);
                 Android.App.FragmentTransaction ft = FragmentManager.BeginTransaction();
                 DdpErrorHandler eh = new DdpErrorHandler(Resource.String.global_error_dialog_title, 
                     AppErrorState.EnrollPCname,Activity, DdpErrorType.ErrorWarning);
@@ -249,7 +247,7 @@ namespace Torritix.SeltaRen.DroidApp
             intent.PutExtra("pcname", pcName);
 
             // Enter the appropriate product state to start the app on.
-            intent.PutExtra("nextstate", 4);
+            intent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 
             StartActivity(intent);
         }

@@ -192,11 +192,10 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				try
 				{ 
-					IPhoneSecret phoneSecret = null;
 					// The phone secret from MobileCode is needed to decode the manual-entry
 					// provisioning data. A bad code throws, and the catch blocks turn that into
 					// the enrollment error alert.
-					phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, ddpmsInstance.MobileCode);
+					IPhoneSecret phoneSecret = PhoneSecretFactory.DecodePhoneSecret(PhoneSecretSize.FiveCharacters, ddpmsInstance.MobileCode);
 					// The provisioning data is disposed when this block ends, so every value
 					// needed later is copied into NewEnrollPc first.
 					using (IProvisioningData cData = ProvisioningDataFactory.DecodeProvisioningData(ProvisioningType.ManualProvisioning, phoneSecret, allInputs))
@@ -283,7 +282,7 @@ namespace Torritix.SeltaRen.DroidApp
 				string inputTxt = et.Text;
 				// Each box holds four characters. Filling a box moves focus to the next one;
 				// filling the last box activates the pair button and moves focus onto it.
-				if (4 == inputTxt.Length)
+				if (SeltaRenSingleton.Instance.pairingCodeGroupedSize == inputTxt.Length)
 				{
 					switch (et.Id)
 					{
@@ -366,7 +365,7 @@ namespace Torritix.SeltaRen.DroidApp
 				if ((keyCode == Keycode.Del) || (keyCode == Keycode.Enter))
 				{
 					ret = true;
-					if (true == (e.Action == KeyEventActions.Down))
+					if (e.Action == KeyEventActions.Down)
 					{
 						if (keyCode == Keycode.Del)
 						{
@@ -420,7 +419,7 @@ namespace Torritix.SeltaRen.DroidApp
 										}
 								}
 							}
-							else if (4 > inputTxt.Length)
+							else if (SeltaRenSingleton.Instance.pairingCodeGroupedSize > inputTxt.Length)
 							{
 								switch (et.Id)
 								{

@@ -70,7 +70,7 @@ namespace Torritix.SeltaRen.DroidApp
 			// in NewEnrollPc.
 			enrollActivity.SetBlockingBackButton();
 
-			// here is where we connect desktop and mobile - Part 5  : Enroll side complete
+			// here is where we connect desktop and mobile
 			enrollManualEntryPCButton.Click += (sender, e) =>
 			{
 				ShowDialog();
@@ -86,7 +86,6 @@ namespace Torritix.SeltaRen.DroidApp
 
 		private string GenerateVerificationCode()
 		{
-			SeltaRenSingleton ddpmsInstance = SeltaRenSingleton.Instance;
 			// The HOTP value is taken at the current counter and cut with truncRight to OtpLen.
 			// The counter is then advanced by OtpStep, so the stored record starts past the value
 			// shown. For example, counter 10 with step 1 shows the code for 10 and stores 11.
@@ -116,7 +115,7 @@ namespace Torritix.SeltaRen.DroidApp
 		/// </summary>
 		public override void OnActivityResult(int requestCode, Result resultCode, Intent data)
 		{
-			base.OnActivityResult(requestCode, (Result)resultCode, data);
+			base.OnActivityResult(requestCode, resultCode, data);
 			if (resultCode == Result.Ok)
 			{
 				//the user has provided the DB PIN
@@ -170,16 +169,16 @@ namespace Torritix.SeltaRen.DroidApp
 						EnrollActivity.NewEnrollPc.PCfriendlyName = EnrollActivity.ReEnrollPc;
 
 						// remove the older enrollment.
-						int iddpErrord = ddpmsInstance.GetRecordId(EnrollActivity.ReEnrollPc);
-						if (SecureDatabaseAccess.DeleteOneSecureRecord(iddpErrord))
+						int recordId = ddpmsInstance.GetRecordId(EnrollActivity.ReEnrollPc);
+						if (SecureDatabaseAccess.DeleteOneSecureRecord(recordId))
 						{
-							ddpmsInstance.RemoveRecord(iddpErrord);
+							ddpmsInstance.RemoveRecord(recordId);
 						}
 						else
 						{
-							FragmentTransaction t = FragmentManager.BeginTransaction();
+							FragmentTransaction transaction = FragmentManager.BeginTransaction();
 							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity, DdpErrorType.ErrorWarning);
-							errorDialog.Show(t, "Database Access Error");
+							errorDialog.Show(transaction, "Database Access Error");
 						}
 					}
 
@@ -199,9 +198,9 @@ namespace Torritix.SeltaRen.DroidApp
 					// Database enrolling here.
 					if (!SecureDatabaseAccess.EnrollNewPCdata(EnrollActivity.NewEnrollPc, ddpmsInstance.PcIndex))
 					{
-						FragmentTransaction t = FragmentManager.BeginTransaction();
+						FragmentTransaction transaction = FragmentManager.BeginTransaction();
 						var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity, DdpErrorType.ErrorWarning);
-						errorDialog.Show(t, "Enrollment New PC Error");
+						errorDialog.Show(transaction, "Enrollment New PC Error");
 					}
 					else
 					{
@@ -247,9 +246,9 @@ namespace Torritix.SeltaRen.DroidApp
 						}
 						else
 						{
-							FragmentTransaction t = FragmentManager.BeginTransaction();
+							FragmentTransaction transaction = FragmentManager.BeginTransaction();
 							var errorDialog = new DdpErrorHandler(Resource.String.fatal_err, AppErrorState.Enroll, Activity);
-							errorDialog.Show(t, "Enrollment New PC StoreInitData Error");
+							errorDialog.Show(transaction, "Enrollment New PC StoreInitData Error");
 						}
 					}
 				}
@@ -269,7 +268,6 @@ namespace Torritix.SeltaRen.DroidApp
 			fragment.Arguments = args;
 
 			FragmentTransaction transaction = FragmentManager.BeginTransaction();
-			int bkStackCount = FragmentManager.BackStackEntryCount;
 			transaction.Replace(Android.Resource.Id.Content, fragment);
 			// Not added to the back stack: should not go back to verification
 			// Commit the transaction

@@ -103,20 +103,20 @@ namespace Torritix.SeltaRen.DroidApp
 			OtpInfoText.Typeface = museofont;
 			refreshOTPBtn.SetTypeface (museofont, TypefaceStyle.Normal);
 
-			// HA901 - Need to check security locker
+			// Need to check security locker
 			SecResultCode sec = default (SecResultCode);
 
-			// A PIN challenge opens PIN entry, "fromref" 2, and skips loading. An error case
-			// shows an error and returns early, so the button setup below is skipped.
+			// A PIN challenge opens PIN entry, "fromref" HomeScreenActivityRef, and skips loading. An
+			// error case shows an error and returns early, so the button setup below is skipped.
 			bool res = SecureKpAccess.IsDBAccessPossibleNormalOp (out sec);
 			if (!res && sec == SecResultCode.AUTH_REQUIRED) {
 				var intent = new Intent (Activity, typeof(PINEntryActivity));
-				intent.PutExtra ("fromref", 2);
+				intent.PutExtra ("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult (intent, 0);
 			} else if (sec == SecResultCode.SEC_ERROR_CASE) {
 				ddpmsInstance.AppGlobalError = ErrorCodes.GeneralDbKeyNormalOperror;
 				FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-				var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity);
+				var newFragment = new DdpErrorHandler (Resource.String.errProcess, AppErrorState.Generic, Activity);
 				newFragment.Show (transaction, "SecResultCode.SEC_ERROR_CASE Error");
 				return view;
 			} else { //Response: good.
@@ -124,7 +124,7 @@ namespace Torritix.SeltaRen.DroidApp
 				res = SecureDatabaseAccess.RetrievePCdata (CurrentIndex, out PcInfo);
 				if (!res) {
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity);
+					var newFragment = new DdpErrorHandler (Resource.String.errProcess, AppErrorState.Generic, Activity);
 					newFragment.Show (transaction, "DB RetrievePCdata Error");
 				} else {
 					// Setup visuals for user
@@ -170,7 +170,7 @@ namespace Torritix.SeltaRen.DroidApp
 		//Lifecycle Methods  
 		public override void OnPause ()
 		{
-			// 2794-1  Code analysis reported possible memory leak
+			// Code analysis reported possible memory leak
 			base.OnPause ();
 
 			// Stops any running cooldown on pause; since the button is enabled again below,
@@ -215,18 +215,18 @@ namespace Torritix.SeltaRen.DroidApp
 
 				if (!success) {
 					refreshOTPBtn.SetTextSize (ComplexUnitType.Sp, 16);
-					refreshOTPBtn.SetText (Resources.GetString (Resource.String.errNoToken).ToString (), TextView.BufferType.Normal);
+					refreshOTPBtn.SetText (Resources.GetString (Resource.String.errNoToken), TextView.BufferType.Normal);
 					FragmentTransaction transaction = FragmentManager.BeginTransaction ();
-					var newFragment = new DdpErrorHandler ((int)Resource.String.errProcess, AppErrorState.Generic, Activity, DdpErrorType.ErrorWarning);
+					var newFragment = new DdpErrorHandler (Resource.String.errProcess, AppErrorState.Generic, Activity, DdpErrorType.ErrorWarning);
 					newFragment.Show (transaction, "DB ProcessOTPdata Error");
 				} else {
 					HOTP hotp = new HOTP (results.OtpSeedArray);
 					// OtpCounter is lowered by OtpStep before use, so the code is made from the
 					// reduced counter. For example counter 100 and step 1 give hotp.at(99).
-					var x = hotp.at (results.OtpCounter-= results.OtpStep);   // sets the ready for next visit
+					var otp = hotp.at (results.OtpCounter-= results.OtpStep);   // sets the ready for next visit
 					refreshOTPBtn.SetTextSize (ComplexUnitType.Sp, 28);
 
-					refreshOTPBtn.SetText (x.ToString ().truncRight (results.OtpLen), TextView.BufferType.Normal);
+					refreshOTPBtn.SetText (otp.ToString ().truncRight (results.OtpLen), TextView.BufferType.Normal);
 					OtpInfoText.SetText (GetString (Resource.String.ddpm_text_press_otp), TextView.BufferType.Normal);
 					// define delay after OTP is displayed to user.
 					if (afterFirstOTPgeneration) {

@@ -23,7 +23,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)
         {
-            string TestTOSinner;
+            string legalHtml;
             // GetString is called before base.OnCreate. It only reads resources, so it does not
             // need the window to exist.
             string mygpol = GetString(Resource.String.gpol);
@@ -33,13 +33,13 @@ namespace Torritix.SeltaRen.DroidApp
             // Create your application here
             SetContentView(Resource.Layout.InformationHolder);
 
-            Android.Widget.TextView myTerms = this.FindViewById<Android.Widget.TextView>(Resource.Id.informationHolder);
+            Android.Widget.TextView myLegalNotice = this.FindViewById<Android.Widget.TextView>(Resource.Id.informationHolder);
             Android.Graphics.Typeface custom_font = Android.Graphics.Typeface.CreateFromAsset(Assets, "MuseoSansForTorritix-300.otf");
-            myTerms.Typeface = custom_font;
+            myLegalNotice.Typeface = custom_font;
 
             // Joined as HTML: "<b>" tags bold the headings and "<br>" makes the breaks. The gpol
             // lines and legal13 to legal15 appear twice on purpose, once in each section.
-            TestTOSinner = "<b>"+ GetString(Resource.String.legalbold1) + "</b><br><br>" +
+            legalHtml = "<b>"+ GetString(Resource.String.legalbold1) + "</b><br><br>" +
                              GetString(Resource.String.legal1) + "<br><br>" +
                              GetString(Resource.String.AppName) + " " + GetString(Resource.String.Version) + "<br><br>" +
                              mygpol + "<br><br>" +
@@ -68,7 +68,7 @@ namespace Torritix.SeltaRen.DroidApp
                              GetString(Resource.String.gpolLegal2) + "<br>" +
                              GetString(Resource.String.gpolLegal3) + "<br><br>";
 
-            myTerms.TextFormatted = Html.FromHtml(TestTOSinner);
+            myLegalNotice.TextFormatted = Html.FromHtml(legalHtml);
         }
 
         protected override void OnResume()
@@ -80,9 +80,9 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                // "fromref" 2 marks the information screens as the caller of PIN entry, the same
-                // value used in TermsOfServiceActivity.
-                newview.PutExtra("fromref", 2);
+                // "fromref" HomeScreenActivityRef marks the information screens as the caller of
+                // PIN entry, the same value used in TermsOfServiceActivity.
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
                 // Returns so that the database check below is not run after logging out.
@@ -96,7 +96,7 @@ namespace Torritix.SeltaRen.DroidApp
             if ((ret == false) && (err == SecureKpAccess.SecResultCode.AUTH_REQUIRED))
             {
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 2);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 StartActivityForResult(newview, 0);
             }
             else if (err == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -118,7 +118,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 2);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
             }

@@ -80,7 +80,7 @@ namespace Torritix.SeltaRen.DroidApp
             // here and not in OnCreateDialog; the click is hooked on the first start only.
             if (mDialog != null && okayButton == null)
             {
-                okayButton = (Button)mDialog.GetButton((int)DialogButtonType.Positive);
+                okayButton = mDialog.GetButton((int)DialogButtonType.Positive);
                 okayButton.Click += delegate(object sender, EventArgs e)
                 {
                     // A blank or whitespace-only name is ignored without any message, and the
@@ -102,7 +102,7 @@ namespace Torritix.SeltaRen.DroidApp
                         {
                             // The keyboard is hidden before Dismiss so it does not stay up over
                             // the home screen.
-                            InputMethodManager inputManager = parentref.GetSystemService("input_method") as InputMethodManager;
+                            InputMethodManager inputManager = parentref.GetSystemService(Context.InputMethodService) as InputMethodManager;
                             if (inputManager != null)
                                 inputManager.HideSoftInputFromWindow(computerName.WindowToken, 0);
                             Dismiss();

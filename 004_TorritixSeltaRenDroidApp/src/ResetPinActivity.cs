@@ -134,7 +134,6 @@ namespace Torritix.SeltaRen.DroidApp
 					// The count goes up before authentication, so every non-empty submission
 					// counts toward the limit whether or not it passes.
 					pinAttempts++;
-					var dbKeyProt = SeltaRen.DBKeyProtection.DBKeyProtection.Instance();
 					if (dbKeyProt.IsAuthenticated())
 					{
 						dbKeyProt.Logout();
@@ -218,7 +217,7 @@ namespace Torritix.SeltaRen.DroidApp
 			if (dbKeyProt.GetCurrentSecurity() == SecurityLevel.SecLevelApp)
 			{
 				Intent nextPage = new Intent(this, typeof(PINEntryActivity));
-				nextPage.PutExtra("fromref", 2);
+				nextPage.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult(nextPage, 0);
 				EnablePINentry();
 			}
@@ -269,7 +268,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Intent homeIntent = new Intent();
             homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-            homeIntent.PutExtra("nextstate", 4);
+            homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
             StartActivity(homeIntent);
         }
 
@@ -285,7 +284,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 				return;
@@ -298,7 +297,7 @@ namespace Torritix.SeltaRen.DroidApp
 			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult(pinIntend, 0);
 			}
 			else if (resultCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -321,7 +320,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 			}
@@ -339,11 +338,11 @@ namespace Torritix.SeltaRen.DroidApp
 		protected override void OnActivityResult(int requestCode, Result resultCode, Intent? data)
 		{
 			// Whatever comes back from PIN entry, the user always goes to the home screen with
-			// state 4, whatever the request or result code.
+			// HomeScreenState, whatever the request or result code.
 			base.OnActivityResult(requestCode, resultCode, data);
 			Intent homeIntent = new Intent();
 			homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-			homeIntent.PutExtra("nextstate", 4);
+			homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 			StartActivity(homeIntent);
 		}
         #endregion
@@ -412,13 +411,13 @@ namespace Torritix.SeltaRen.DroidApp
         public class etPinWatcher : Java.Lang.Object, ITextWatcher
         {
             Button _verifyButton;
-            EditText _et1;
+            EditText _etCurrentPin;
             private bool _isFormatting;
             ResetPinActivity _ParentRef;
-            public etPinWatcher(Button doneButton, EditText et1, ResetPinActivity refobj)
+            public etPinWatcher(Button verifyButton, EditText etCurrentPin, ResetPinActivity refobj)
             {
-                _verifyButton = doneButton;
-                _et1 = et1;
+                _verifyButton = verifyButton;
+                _etCurrentPin = etCurrentPin;
                 _ParentRef = refobj;
             }
             public void AfterTextChanged(IEditable s)
@@ -430,7 +429,7 @@ namespace Torritix.SeltaRen.DroidApp
                     return;
                 }
                 _isFormatting = true;
-                if (!string.IsNullOrEmpty(_et1.Text))
+                if (!string.IsNullOrEmpty(_etCurrentPin.Text))
                 {
                     _verifyButton.SetBackgroundResource(Resource.Drawable.shape_rectangle_blue);
                     _verifyButton.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(_ParentRef, Resource.Color.black));

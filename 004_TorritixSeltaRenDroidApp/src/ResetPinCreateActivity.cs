@@ -97,7 +97,7 @@ namespace Torritix.SeltaRen.DroidApp
 				{
 					Intent homeIntent = new Intent();
 					homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-					homeIntent.PutExtra("nextstate", 4);
+					homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 					StartActivity(homeIntent);
 				}
 			};
@@ -144,7 +144,7 @@ namespace Torritix.SeltaRen.DroidApp
 		{
 			var Request = new ExtractedTextRequest();
 			var pin1Editable = new ExtractedText();
-			var pin2Editable = new ExtractedText(); ;
+			var pin2Editable = new ExtractedText();
 			if (etCreatePin.ExtractText(Request, pin1Editable) && etConfirmPin.ExtractText(Request, pin2Editable))
 			{
 				var pin1 = pin1Editable.Text.ToString();
@@ -249,7 +249,7 @@ namespace Torritix.SeltaRen.DroidApp
 
             Intent homeIntent = new Intent();
             homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-            homeIntent.PutExtra("nextstate", 4);
+            homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
             StartActivity(homeIntent);
         }
 
@@ -265,7 +265,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 				return;
@@ -276,7 +276,7 @@ namespace Torritix.SeltaRen.DroidApp
 			if (!accessPossible && resultCode == SecureKpAccess.SecResultCode.AUTH_REQUIRED)
 			{
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				StartActivityForResult(pinIntend, 0);
 			}
 			else if (resultCode == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -297,7 +297,7 @@ namespace Torritix.SeltaRen.DroidApp
 			{
 				dbKeyProt.Logout();
 				Intent pinIntend = new Intent(this, typeof(PINEntryActivity));
-				pinIntend.PutExtra("fromref", 2);
+				pinIntend.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
 				pinIntend.PutExtra("Inactive", true);
 				StartActivityForResult(pinIntend, 0);
 			}
@@ -315,11 +315,11 @@ namespace Torritix.SeltaRen.DroidApp
 		/// <param name="data">data</param>
 		protected override void OnActivityResult(int requestCode, Result resultCode, Intent? data)
 		{
-			// Whatever comes back from PIN entry, the user always goes home with state 4.
+			// Whatever comes back from PIN entry, the user always goes home with HomeScreenState.
 			base.OnActivityResult(requestCode, resultCode, data);
 			Intent homeIntent = new Intent();
 			homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-			homeIntent.PutExtra("nextstate", 4);
+			homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 			StartActivity(homeIntent);
 		}
 
@@ -331,16 +331,16 @@ namespace Torritix.SeltaRen.DroidApp
 		public class etPinWatcher : Java.Lang.Object, ITextWatcher
 		{
 			Button _doneButton;
-			EditText _et1;
-			EditText _et2;
+			EditText _etCreatePin;
+			EditText _etConfirmPin;
 			private bool _isFormatting;
 			SeltaRenSingleton _ddpmsInstance = SeltaRenSingleton.Instance;
 			ResetPinCreateActivity _ParentRef;
-			public etPinWatcher(Button doneButton, EditText et1, EditText et2, ResetPinCreateActivity refobj)
+			public etPinWatcher(Button doneButton, EditText etCreatePin, EditText etConfirmPin, ResetPinCreateActivity refobj)
 			{
 				_doneButton = doneButton;
-				_et1 = et1;
-				_et2 = et2;
+				_etCreatePin = etCreatePin;
+				_etConfirmPin = etConfirmPin;
 				_ParentRef = refobj;
 			}
 			public void AfterTextChanged(IEditable s)
@@ -352,7 +352,7 @@ namespace Torritix.SeltaRen.DroidApp
 				_isFormatting = true;
 				// The button turns blue only when both fields reach the minimum length. For
 				// example, with a minimum of 4, lengths 4 and 3 keep it gray.
-				if (_ddpmsInstance.minPasswordLength <= _et1.Text.Length && _ddpmsInstance.minPasswordLength <= _et2.Text.Length)
+				if (_ddpmsInstance.minPasswordLength <= _etCreatePin.Text.Length && _ddpmsInstance.minPasswordLength <= _etConfirmPin.Text.Length)
 				{
 					_doneButton.SetBackgroundResource(Resource.Drawable.shape_rectangle_blue);
 					_doneButton.SetTextColor(HomeScreenWithMenuActivity.ddpIntToColor(_ParentRef, Resource.Color.black));

@@ -10,6 +10,7 @@ using Android.Text.Method;
 using Android.Widget;
 
 using Torritix.SeltaRen.Core.MMMLib;
+using Torritix.SeltaRen.PortableLib;
 
 namespace Torritix.SeltaRen.DroidApp
 {
@@ -62,8 +63,7 @@ namespace Torritix.SeltaRen.DroidApp
 
         public override Android.Views.View OnCreateView(Android.Views.LayoutInflater inflater, Android.Views.ViewGroup container, Bundle savedInstanceState)
         {
-            int position = this.Arguments.GetInt("pos", 0);
-            position = this.FragPosition;
+            int position = this.FragPosition;
             Android.Views.View V = null;
 
             Typeface tf = Typeface.CreateFromAsset(Activity.Assets, "MuseoSansForTorritix-300.otf");
@@ -82,7 +82,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if (goReverse)
                 {
-                    welcomenextbtn.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    welcomenextbtn.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 welcomenextbtn.Click += delegate
@@ -108,7 +108,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if(goReverse)
                 {
-                    splashnextbtn.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    splashnextbtn.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 splashnextbtn.Click += delegate
@@ -136,7 +136,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if (goReverse)
                 {
-                    manageDevBtn.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    manageDevBtn.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 manageDevBtn.Click += delegate
@@ -162,7 +162,7 @@ namespace Torritix.SeltaRen.DroidApp
 
                 if (goReverse)
                 {
-                    CYDNextBut.Text = Convert.ToString(Resources.GetString(Resource.String.welcome_last_btn));
+                    CYDNextBut.Text = Resources.GetString(Resource.String.welcome_last_btn);
                 }
 
                 CYDNextBut.Click += delegate
@@ -187,7 +187,7 @@ namespace Torritix.SeltaRen.DroidApp
                 congoMssg.MovementMethod = new ScrollingMovementMethod();
                 congoMssg.Typeface = tf;
 
-                congoMssg.Text = ((Resources.GetString(Resource.String.congratulation_msg)).ToString() + "\n\n" + Convert.ToString(Resources.GetString(Resource.String.enroll_done_text)));
+                congoMssg.Text = Resources.GetString(Resource.String.congratulation_msg) + "\n\n" + Resources.GetString(Resource.String.enroll_done_text);
                 doneEBut.SetTypeface(tf, Android.Graphics.TypefaceStyle.Normal);
                 EDPage.Typeface = tf;
 
@@ -211,23 +211,23 @@ namespace Torritix.SeltaRen.DroidApp
         }
 
         /// <summary>
-        /// Opens the home screen in state 3 with the page it came from. The reverse flag is reset
-        /// so a later carousel starts forward again.
+        /// Opens the home screen in CreatePinState with the page it came from. The reverse flag is
+        /// reset so a later carousel starts forward again.
         /// </summary>
         public void StartNext(int position)
         {
-            Intent i = new Intent();
-            i.SetClass(Activity, typeof(HomeScreenWithMenuActivity));
-            i.PutExtra("position", position);
-            i.PutExtra("nextstate", 3);
-            StartActivity(i);
+            Intent homeIntent = new Intent();
+            homeIntent.SetClass(Activity, typeof(HomeScreenWithMenuActivity));
+            homeIntent.PutExtra("position", position);
+            homeIntent.PutExtra("nextstate", (int)AppState.CreatePinState);
+            StartActivity(homeIntent);
             goReverse = false;
         }
     }
 
     /// <summary>
-    /// Launcher entry point: state 2 for a first run, 4 otherwise, passed to the home screen as
-    /// "nextstate".
+    /// Launcher entry point: WalkThruState for a first run, HomeScreenState otherwise, passed to
+    /// the home screen as "nextstate".
     /// </summary>
     [Activity(Theme = "@style/Theme.Splash", MainLauncher = true, ScreenOrientation = ScreenOrientation.Portrait)]
     public class SplashActivity : Activity
@@ -246,11 +246,11 @@ namespace Torritix.SeltaRen.DroidApp
             Intent intent = new Intent();
             if (pdi.IsAppFirstTime())
             {
-                intent.PutExtra("nextstate", 2);
+                intent.PutExtra("nextstate", (int)AppState.WalkThruState);
             }
             else
             {
-                intent.PutExtra("nextstate", 4);
+                intent.PutExtra("nextstate", (int)AppState.HomeScreenState);
             }
 
             // Enter the appropriate product state to start the app on.

@@ -34,7 +34,7 @@ namespace Torritix.SeltaRen.DroidApp
             
             // The strings are joined as HTML, so line breaks must be "<br>"; plain newlines
             // collapse in Html.FromHtml. Any markup inside the resources is rendered as well.
-            string TestTOSinner = GetString(Resource.String.TermsD0) + "<br>" +
+            string termsHtml = GetString(Resource.String.TermsD0) + "<br>" +
                              GetString(Resource.String.TermsD1) + "<br><br><br>" +
                              GetString(Resource.String.TermsD2) + "<br><br>" +
                              GetString(Resource.String.TermsD3) + "<br><br>" +
@@ -69,7 +69,7 @@ namespace Torritix.SeltaRen.DroidApp
                              GetString(Resource.String.TermsD32) + "<br><br>" +
                              GetString(Resource.String.TermsD33) + "<br>" +
                              GetString(Resource.String.TermsD34) + "<br><br>";
-            myTerms.TextFormatted = Html.FromHtml(TestTOSinner);
+            myTerms.TextFormatted = Html.FromHtml(termsHtml);
           }
 
         protected override void OnResume()
@@ -81,8 +81,8 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                // "fromref" 2 marks the information screens as the caller of PIN entry.
-                newview.PutExtra("fromref", 2);
+                // "fromref" HomeScreenActivityRef marks the information screens as the caller of PIN entry.
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
                 // Returns so that the database check below is not run after logging out.
@@ -96,7 +96,7 @@ namespace Torritix.SeltaRen.DroidApp
             if ((ret == false) && (err == SecureKpAccess.SecResultCode.AUTH_REQUIRED))
             {
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 2);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 StartActivityForResult(newview, 0);
             }
             else if (err == SecureKpAccess.SecResultCode.SEC_ERROR_CASE)
@@ -118,7 +118,7 @@ namespace Torritix.SeltaRen.DroidApp
             {
                 dbKeyProt.Logout();
                 Android.Content.Intent newview = new Android.Content.Intent(this, typeof(PINEntryActivity));
-                newview.PutExtra("fromref", 2);
+                newview.PutExtra("fromref", (int)PinEntryCallingRef.HomeScreenActivityRef);
                 newview.PutExtra("Inactive", true);
                 StartActivityForResult(newview, 0);
             }

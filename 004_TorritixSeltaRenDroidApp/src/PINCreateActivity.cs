@@ -101,7 +101,7 @@ namespace Torritix.SeltaRen.DroidApp
 
 			Intent homeIntent = new Intent();
 			homeIntent.SetClass(this, typeof(HomeScreenWithMenuActivity));
-			homeIntent.PutExtra("nextstate", 4);
+			homeIntent.PutExtra("nextstate", (int)AppState.HomeScreenState);
 			StartActivity(homeIntent);
 		}
 
